@@ -1,0 +1,7 @@
+/// <summary>
+/// Detail pane used for alien territories.
+/// </summary>
+public class DetailPaneAlien : DetailPane
+{
+
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Detail pane used for human territories.
+/// </summary>
+public class DetailPaneHuman : DetailPane
+{
+
+}

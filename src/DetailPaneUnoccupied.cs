@@ -1,0 +1,7 @@
+/// <summary>
+/// Detail pane used for unoccupied territories.
+/// </summary>
+public class DetailPaneUnoccupied : DetailPane
+{
+
+}

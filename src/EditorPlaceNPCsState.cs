@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class EditorPlaceNPCsState : EditorPlaceMeshesState {
+
+	/// <summary>
+	/// The base sets category 1 first; this override replaces it.
+	/// </summary>
+	override public void DoEnable()
+	{
+		base.DoEnable();
+		data.currentlySelectedCategory = 4;
+	}
+	
+	/// <summary>
+	/// Lists only the "npc" palette category in place of the default category.
+	/// </summary>
+	override protected void SetupMeshButtons()
+	{
+		System.Collections.Generic.List<GameObject> meshes = data.generator.palette.GetMeshCategory("npc");
+		BuildMeshButtons(meshes);
+	}
+}

@@ -1,0 +1,10 @@
+namespace haxe.lang
+{
+	
+	/// <summary>
+	/// Single member, so EMPTY is 0 and equals default(EmptyObject).
+	/// </summary>
+	public enum EmptyObject {
+		EMPTY,
+	}
+}
