@@ -55,7 +55,7 @@ public class CampaignEnd : State
 	private IEnumerator DisplayAlert()
 	{
 		// Any state other than VICTORY shows the lose text.
-		string alertText = CampaignManager.currentVictoryState == CampaignManager.VictoryState.VICTORY
+		string alertText = CampaignManager.currentVictoryState == CampaignManager.VICTORY_STATE.playerWon
 			? alertWinText
 			: alertLoseText;
 

@@ -183,7 +183,7 @@ public class CampaignManager : Singleton<CampaignManager>
             CampaignTerritoryNode node = obj.GetComponent<CampaignTerritoryNode>();
             
             // As long as a terrritory is friendly, campaign can go on...
-            if( node.data.faction == CampaignTerritoryNode.FACTION.Player )
+            if( node.data.faction == CampaignTerritoryNode.FACTION.Human )
             {
                 return false;
             }
