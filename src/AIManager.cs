@@ -645,7 +645,7 @@ public class AIManager : MonoBehaviour
         {
             if(aNode.IsDestroyed) continue;
 
-            if(aNode.FindPathTo(aTarget, aPathType) == BugNode.PathState.valid) // have valid path, i.e., a target isn't blocking
+            if(aNode.FindPathTo(aTarget, aPathType) == PATH_RESULT.Success) // have valid path, i.e., a target isn't blocking
             {
                 return (aNode as T);
             }

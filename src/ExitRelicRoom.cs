@@ -65,8 +65,8 @@ public class ExitRelicRoom : RebuildLevel
 		{
 			// Online, the camera anchors to the backpack only when the local player is missing or
 			// dead; offline it always does.
-			if(DNet.Status.isOnline)	//only switch backpack if player is dead
-				{ var pd = GameInfoManager.Instance.GetPlayerDescriptionByPlayerNumber(DNet.Slot.findLocal()); if(pd == null || pd.PlayerSharedData.Health.isDead) GameInfoManager.Instance.MainCameraSharedData.Anchor = HiveManager.Instance.Backpack.gameObject; }
+			if(draterex.Status.isOnline)	//only switch backpack if player is dead
+				{ var pd = GameInfoManager.Instance.GetPlayerDescriptionByPlayerNumber(draterex.Slot.findLocal()); if(pd == null || pd.PlayerSharedData.Health.isDead) GameInfoManager.Instance.MainCameraSharedData.Anchor = HiveManager.Instance.Backpack.gameObject; }
 			else
 				GameInfoManager.Instance.MainCameraSharedData.Anchor = HiveManager.Instance.Backpack.gameObject;
 

@@ -113,7 +113,7 @@ public class Explosion : PooledTimedDestroy
     /// </summary>
     [HeaderAttribute("FMOD Events")]
     [SerializeField]
-    [EventRef]
+    [FMODUnity.EventRef]
     private string explosionSoundName;
 
     /// <summary>

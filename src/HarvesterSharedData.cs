@@ -72,7 +72,7 @@ public class HarvesterSharedData : BossSharedData
 		{
 			var pd = gameInfo.GetPlayerDescription(i);
 			// Offline players who are alive go back into the averaging camera targets.
-			if (!SnUtility.Player.Status.isOnline && !pd.PlayerSharedData.Health.isDead)
+			if (!draterex.Status.isOnline && !pd.PlayerSharedData.Health.isDead)
 			{
 				gameInfo.MainCameraAveragingTargets.AddTarget(pd.Player);
 			}

@@ -59,7 +59,7 @@ public class HiveThreat : MonoBehaviour
 
     [SerializeField] float bossThreatDivisor;
 
-    [Header("Transition - Threat Modifier")] float levelTransitionDivisor;
+    [SerializeField] [Header("Transition - Threat Modifier")] float levelTransitionDivisor = 4f;
 
 
     [SerializeField] float rushSpawn;

@@ -201,7 +201,7 @@ public class InitLevel : State
 
         HiveManager.Instance.HideEnterDoor();
 
-        if (pd_dt.Status.isOnline)
+        if (draterex.Status.isOnline)
         {
             Singleton<GameInfoManager>.Instance.ActivateDeveloperParticles();
         }
@@ -251,7 +251,7 @@ public class InitLevel : State
     //Initialize all the players here
     protected void InitializePlayers()
     {
-        if (!pd_dt.Status.isOnline)
+        if (!draterex.Status.isOnline)
         {
             if (HiveManager.Instance.Backpack != null)
             {
@@ -285,11 +285,11 @@ public class InitLevel : State
             playerObject.GetComponent<PlayerDeathState>().playerUI = sharedData.GameUI.playerUIComponents[playerDescription.playerNumber];
             playerObject.GetComponent<CheckForInput>().Initialize(playerDescription);
 
-            if (pd_dt.Status.isOnline)
+            if (draterex.Status.isOnline)
             {
                 // Online, only the local player anchors the camera and is not added to the
                 // averaging targets.
-                if(pd_dt.Slot.isLocal(playerDescription.playerNumber))
+                if(draterex.Slot.isLocal(playerDescription.playerNumber))
                 {
                     //set the camera anchor to the local player but don't add it to the average camera targets
                     Singleton<GameInfoManager>.Instance.MainCameraSharedData.Anchor = playerObject;

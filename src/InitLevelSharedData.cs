@@ -137,7 +137,7 @@ public class InitLevelSharedData : MonoBehaviour
     private bool jetpacksEnabled = true;
     private GameObject enteredDoor;
     private TransitionRoomContainer transitionRoom;
-    private LEVEL_TYPE currentLevelType = LEVEL_TYPE.Normal;
+    private LEVEL_TYPE currentLevelType = LEVEL_TYPE.Hive;
     private HashSet<LevelPalette> usedPalettes = new HashSet<LevelPalette>();
     private List<GameObject> allDestructibleTiles;
     private List<GameObject> allNodeTiles;

@@ -91,7 +91,7 @@ public class LeaderIdle : State
                                 {
                                     parentStateMachine.ReceiveMessage("Tracking");
                                 }
-                                else if (sharedData.PathRunner.FindPath(transform.position, sharedData.GetTargetPosition(node.NodeTransform), sharedData.layerMask) == PATH_RESULT.Success)
+                                else if (sharedData.PathRunner.FindPath(transform.position, sharedData.GetTargetPosition(node.NodeTransform)) == PATH_RESULT.Success)
                                 {
                                     parentStateMachine.ReceiveMessage("Rails");
                                 }

@@ -80,7 +80,7 @@ public class OnRails : State
     						parentStateMachine.ReceiveMessage("Tracking");
     						despawn = false;
     					}
-    					else if(sharedData.PathRunner.FindPath(transform.position, node.NodeTransform.position, sharedData.layerMask) == PATH_RESULT.Success)
+    					else if(sharedData.PathRunner.FindPath(transform.position, node.NodeTransform.position) == PATH_RESULT.Success)
     					{
     						despawn = false;
     					}

@@ -128,7 +128,7 @@ public class StatsManager : MonoBehaviour {
 	void CombineTeamStats()
 	{
 		// combine individual player stats
-		foreach (PlayerDescription playerDesc in (GameIntegrator.IsSingleHiveDorroVexMode) ? GameInfoManager.Instance.AllPlayerDescriptions : GameInfoManager.Instance.CurrentTeam)
+		foreach (PlayerDescription playerDesc in GameInfoManager.Instance.AllPlayerDescriptions)
 		{
 			// combine same stats from each player
 			PlayerStats playerStats = playerDesc.Player.GetComponent<PlayerStats>();
@@ -217,7 +217,7 @@ public class StatsManager : MonoBehaviour {
 			missionRank = rankValues.GetUpperBound(0) - 4;
 
 		SteamStats.Instance.IncrementStat(
-			SteamStats.GetStatName(SteamStats.STAT_TYPE.rank, rankLetters[missionRank], false, 0),
+			SteamStats.GetStatName(SteamStats.STAT_TYPE.rank, rankLetters[missionRank] + "", false, 0),
 			1
 		);
 

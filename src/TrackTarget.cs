@@ -40,13 +40,13 @@ public class TrackTarget : State
 			// An existing path is kept, so a rails path found on the way in is not replaced.
 			if(!sharedData.PathRunner.HasPath)
 			{
-	            if (sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(sharedData.TargetTransform), sharedData.layerMask) == PATH_RESULT.Failure)
+	            if (sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(sharedData.TargetTransform)) == PATH_RESULT.Failure)
 	            {
 	                BugNode node = sharedData.Manager.FindClosestNodeWithPath<BugNode>(sharedData.Target, sharedData.EnemyType);
 
 	                // With no direct path, the closest path node is tried and the leader moves to
 	                // rails if it can reach it.
-	                if (node != null && sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(node.NodeTransform), sharedData.layerMask) == PATH_RESULT.Success)
+	                if (node != null && sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(node.NodeTransform)) == PATH_RESULT.Success)
 	                {
 	                    parentStateMachine.ReceiveMessage("Rails");
 	                }
@@ -82,7 +82,7 @@ public class TrackTarget : State
             sharedData.SetTarget(sharedData.Manager.RequestNewTarget(this.gameObject, sharedData.TargetingMode, sharedData.TargetingType), true);
             if (sharedData.Target != null)
             {
-                sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(sharedData.TargetTransform), sharedData.layerMask);
+                sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(sharedData.TargetTransform));
             }
             else
             {
@@ -116,7 +116,7 @@ public class TrackTarget : State
 	            bool despawn = true;
 				// At the end of a path a new direct path is tried first, then rails through the
 				// closest node, and the leader despawns only when both fail.
-				PATH_RESULT result = sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(sharedData.TargetTransform), sharedData.layerMask);
+				PATH_RESULT result = sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(sharedData.TargetTransform));
 				switch(result)
 				{
 				case PATH_RESULT.Success:
@@ -128,7 +128,7 @@ public class TrackTarget : State
 	                // if we're not near the target... pathfind rails again
 				    BugNode node = sharedData.Manager.FindClosestNodeWithPath<BugNode>(sharedData.Target, sharedData.EnemyType);
 	
-	                if (node != null && sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(node.NodeTransform), sharedData.layerMask) == PATH_RESULT.Success)
+	                if (node != null && sharedData.PathRunner.FindPath(sharedData.LeaderTransform.position, sharedData.GetTargetPosition(node.NodeTransform)) == PATH_RESULT.Success)
 	                {
 	                    parentStateMachine.ReceiveMessage("Rails");
 	                    despawn = false;

@@ -231,7 +231,7 @@ public class TransitionRoom : State
 			if (pd.PlayerSharedData.Health.isDead == false)
 			{
 				sharedData.MovePlayerToMarker(pd);
-				pd.PlayerSharedData.IdleInDirection(LevelGenerator.Direction.BOTTOM, true, true, false);
+				pd.PlayerSharedData.IdleInDirection((int)DIRECTION.down, true, true, false);
 			}
 		}
 

@@ -74,7 +74,7 @@ public class UtilityManager : MonoBehaviour
     {
         if (currentUtility != null)
         {
-            currentUtility.Disable();
+            currentUtility.Disable(false);
             // The old utility is destroyed, not pooled, so each switch needs a fresh Utility
             // instance.
             Destroy(currentUtility.gameObject);
@@ -128,7 +128,7 @@ public class UtilityManager : MonoBehaviour
         {
             if (isEnabled)
             {
-                currentUtility.Enable();
+                currentUtility.Enable(false);
             }
             else
             {
@@ -165,7 +165,7 @@ public class UtilityManager : MonoBehaviour
     {
         if (currentUtility != null)
         {
-            currentUtility.Disable();
+            currentUtility.Disable(false);
             Destroy(currentUtility.gameObject);
         }
     }

@@ -139,10 +139,10 @@ public class WeaponSupplier : MonoBehaviour
 			{
 				// Projectile bullets get a typed pool; other bullets use the untyped pool, which
 				// still reads poolSize from a PoolableObject.
-				pool.Initialize<Projectile>(bulletObject, bulletObject.GetComponent<PoolableObject>().poolSize, cloned: true);
+				pool.Initialize<Projectile>(bulletObject, bulletObject.GetComponent<PoolableObject>().poolSize, true);
 			} else
 			{
-				pool.Initialize(bulletObject, bulletObject.GetComponent<PoolableObject>().poolSize, cloned: true);
+				pool.Initialize(bulletObject, bulletObject.GetComponent<PoolableObject>().poolSize, true);
 			}
 		}
 
@@ -153,7 +153,7 @@ public class WeaponSupplier : MonoBehaviour
 
             LaunchThrownWeaponProjectile bombProjectile  = allBombTypes.hashtable[(eBombTypes)i];
 
-            pool.Initialize<LaunchThrownWeaponProjectile>(bombProjectile.gameObject, bombProjectile.poolSize, cloned: true);
+            pool.Initialize<LaunchThrownWeaponProjectile>(bombProjectile.gameObject, bombProjectile.poolSize, true);
         }
 
 		for (int i = 0; i < allExplosionTypes.hashtable.Count; i++)
@@ -163,8 +163,8 @@ public class WeaponSupplier : MonoBehaviour
 
             Explosion explosion = allExplosionTypes.hashtable[(eExplosionTypes)i];
 
-			// Explosions are pooled with cloned false, unlike bullets and bombs.
-			pool.Initialize<Explosion>(explosion.gameObject, explosion.poolSize, cloned: false);
+			// Explosions are pooled with aPlayerCountBased false, unlike bullets and bombs.
+			pool.Initialize<Explosion>(explosion.gameObject, explosion.poolSize, false);
 		}
 	}
 
