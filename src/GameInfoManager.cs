@@ -291,7 +291,7 @@ public class GameInfoManager : Singleton<GameInfoManager>
                 onPlayerLeft(aPlayerDescription);
 
         // Delete profile file.
-        if (aPlayerDescription.Profile != null && aPlayerDescription.Profile.Type != PROFILE_TYPE.Local)
+        if (aPlayerDescription.Profile != null && aPlayerDescription.Profile.Type != PROFILE_TYPE.permanent)
             SaveLoadUtilities.DeleteProfile(aPlayerDescription.Profile.name);
 
 
@@ -766,7 +766,7 @@ public class GameInfoManager : Singleton<GameInfoManager>
             // Deletes the files of non-local profiles before the references are cleared below.
             foreach (PlayerDescription description in playerDescriptions)
             {
-                if (description.Profile != null && description.Profile.Type != PROFILE_TYPE.Local)
+                if (description.Profile != null && description.Profile.Type != PROFILE_TYPE.permanent)
                     SaveLoadUtilities.DeleteProfile(description.Profile.name);
             }
         }

@@ -171,7 +171,7 @@ public class JumperCustomizationSelect : State {
 
         if(!String.IsNullOrEmpty(omniUI.PlayerDescription.Profile.icon)) {
             sections[1].selectedIndex = Array.FindIndex(omniUI.SkinSupplier.Insignias, icon => {
-                return omniUI.PlayerDescription.Profile.icon == icon.LoadoutIcon.name;
+                return omniUI.PlayerDescription.Profile.icon == icon.PlayerIcon.name;
             });
         }
 

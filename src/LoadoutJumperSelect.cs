@@ -51,13 +51,13 @@ public class LoadoutJumperSelect : State
         {
             // When coming back from a later step, the already chosen customization is shown again
             // and unlocked, without recomputing the skin.
-            loadoutUI.omniUI.ShowMenu(OmniUIController.MODE_TYPE.customization, "Set");
+            loadoutUI.omniUI.ShowMenu(MODE_TYPE.customization, "Set");
             loadoutUI.omniUI.UnlockMenu();
         }
         else 
         {
             // Camera stuff
-            loadoutUI.omniUI.ShowMenu(OmniUIController.MODE_TYPE.customization, "Display");
+            loadoutUI.omniUI.ShowMenu(MODE_TYPE.customization, "Display");
             
             //Grab skin and description
             PlayerPalette skin = null;

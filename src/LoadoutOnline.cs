@@ -246,7 +246,7 @@ public class LoadoutOnline : State
 		}
 
 		loadoutSharedData.LoadoutUI.OnlineUI.UpdateGameDescription(HiveManager.Instance.Difficulty, HiveManager.Instance.LobbyType);
-		LoadoutSceneDelayUI delayUI = onlineUI.DelayUI;
+		var delayUI = onlineUI.DelayUI;
 		delayUI.DelayField.text = draterex.Status.delayMs + "ms";
 		delayUI.WarningField.gameObject.SetActive(!draterex.Lobby.inputDelaySufficient());
 		delayUI.DecreaseButton.gameObject.SetActive(draterex.Status.isServer);

@@ -94,7 +94,7 @@ public class LoadoutProfileSelect : State
         loadoutUI.ReturningToMenu = false;
 
         // This data is dependent on the maximum values in the slot collection, so we need to re refresh
-        loadoutUI.equipmentLoaded = false;
+        loadoutUI.omniUI.equipmentLoaded = false;
 
         // Clearing equipmentLoaded before the transition makes the next step rebuild its slot data
         // from the new profile.

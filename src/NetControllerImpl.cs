@@ -426,7 +426,7 @@ public class NetControllerImpl : NetController {
 				// Loadout info stays blocked while a client that is not yet in the Loadout scene
 				// loads it.
 				NetMsg.BlockLodaoutInfo = true;
-				Singleton<GameInfoManager>.Instance.LoadScene("Loadout", false, string.Empty);
+				Singleton<GameInfoManager>.Instance.LoadScene("Loadout", false);
 			}
 		}
 	}
@@ -435,7 +435,7 @@ public class NetControllerImpl : NetController {
 		NetMsg.SendLoadoutStatus();
 
 		if(Singleton<GameInfoManager>.Instance.ActiveScene.name == "MainMenu")
-			Singleton<GameInfoManager>.Instance.LoadScene("Loadout", false, string.Empty);
+			Singleton<GameInfoManager>.Instance.LoadScene("Loadout", false);
 
 		AudioController.PlayOneShot("event:/UI/UI_JOIN_LOBBY");
 		FiniteSingleton<ChatController>.Instance.AddMessage(Link.getAlias(uid) + " joined the game.");

@@ -154,7 +154,7 @@ public class OmniUIController : BaseUIController
 	{
 		// Demo builds and the starter challenge both use demoCost. Everything else uses the full
 		// cost.
-		int tPrice = ((Singleton<GameInfoManager>.Instance.BuildType == GameInfoManager.BUILD_TYPE.Demo) || Singleton<GameInfoManager>.Instance.IsStarterChallenge)
+		int tPrice = ((Singleton<GameInfoManager>.Instance.BuildType == BUILD_TYPE.Demo) || Singleton<GameInfoManager>.Instance.IsStarterChallenge)
 						? aEquipmentLevelData.demoCost
 						: aEquipmentLevelData.cost;
 		// The base price is scaled by the discount and rounded, e.g. cost 150 with a 0.75 discount

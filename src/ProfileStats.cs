@@ -84,7 +84,7 @@ public class ProfileStats
             // Update daily stats
             if (GameInfoManager.Instance.GameType == GAME_TYPE.Challenge)
             {
-                if (GameInfoManager.Instance.CurrentChallenge.Duration == CHALLENGE_DURATION.Daily)
+                if (GameInfoManager.Instance.CurrentChallenge.Duration == Challenge.DURATION.Daily)
                 {
                     ++dailyWins;
                 }
@@ -105,7 +105,7 @@ public class ProfileStats
             // Update daily stats
             if (GameInfoManager.Instance.GameType == GAME_TYPE.Challenge)
             {
-                if (GameInfoManager.Instance.CurrentChallenge.Duration == CHALLENGE_DURATION.Daily)
+                if (GameInfoManager.Instance.CurrentChallenge.Duration == Challenge.DURATION.Daily)
                 {
                     ++dailyLosses;
                 }
