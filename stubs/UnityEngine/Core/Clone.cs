@@ -1,4 +1,5 @@
 // Stand-in for the engine's Instantiate (hierarchy clone through serialized fields), not the engine.
+#pragma warning disable SYSLIB0050
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,11 +27,36 @@ namespace UnityEngine
                 for (var t = type; t != null && !s_stops.Contains(t); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                        if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                         if (EngineType(t) ? !IsSerializable(f.FieldType, true) : !((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSerializable(f.FieldType, false))) continue;
                         list.Add(f);
                     }
                 return s_fields[type] = list.ToArray();
+            }
+        }
+
+        // Unity's serializer leaves no serialized string, array, List or [Serializable] plain class null (depth-limited like Unity).
+        internal static void FillNulls(object obj, int depth = 0)
+        {
+            if (obj == null || depth > 7 || EngineType(obj.GetType())) return;
+            foreach (var f in Fields(obj.GetType()))
+            {
+                var ft = f.FieldType; var v = f.GetValue(obj);
+                if (v == null)
+                {
+                    if (ft == typeof(string)) v = "";
+                    else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                    else if (!ft.IsValueType && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                        v = Activator.CreateInstance(ft, true);
+                    else continue;
+                    f.SetValue(obj, v);
+                }
+                if (!(v is string) && !(v is Object) && !(v is IEnumerable) && !ft.IsPrimitive && !ft.IsEnum)
+                {
+                    FillNulls(v, depth + 1);
+                    if (ft.IsValueType) f.SetValue(obj, v);
+                }
             }
         }
 
@@ -42,7 +68,7 @@ namespace UnityEngine
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t.IsPointer) return false;
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Nullable<>)) return false;
             if (t.IsValueType) return true;
-            return t.IsSerializable && !typeof(IDictionary).IsAssignableFrom(t) && !typeof(ICollection).IsAssignableFrom(t) || engine && EngineType(t) && !typeof(IEnumerable).IsAssignableFrom(t);
+            return (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(IDictionary).IsAssignableFrom(t) && !typeof(ICollection).IsAssignableFrom(t) || engine && EngineType(t) && !typeof(IEnumerable).IsAssignableFrom(t);
         }
     }
 
@@ -66,7 +92,7 @@ namespace UnityEngine
                 clone = CloneTree(srcGo, map);
                 foreach (var kv in map.ToArray())
                     if (kv.Key is Component sc && !(sc is Transform && sc.GetType() == typeof(Transform)))
-                        CopyFields(sc, (Component)kv.Value, map);
+                    { CopyFields(sc, (Component)kv.Value, map); SerialRules.FillNulls(kv.Value); }
                 clone.name = srcGo.name + "(Clone)";
                 var t = clone.transform;
                 if (parent != null)

@@ -133,6 +133,7 @@ namespace UnityEngine
                 return nt;
             }
             go.m_components.Add(c);
+            SerialRules.FillNulls(c);
             if (c is MonoBehaviour mb)
             {
                 s_behaviours.Add(mb);
