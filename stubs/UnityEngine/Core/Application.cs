@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Application, Debug, PlayerPrefs, Screen, Cursor and QualitySettings, not the engine.
+// Stand-in for UnityEngine's Application, Debug, Gizmos (no-op), PlayerPrefs, Screen, Cursor and QualitySettings, not the engine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -158,5 +158,20 @@ namespace UnityEngine
         public static int GetQualityLevel() { return s_level; }
         public static void SetQualityLevel(int index) { s_level = index; }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_level = index; }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class Gizmos
+    {
+        public static Color color = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawRay(Vector3 from, Vector3 direction) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling = true) { }
     }
 }
