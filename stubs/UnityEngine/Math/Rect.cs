@@ -1,10 +1,11 @@
 // Stand-in for UnityEngine math (Rect, Bounds), not the engine.
 using System;
 using System.Globalization;
+using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    [Serializable]
+    [Serializable, JsonObject(MemberSerialization.Fields)]
     public struct Rect : IEquatable<Rect>
     {
         private float m_XMin, m_YMin, m_Width, m_Height;
@@ -43,7 +44,7 @@ namespace UnityEngine
         public string ToString(string f) => string.Format("(x:{0}, y:{1}, width:{2}, height:{3})", x.ToString(f, CultureInfo.InvariantCulture), y.ToString(f, CultureInfo.InvariantCulture), width.ToString(f, CultureInfo.InvariantCulture), height.ToString(f, CultureInfo.InvariantCulture));
     }
 
-    [Serializable]
+    [Serializable, JsonObject(MemberSerialization.Fields)]
     public struct Bounds : IEquatable<Bounds>
     {
         private Vector3 m_Center, m_Extents;
