@@ -57,7 +57,7 @@ public class PauseUIController : BaseUIController
             startingMenu.Buttons[1].interactable = value;
             if (value)
             {
-                startingMenu.Highlight.HighlightButton(startingMenu.Buttons[1]);
+                startingMenu.Highlight.HighlightButton(startingMenu.Buttons[1], false);
             }
             else
             {
