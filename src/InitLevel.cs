@@ -348,7 +348,7 @@ public class InitLevel : State
         UtilityManager utilityManager = playerDescription.Player.GetComponent<UtilityManager>();
         utilityManager.Initialize(playerDescription);
 
-        Profile profile = playerDescription.Profile;
+        ProfileData profile = playerDescription.Profile;
         ProfileEquipmentData aEquipmentData = profile.GetActiveEquipmentData(EQUIPMENT_TYPE.utility);
 
         UtilitySupplier.eUtilityTypes utilityType = utilitySupplier.GetUtilityType(aEquipmentData.EquipmentName);

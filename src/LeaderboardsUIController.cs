@@ -93,7 +93,7 @@ public class LeaderboardsUIController : BaseUIController {
         ActivateCategory(0);
         switch (aLeaderboard.Type) {
             case Challenge.TYPE.Starter:
-                if (aLeaderboard.Duration == Challenge.DURATION.Short) {
+                if (aLeaderboard.Duration == Challenge.DURATION.Daily) {
                     // Type indices must match the order of GameInfoManager.Challenges; short and
                     // long starter challenges occupy slots 0 and 1.
                     ActivateType(0);
