@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using FMODUnity;
 
 /// <summary>
 /// Chases the target, attacking in range and blinking near it after enough time spent far away.
