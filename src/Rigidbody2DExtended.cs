@@ -412,15 +412,15 @@ public class Rigidbody2DExtended : MonoBehaviour
 
         if(phys2dCollision != null)
         {
-            transform.position = CheckPhys2dBasedCollision(currentPosition, newPosition);
+            transform.position = (Vector3)CheckPhys2dBasedCollision(currentPosition, newPosition);
         }
         else if(tracking)
         {
-            transform.position = CheckTrackingPathBasedCollision(currentPosition, newPosition);
+            transform.position = (Vector3)CheckTrackingPathBasedCollision(currentPosition, newPosition);
         }
         else
         {
-            transform.position = CheckPathBasedCollision(currentPosition, newPosition);
+            transform.position = (Vector3)CheckPathBasedCollision(currentPosition, newPosition);
         }
 
         // Handle cached/delayed on collision invocation for netnodes.
