@@ -72,7 +72,9 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(go)) res.Add(go);
                 foreach (var c in go.m_components) if (type.IsInstanceOfType(c)) res.Add(c);
             }
-            return res.ToArray();
+            var arr = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), res.Count);
+            res.CopyTo(arr);
+            return arr;
         }
     }
 
