@@ -30,6 +30,12 @@ namespace UnityEngine
         private static readonly int[] layerIgnore = new int[32];
         private static readonly HashSet<Pair> ignoredPairs = new HashSet<Pair>();
         private static Dictionary<Pair, bool> contacts = new Dictionary<Pair, bool>();
+        static Physics2D() { EngineHost.Resetting += ResetState; }
+        private static void ResetState()
+        {
+            gravity = new Vector2(0f, -9.81f); queriesHitTriggers = queriesStartInColliders = callbacksOnDisable = true;
+            Array.Clear(layerIgnore, 0, 32); ignoredPairs.Clear(); contacts.Clear();
+        }
 
         private readonly struct Pair : IEquatable<Pair>
         {
@@ -181,23 +187,24 @@ namespace UnityEngine
         public static void FixedStep(float dt)
         {
             var live = LiveColliders();
-            foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>()) if (rb.simulated) rb.Step(dt, live);
+            foreach (var body in Object.FindObjectsOfType<Rigidbody2D>()) if (body.simulated) body.Step(dt, live);
+            int n = live.Length; var shapes = new Shape2D[n]; var rbs = new Rigidbody2D[n]; var moving = new List<int>();
+            for (int i = 0; i < n; i++) { shapes[i] = live[i].Shape; rbs[i] = live[i].attachedRigidbody; if (Moving(rbs[i])) moving.Add(i); }
             var now = new Dictionary<Pair, bool>();
-            for (int i = 0; i < live.Length; i++)
-                for (int j = i + 1; j < live.Length; j++)
+            foreach (int i in moving)
+                for (int j = 0; j < n; j++)
                 {
-                    Collider2D a = live[i], b = live[j];
-                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (!Moving(ra) && !Moving(rb)) continue;
-                    if (ra != null && ReferenceEquals(ra, rb)) continue;
-                    if (Ignored(a, b)) continue;
+                    if (j == i || (j < i && Moving(rbs[j]))) continue;
+                    Collider2D a = live[i], b = live[j]; Rigidbody2D ra = rbs[i], rb = rbs[j];
+                    if (ReferenceEquals(ra, rb) || Ignored(a, b)) continue;
                     bool trig = a.isTrigger || b.isTrigger;
-                    if (!trig && !Dynamic(ra) && !Dynamic(rb) && !(ra != null && ra.useFullKinematicContacts) && !(rb != null && rb.useFullKinematicContacts)) continue;
-                    if (a.Shape.Overlaps(b.Shape, trig ? 0f : defaultContactOffset)) now[new Pair(a, b)] = trig;
+                    if (!trig && !Dynamic(ra) && !Dynamic(rb) && !ra.useFullKinematicContacts && !(rb != null && rb.useFullKinematicContacts)) continue;
+                    if (shapes[i].Overlaps(shapes[j], trig ? 0f : defaultContactOffset)) now[new Pair(a, b)] = trig;
                 }
             var prev = contacts; contacts = now;
             foreach (var kv in now) Notify(kv.Key, kv.Value, prev.ContainsKey(kv.Key) ? "Stay2D" : "Enter2D");
-            foreach (var kv in prev) if (!now.ContainsKey(kv.Key)) Notify(kv.Key, kv.Value, "Exit2D");
+            foreach (var kv in prev)
+                if (!now.ContainsKey(kv.Key) && (callbacksOnDisable || (kv.Key.a.Live && kv.Key.b.Live))) Notify(kv.Key, kv.Value, "Exit2D");
         }
         private static bool Moving(Rigidbody2D r) => r != null && r.bodyType != RigidbodyType2D.Static;
         private static bool Dynamic(Rigidbody2D r) => r != null && r.bodyType == RigidbodyType2D.Dynamic;
