@@ -13,7 +13,7 @@ using Rewired;
 
 using draterex;
 using draterex.input;
-using dp.steam;
+using draterex.steam;
 
 public class NetControllerImpl : NetController {
 	public class PlayerDescriptionSorter : IComparer<PlayerDescription> {
@@ -468,7 +468,7 @@ public class NetControllerImpl : NetController {
 			}
 			return true;
 		} else if(Singleton<GameInfoManager>.Instance.ActiveScene.name == "MainMenu") {
-			string state = ((UnityEngine.Object) UnityEngine.Object.FindObjectOfType<MainMenuSelect>()).GetComponent<StateMachine>().CurrentStateName;
+			string state = (UnityEngine.Object.FindObjectOfType<MainMenuSelect>()).GetComponent<StateMachine>().CurrentStateName;
 			return state != "MainMenuIntro" && state != "MainMenuProfileSelect";
 		}
 
