@@ -80,7 +80,7 @@ namespace UnityEngine.EventSystems
             }
             set => cur = value;
         }
-        GameObject sel;
+        [NonSerialized] GameObject sel;
         [field: SerializeField] public GameObject firstSelectedGameObject { get; set; }
         [field: SerializeField] public bool sendNavigationEvents { get; set; } = true;
         [field: SerializeField] public int pixelDragThreshold { get; set; } = 5;

@@ -69,7 +69,7 @@ namespace UnityEngine
         readonly Dictionary<int, object> prm = new Dictionary<int, object>();
         readonly List<Layer> layers = new List<Layer>();
         RuntimeAnimatorController ctl;
-        float spd = 1f, extra;
+        [System.NonSerialized] float spd = 1f, extra;
 
         public RuntimeAnimatorController runtimeAnimatorController { get => ctl; set { ctl = value; layers.Clear(); } }
         public bool applyRootMotion { get; set; }

@@ -8,6 +8,8 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         float asp = -1f;
+        [System.NonSerialized] internal bool seen;
+        public Camera() { RenderLoop.Ensure(); }
         bool On => enabled && gameObject != null && gameObject.activeInHierarchy;
         static IEnumerable<Camera> Live => Object.FindObjectsOfType<Camera>().Where(c => c != null && c.On);
         public static Camera main => Live.FirstOrDefault(c => c.CompareTag("MainCamera"));

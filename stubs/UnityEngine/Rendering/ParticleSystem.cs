@@ -43,8 +43,8 @@ namespace UnityEngine
         ParticleSystemShapeType shapeType = ParticleSystemShapeType.Cone;
 
         // Play state on the system's own clock (T), which stands still while paused.
-        bool playing, paused;
-        float shift, pauseT, playStart, segStart = -1f;
+        [System.NonSerialized] bool playing, paused;
+        [System.NonSerialized] float shift, pauseT, playStart, segStart = -1f;
         readonly List<(float start, float end, float rate, float life)> segs = new List<(float, float, float, float)>();
         readonly List<(float death, int n)> bursts = new List<(float, int)>();
 

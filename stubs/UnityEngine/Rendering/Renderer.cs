@@ -6,7 +6,10 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        bool on = true, instanced;
+        bool on = true;
+        [System.NonSerialized] bool instanced;
+        [System.NonSerialized] internal bool seen, wasVisible;
+        public Renderer() { RenderLoop.Ensure(); }
         Material[] mats = new Material[0];
         public bool enabled { get => on; set => on = value; }
         public string sortingLayerName { get => sortingLayer; set => sortingLayer = value ?? "Default"; }
@@ -36,19 +39,17 @@ namespace UnityEngine
                 return new Bounds((lo + hi) * 0.5f, hi - lo);
             }
         }
-        public bool isVisible
+        public bool isVisible => VisibleTo(Camera.allCameras);
+        internal bool VisibleTo(Camera[] cams)
         {
-            get
-            {
-                if (!on || !gameObject.activeInHierarchy) return false;
-                var b = bounds;
-                foreach (var cam in Camera.allCameras) if (cam.Sees(b, gameObject.layer)) return true;
-                return false;
-            }
+            if (!on || !gameObject.activeInHierarchy) return false;
+            var b = bounds;
+            foreach (var cam in cams) if (cam.Sees(b, gameObject.layer)) return true;
+            return false;
         }
         public void SetPropertyBlock(MaterialPropertyBlock p) { block = p == null ? null : new MaterialPropertyBlock(p); }
         public void GetPropertyBlock(MaterialPropertyBlock p) { p.CopyFrom(block); }
-        MaterialPropertyBlock block;
+        [System.NonSerialized] MaterialPropertyBlock block;
     }
 
     public class SpriteRenderer : Renderer

@@ -34,7 +34,7 @@ namespace UnityEngine.UI
         public static List<Selectable> allSelectables { get { all.RemoveAll(s => s == null); return all; } }
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
-        bool hover, down, selected;
+        [NonSerialized] bool hover, down, selected;
         public bool interactable { get => m_Interactable; set { if (m_Interactable == value) return; m_Interactable = value; Refresh(); } }
         [field: SerializeField] public Transition transition { get; set; } = Transition.ColorTint;
         // Prefabs made in the editor get their own Graphic as target; do the same when none was set.
@@ -45,6 +45,7 @@ namespace UnityEngine.UI
         [field: SerializeField] public AnimationTriggers animationTriggers { get; set; } = new AnimationTriggers();
         public Animator animator => GetComponent<Animator>();
 
+        public Selectable() { RenderLoop.Ensure(); }
         protected virtual void OnEnable() { if (!all.Contains(this)) all.Add(this); Refresh(true); }
         protected virtual void OnDisable() { all.Remove(this); hover = down = false; Refresh(true); }
         public virtual bool IsInteractable() => m_Interactable && CanvasGroup.Allows(transform, false);
@@ -147,7 +148,7 @@ namespace UnityEngine.UI
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
         [SerializeField] int m_CharacterLimit;
-        bool focused;
+        [NonSerialized] bool focused;
         [field: SerializeField] public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         [field: SerializeField] public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         [field: SerializeField] public Text textComponent { get; set; }
