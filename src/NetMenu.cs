@@ -164,7 +164,7 @@ public class NetMenu : MonoBehaviour {
 		// leaves port at 0 with no host attempt.
 		if ( Int32.TryParse(hostPortField.text, out port)) {
 			if(draterex.MP.host (port))
-				draterex.Lobby.slotCount = 4;
+				draterex.Lobby.set_slotCount(4);
 		}
 	}
 	public void OnJoin() {
@@ -196,7 +196,7 @@ public class NetMenu : MonoBehaviour {
 			// On Steam the port argument is 1 and no host menu is shown. The lobby gets 4 slots
 			// only if hosting succeeds.
 			if(draterex.MP.host (1))
-				draterex.Lobby.slotCount = 4;
+				draterex.Lobby.set_slotCount(4);
 		} else {
 			ChangeMenu(hostMenu);
 		}

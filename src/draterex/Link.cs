@@ -73,7 +73,7 @@ namespace draterex
 		{
 			if (Flow.isActive)
 			{
-				NetSync.handle(link, buf);
+				Flow.handle(link, buf);
 			}
 			else if (Status.isServer)
 			{

@@ -376,7 +376,7 @@ namespace draterex
 			else
 				out_.writeByteUnsigned(255);
 			out_.writeIntUnsigned(segment);
-			out_.writeBuffer((type.BufferImpl) buffer, segment);
+			out_.writeBuffer((Buffer) buffer, segment);
 			Link.send(out_);
 			
 			// The buffer is rewound so the local handler reads from the start, then restored so
@@ -429,7 +429,7 @@ namespace draterex
 			else
 				out_.writeByteUnsigned(255);
 			out_.writeIntUnsigned(segment);
-			out_.writeBuffer((type.BufferImpl) buffer, segment);
+			out_.writeBuffer((Buffer) buffer, segment);
 			
 			// For another peer the packet goes only to that peer's link, and false is returned if
 			// no link exists. Sending to this peer's own uid skips the network and only calls

@@ -528,7 +528,7 @@ namespace draterex {
 					
 				}
 				
-				if (global::draterex.input.Flow.detectDesyncs) {
+				if (global::draterex.Flow.detectDesyncs) {
 					b.writeIntUnsigned(this.seed);
 				}
 				
@@ -677,7 +677,7 @@ namespace draterex {
 					
 				}
 				
-				if (global::draterex.input.Flow.detectDesyncs) {
+				if (global::draterex.Flow.detectDesyncs) {
 					this.seed = b.readIntSigned();
 				}
 				

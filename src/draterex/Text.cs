@@ -24,7 +24,7 @@ namespace draterex {
 			
 			
 			public static string get(int player) {
-				Player p = ((Player) (global::draterex.input.Player.list[((int) (player) )]) );
+				Player p = ((Player) (global::draterex.Player.list[((int) (player) )]) );
 				if ((p != null)) {
 					return p.current.text;
 				}
@@ -39,8 +39,8 @@ namespace draterex {
 			
 			
 			public static bool send(string text, global::haxe.lang.Null<int> player) {
-				int slot = (( (player.hasValue==false) ) ? (global::draterex.input.Slot.findLocal()) : (player.value));
-				Player p = ((Player) (global::draterex.input.Player.list[((int) (slot) )]) );
+				int slot = (( (player.hasValue==false) ) ? (global::draterex.Slot.findLocal()) : (player.value));
+				Player p = ((Player) (global::draterex.Player.list[((int) (slot) )]) );
 				if ((p == null)) {
 					if ((global::draterex.input.Text.mode < 0)) {
 						return false;
@@ -48,7 +48,7 @@ namespace draterex {
 					
 				}
 				 else {
-					if ((p.uid != global::draterex.core.MP.uid)) {
+					if ((p.uid != global::draterex.MP.uid)) {
 						return false;
 					}
 					
@@ -61,9 +61,9 @@ namespace draterex {
 					buffer.writeByteUnsigned(253);
 					buffer.writeByteUnsigned(slotByte);
 					buffer.writeString(text);
-					global::draterex.input.Link.send(buffer);
-					Action<string, int, int> evt = global::draterex.input.Flow.onMessage;
-					int uid = global::draterex.core.MP.uid;
+					global::draterex.Link.send(buffer);
+					Action<string, int, int> evt = global::draterex.Lobby.onMessage;
+					int uid = global::draterex.MP.uid;
 					if ((evt != null)) {
 						evt(text, slot, uid);
 					}

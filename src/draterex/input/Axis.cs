@@ -118,9 +118,9 @@ namespace draterex.input
 		{
 			unchecked
 			{
-				global::draterex.input.Player instance = default(global::draterex.input.Player);
-				instance = draterex.input.Player.getInstance(player);
-				if (instance != default(draterex.input.Player) ) {
+				global::draterex.Player instance = default(global::draterex.Player);
+				instance = draterex.Player.getInstance(player);
+				if (instance != default(draterex.Player) ) {
 					return draterex.input.Axis.retrieve(instance.current, id);
 				}
 				
@@ -133,9 +133,9 @@ namespace draterex.input
 		{
 			unchecked
 			{
-				global::draterex.input.Player instance = default(global::draterex.input.Player);
-				instance = draterex.input.Player.getInstance(player);
-				if (instance != default(draterex.input.Player) ) {
+				global::draterex.Player instance = default(global::draterex.Player);
+				instance = draterex.Player.getInstance(player);
+				if (instance != default(draterex.Player) ) {
 					return draterex.input.Axis.retrieve(instance.previous, id);
 				}
 				
@@ -151,9 +151,9 @@ namespace draterex.input
 		{
 			unchecked
 			{
-				global::draterex.input.Player instance = default(global::draterex.input.Player);
-				instance = draterex.input.Player.getInstance(player);
-				if (instance != default(draterex.input.Player) ) {
+				global::draterex.Player instance = default(global::draterex.Player);
+				instance = draterex.Player.getInstance(player);
+				if (instance != default(draterex.Player) ) {
 					return draterex.input.Axis.retrieve(instance.async1, id);
 				}
 				
@@ -166,9 +166,9 @@ namespace draterex.input
 		{
 			unchecked
 			{
-				global::draterex.input.Player instance = default(global::draterex.input.Player);
-				instance = draterex.input.Player.getInstance(player);
-				if (instance != default(draterex.input.Player) ) {
+				global::draterex.Player instance = default(global::draterex.Player);
+				instance = draterex.Player.getInstance(player);
+				if (instance != default(draterex.Player) ) {
 					return draterex.input.Axis.retrieve(instance.async0, id);
 				}
 				

@@ -98,9 +98,9 @@ namespace draterex.input
 		{
 			unchecked
 			{
-				global::draterex.input.Player instance = default(global::draterex.input.Player);
-				instance = draterex.input.Player.getInstance(player);
-				return (bool) (( (instance != default(draterex.input.Player) && draterex.input.Button.retrieve(instance.current, id)) ) );
+				global::draterex.Player instance = default(global::draterex.Player);
+				instance = draterex.Player.getInstance(player);
+				return (bool) (( (instance != default(draterex.Player) && draterex.input.Button.retrieve(instance.current, id)) ) );
 			}
 		}
 		
@@ -109,9 +109,9 @@ namespace draterex.input
 		{
 			unchecked
 			{
-				global::draterex.input.Player instance = default(global::draterex.input.Player);
-				instance = draterex.input.Player.getInstance(player);
-				return (bool) (( (instance != default(draterex.input.Player) && draterex.input.Button.retrieve(instance.previous, id)) ) );
+				global::draterex.Player instance = default(global::draterex.Player);
+				instance = draterex.Player.getInstance(player);
+				return (bool) (( (instance != default(draterex.Player) && draterex.input.Button.retrieve(instance.previous, id)) ) );
 			}
 		}
 		
@@ -149,9 +149,9 @@ namespace draterex.input
 		{
 			unchecked
 			{
-				global::draterex.input.Player instance = default(global::draterex.input.Player);
-				instance = draterex.input.Player.getInstance(player);
-				return (bool) (( (instance != default(draterex.input.Player) && draterex.input.Button.retrieve(instance.async1, id)) ) );
+				global::draterex.Player instance = default(global::draterex.Player);
+				instance = draterex.Player.getInstance(player);
+				return (bool) (( (instance != default(draterex.Player) && draterex.input.Button.retrieve(instance.async1, id)) ) );
 			}
 		}
 		
@@ -160,9 +160,9 @@ namespace draterex.input
 		{
 			unchecked
 			{
-				global::draterex.input.Player instance = default(global::draterex.input.Player);
-				instance = draterex.input.Player.getInstance(player);
-				return (bool) (( (instance != default(draterex.input.Player) && draterex.input.Button.retrieve(instance.async0, id)) ) );
+				global::draterex.Player instance = default(global::draterex.Player);
+				instance = draterex.Player.getInstance(player);
+				return (bool) (( (instance != default(draterex.Player) && draterex.input.Button.retrieve(instance.async0, id)) ) );
 			}
 		}
 		

@@ -44,13 +44,13 @@ namespace draterex.input{
         public static void update() {
             // Entries in Player.async may be null and are skipped, so the list can keep empty
             // slots.
-            global::haxe.root.Array<object> a = global::draterex.input.Player.async;
+            global::haxe.root.Array<object> a = global::draterex.Player.async;
             int b = 0;
             int c = ( (int) (( a).length) );
             while (( b < c )) {
                 int e = b++;
-                global::draterex.input.Player f = ( (global::draterex.input.Player) (( a[e] )) );
-                if (( f != default(global::draterex.input.Player) )) {
+                global::draterex.Player f = ( (global::draterex.Player) (( a[e] )) );
+                if (( f != default(global::draterex.Player) )) {
                     global::draterex.input.State g = f.async0;
                     global::draterex.input.State i = f.async1;
                     // Order matters: async0 must take the old async1 before async1 is re-polled,

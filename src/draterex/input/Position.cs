@@ -80,8 +80,8 @@ namespace draterex.input{
         /// cannot be told apart from a value of 0.
         /// </summary>
         public static double current(int player, string id) {
-            global::draterex.input.Player a = global::draterex.input.Player.getInstance(player);
-            if (( a != default(global::draterex.input.Player) )) {
+            global::draterex.Player a = global::draterex.Player.getInstance(player);
+            if (( a != default(global::draterex.Player) )) {
                 return global::draterex.input.Position.retrieve(a.current, id);
             }
             
@@ -90,8 +90,8 @@ namespace draterex.input{
         
         
         public static double previous(int player, string id) {
-            global::draterex.input.Player a = global::draterex.input.Player.getInstance(player);
-            if (( a != default(global::draterex.input.Player) )) {
+            global::draterex.Player a = global::draterex.Player.getInstance(player);
+            if (( a != default(global::draterex.Player) )) {
                 return global::draterex.input.Position.retrieve(a.previous, id);
             }
             
@@ -100,8 +100,8 @@ namespace draterex.input{
         
         
         public static double currentAsync(int player, string id) {
-            global::draterex.input.Player a = global::draterex.input.Player.getInstance(player);
-            if (( a != default(global::draterex.input.Player) )) {
+            global::draterex.Player a = global::draterex.Player.getInstance(player);
+            if (( a != default(global::draterex.Player) )) {
                 // Async reads use the raw polled pair, async1 for now and async0 for the poll
                 // before.
                 return global::draterex.input.Position.retrieve(a.async1, id);
@@ -112,8 +112,8 @@ namespace draterex.input{
         
         
         public static double previousAsync(int player, string id) {
-            global::draterex.input.Player a = global::draterex.input.Player.getInstance(player);
-            if (( a != default(global::draterex.input.Player) )) {
+            global::draterex.Player a = global::draterex.Player.getInstance(player);
+            if (( a != default(global::draterex.Player) )) {
                 return global::draterex.input.Position.retrieve(a.async0, id);
             }
             

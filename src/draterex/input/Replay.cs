@@ -26,7 +26,7 @@ namespace draterex.input{
         
         public static bool isReading;
         
-        public static global::draterex.input.Buffer buffer;
+        public static global::draterex.Buffer buffer;
         
         public static string path;
         
@@ -71,12 +71,12 @@ namespace draterex.input{
                 throw global::haxe.lang.HaxeException.wrap("Can only start recording on flow start!");
             }
             
-            if (( global::draterex.input.Replay.buffer != default(global::draterex.input.Buffer) )) {
+            if (( global::draterex.input.Replay.buffer != default(global::draterex.Buffer) )) {
                 ( global::draterex.input.Replay.buffer).destroy();
             }
             
-            global::draterex.input.Replay.buffer = new global::draterex.input.Buffer(1024);
-            global::draterex.input.Buffer a = global::draterex.input.Replay.buffer;
+            global::draterex.input.Replay.buffer = new global::draterex.Buffer(1024);
+            global::draterex.Buffer a = global::draterex.input.Replay.buffer;
             a.writeString(".replay");
             a.writeString(global::draterex.MP.gameName);
             a.writeIntUnsigned(global::draterex.MP.gameVersion);
@@ -84,14 +84,14 @@ namespace draterex.input{
             // write the real count once recording ends.
             global::draterex.input.Replay.framesPos = a.position;
             a.writeIntUnsigned(0);
-            a.writeIntSigned(global::draterex.input.Flow.initialSeed);
+            a.writeIntSigned(global::draterex.Flow.initialSeed);
             global::draterex.input.Replay.viewUID = global::draterex.MP.uid;
             a.writeIntSigned(global::draterex.input.Replay.viewUID);
-            global::draterex.input.Replay.fileDelay = global::draterex.input.Flow.delay;
+            global::draterex.input.Replay.fileDelay = global::draterex.Flow.delay;
             // Delay and slot count are written as single unsigned bytes, so both must fit in 0 to
             // 255.
             a.writeByteUnsigned(global::draterex.input.Replay.fileDelay);
-            int b = ((int) (global::draterex.input.Player.list.length) );
+            int b = ((int) (global::draterex.Player.list.length) );
             a.writeByteUnsigned(b);
             {
                 int c = default(int);
@@ -99,12 +99,12 @@ namespace draterex.input{
                 c = 0;
                 while (( c < b )) {
                     int f = c++;
-                    e = global::draterex.input.Slot.getUID(f);
+                    e = global::draterex.Slot.getUID(f);
                     a.writeIntSigned(e);
                     // A uid of 0 marks an empty slot and is written without an alias; play relies
                     // on the same rule when it reads the slots back.
                     if (( e != 0 )) {
-                        a.writeString(global::draterex.input.Slot.getAlias(f));
+                        a.writeString(global::draterex.Slot.getAlias(f));
                     }
                     
                 }
@@ -120,7 +120,7 @@ namespace draterex.input{
         }
         
         
-        public static string play(global::draterex.input.Buffer buf) {
+        public static string play(global::draterex.Buffer buf) {
             return global::draterex.input.Replay.play(buf, -1);
         }
         
@@ -130,7 +130,7 @@ namespace draterex.input{
         /// mismatch, or an empty string on success. Only after all three pass is a host started, so
         /// a rejected file leaves the session untouched.
         /// </summary>
-        public static string play(global::draterex.input.Buffer buf, int port) {
+        public static string play(global::draterex.Buffer buf, int port) {
             int a = default(int);
             int b = default(int);
             if ( ! (string.Equals(buf.readString(), ".replay"))) {
@@ -148,24 +148,24 @@ namespace draterex.input{
             global::draterex.MP.host(port);
             global::draterex.input.Replay.framesPos = buf.position;
             global::draterex.input.Replay.frames = buf.readIntUnsigned();
-            global::draterex.input.Flow.initialSeed = buf.readIntSigned();
+            global::draterex.Flow.initialSeed = buf.readIntSigned();
             global::draterex.input.Replay.viewUID = buf.readIntSigned();
             global::draterex.input.Replay.fileDelay = buf.readByteUnsigned();
             b = buf.readByteUnsigned();
             int c = 0;
             // The slot count is set and every slot released before the recorded players are
             // placed, so no live player is left in a slot.
-            global::draterex.input.Lobby.set_slotCount(b);
+            global::draterex.Lobby.set_slotCount(b);
             a = 0;
             while (( a < b )) {
-                global::draterex.input.Slot.release(a);
+                global::draterex.Slot.release(a);
                 a = ( a + 1 );
             }
             
             a = 0;
             {
                 int e = default(int);
-                global::draterex.input.Player f = default(global::draterex.input.Player);
+                global::draterex.Player f = default(global::draterex.Player);
                 global::System.Action<int> g = default(global::System.Action<int>);
                 global::System.Action<int> i = default(global::System.Action<int>);
                 while (( a < b )) {
@@ -177,19 +177,19 @@ namespace draterex.input{
                             c = e;
                         }
                         
-                        f = new global::draterex.input.Player();
+                        f = new global::draterex.Player();
                         f.uid = e;
                         f.@alias = buf.readString();
-                        global::draterex.input.Player.list[a] = f;
-                        g = global::draterex.input.Player.onChange;
+                        global::draterex.Player.list[a] = f;
+                        g = global::draterex.Player.onChange;
                         if (( g != default(global::System.Action<int>) )) {
                             g(a);
                         }
                         
                     }
                      else {
-                        global::draterex.input.Player.list[a] = default(global::draterex.input.Player);
-                        i = global::draterex.input.Player.onChange;
+                        global::draterex.Player.list[a] = default(global::draterex.Player);
+                        i = global::draterex.Player.onChange;
                         if (( i != default(global::System.Action<int>) )) {
                             i(a);
                         }
@@ -205,7 +205,7 @@ namespace draterex.input{
             int k = global::haxe.root.dp.UID.create();
             global::draterex.MP.uid = k;
             // Counts as online only when more than one source fills the slots.
-            global::draterex.net.NetCore.isOnline = ( global::draterex.input.Slot.countSources() > 1 );
+            global::draterex.net.NetCore.isOnline = ( global::draterex.Slot.countSources() > 1 );
             global::draterex.input.Replay.prevPos = buf.position;
             global::draterex.input.Replay.buffer = buf;
             global::draterex.input.Replay.isRecording = false;
@@ -213,11 +213,11 @@ namespace draterex.input{
             // A negative port means local viewing: the delay is dropped and the match starts at
             // once. With a port, viewers may join and the start is left to the lobby.
             if (( port < 0 )) {
-                global::draterex.input.Flow.delay = 0;
+                global::draterex.Flow.delay = 0;
                 global::draterex.MP.start();
             }
              else {
-                global::draterex.input.Lobby.allowViewers = true;
+                global::draterex.Lobby.allowViewers = true;
             }
             
             return string.Empty;
@@ -246,15 +246,15 @@ namespace draterex.input{
         /// </summary>
         public static void handleTakeover() {
             int a = default(int);
-            global::haxe.root.Array<object> b = global::draterex.input.Link.list;
+            global::haxe.root.Array<object> b = global::draterex.Link.list;
             a = ( (global::haxe.root.Array<object>) (b) ).length;
-            global::haxe.root.Array<object> c = global::draterex.input.Player.list;
+            global::haxe.root.Array<object> c = global::draterex.Player.list;
             int e = ( (global::haxe.root.Array<object>) (c) ).length;
             int f = 0;
             while (( f < e )) {
                 int i = f++;
-                global::draterex.input.Player k = ( (global::draterex.input.Player) (( c[i] )) );
-                if (( k == default(global::draterex.input.Player) )) {
+                global::draterex.Player k = ( (global::draterex.Player) (( c[i] )) );
+                if (( k == default(global::draterex.Player) )) {
                     continue;
                 }
                 
@@ -300,28 +300,28 @@ namespace draterex.input{
         /// to all links.
         /// </summary>
         public static bool setView(int slot) {
-            if (( ( ! (global::draterex.input.Replay.isPlaying) ) && ( global::draterex.input.Slot.countLocal() >= 0 ) )) {
+            if (( ( ! (global::draterex.input.Replay.isPlaying) ) && ( global::draterex.Slot.countLocal() >= 0 ) )) {
                 return false;
             }
             
-            bool a = global::draterex.input.Slot.isActive(slot);
+            bool a = global::draterex.Slot.isActive(slot);
             if (( a == false )) {
                 return false;
             }
             
-            global::haxe.root.Array<object> b = global::draterex.input.Player.list;
+            global::haxe.root.Array<object> b = global::draterex.Player.list;
             int c = default(int);
-            c = ( (global::draterex.input.Player) (b[slot]) ).uid;
+            c = ( (global::draterex.Player) (b[slot]) ).uid;
             int e = 0;
             {
                 int f = ( (global::haxe.root.Array<object>) (b) ).length;
                 int g = 0;
                 int i = default(int);
-                global::draterex.input.Player k = default(global::draterex.input.Player);
+                global::draterex.Player k = default(global::draterex.Player);
                 while (( g < f )) {
                     i = g++;
-                    k = ( (global::draterex.input.Player) (( (global::haxe.root.Array<object>) (b) )[i] ));
-                    if (( k != default(global::draterex.input.Player) )) {
+                    k = ( (global::draterex.Player) (( (global::haxe.root.Array<object>) (b) )[i] ));
+                    if (( k != default(global::draterex.Player) )) {
                         if (( ( k.uid == c ) != false )) {
                             k.isViewed = true;
                             // The shift is masked to 31, so slot 33 lands on the same bit as slot
@@ -338,13 +338,13 @@ namespace draterex.input{
                 
             }
             
-            if (( ( ( (global::haxe.root.Array<object>) (global::draterex.input.Link.list) )).length > 0 )) {
-                global::draterex.input.Buffer i = global::draterex.core.MpTools.@out;
+            if (( ( ( (global::haxe.root.Array<object>) (global::draterex.Link.list) )).length > 0 )) {
+                global::draterex.Buffer i = global::draterex.core.MpTools.@out;
                 i.position = 0;
                 // Message byte 248 is followed by the 32-bit viewed mask.
                 i.writeByteUnsigned(248);
                 i.writeIntUnsigned(e);
-                global::draterex.input.Link.send(i);
+                global::draterex.Link.send(i);
             }
             
             return true;
@@ -357,17 +357,17 @@ namespace draterex.input{
         /// </summary>
         public static void writeNext() {
             int a = default(int);
-            global::haxe.root.Array<object> b = global::draterex.input.Player.list;
+            global::haxe.root.Array<object> b = global::draterex.Player.list;
             int c = ( (global::haxe.root.Array<object>) (b) ).length;
             int e = default(int);
             int f = default(int);
-            global::draterex.input.Player g = default(global::draterex.input.Player);
+            global::draterex.Player g = default(global::draterex.Player);
             e = 0;
             a = 0;
             while (( a < c )) {
                 f = a++;
-                g = ( (global::draterex.input.Player) (( (global::haxe.root.Array<object>) (b) )[f] ));
-                if (( g != default(global::draterex.input.Player) )) {
+                g = ( (global::draterex.Player) (( (global::haxe.root.Array<object>) (b) )[f] ));
+                if (( g != default(global::draterex.Player) )) {
                     e |= ( 1 << ( f & 31 ) );
                 }
                 
@@ -377,8 +377,8 @@ namespace draterex.input{
             a = 0;
             while (( a < c )) {
                 f = a++;
-                g = ( (global::draterex.input.Player) (( (global::haxe.root.Array<object>) (b) )[f] ));
-                if (( g != default(global::draterex.input.Player) )) {
+                g = ( (global::draterex.Player) (( (global::haxe.root.Array<object>) (b) )[f] ));
+                if (( g != default(global::draterex.Player) )) {
                     g.current.write(global::draterex.input.Replay.buffer, true);
                 }
                 
@@ -397,25 +397,25 @@ namespace draterex.input{
                 return;
             }
             
-            global::haxe.root.Array<object> a = global::draterex.input.Player.list;
+            global::haxe.root.Array<object> a = global::draterex.Player.list;
             int b = ( (global::haxe.root.Array<object>) (a) ).length;
             int c = 0;
             int e = global::draterex.MP.currentFrame;
             int f = global::draterex.input.Replay.frames;
             // Reading stops at the frame count stored in the header, even if the buffer still has
             // bytes after it.
-            if ((( e < f ) && ( global::draterex.input.Replay.buffer != default(global::draterex.input.Buffer) ) && ( (global::draterex.input.Replay.buffer).position < (global::draterex.input.Replay.buffer).length ))) {
+            if ((( e < f ) && ( global::draterex.input.Replay.buffer != default(global::draterex.Buffer) ) && ( (global::draterex.input.Replay.buffer).position < (global::draterex.input.Replay.buffer).length ))) {
                 global::draterex.input.Replay.prevPos = ( (global::draterex.input.Replay.buffer).position );
                 int g = ( (global::draterex.input.Replay.buffer).readIntUnsigned() );
                 c = 0;
                 while (( c < b )) {
                     int i = c++;
                     global::draterex.input.State k = default(global::draterex.input.State);
-                    global::draterex.input.Player p = ( (global::draterex.input.Player) (( (global::haxe.root.Array<object>) (a) )[i] ));
+                    global::draterex.Player p = ( (global::draterex.Player) (( (global::haxe.root.Array<object>) (a) )[i] ));
                     // Unlike the writer, this shift is not masked, so both sides agree only for
                     // slots below 32.
                     if (( ( ( g & ( 1 << i ) ) != 0) != false )) {
-                        if (( p != default(global::draterex.input.Player) )) {
+                        if (( p != default(global::draterex.Player) )) {
                             k = new global::draterex.input.State();
                             k.read(global::draterex.input.Replay.buffer);
                             p.states.push(k);
@@ -427,7 +427,7 @@ namespace draterex.input{
                         }
                         
                     }
-                     else if (( p != default(global::draterex.input.Player) )) {
+                     else if (( p != default(global::draterex.Player) )) {
                         k = new global::draterex.input.State();
                         k.events.push(global::draterex.input.StateEvent.Leaving);
                         p.states.push(k);
@@ -445,7 +445,7 @@ namespace draterex.input{
                     global::draterex.core.Debug.log("State", global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat("frames: ", global::haxe.lang.Runtime.toString(e)), "/"), global::haxe.lang.Runtime.toString(f)));
                 }
                 
-                if (( global::draterex.input.Replay.buffer != default(global::draterex.input.Buffer) )) {
+                if (( global::draterex.input.Replay.buffer != default(global::draterex.Buffer) )) {
                     if (global::draterex.core.Debug.state) {
                         global::draterex.core.Debug.log("State", global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat("buffer: ", global::haxe.lang.Runtime.toString((global::draterex.input.Replay.buffer).position)), "/"), global::haxe.lang.Runtime.toString((global::draterex.input.Replay.buffer).length)));
                     }
@@ -469,13 +469,13 @@ namespace draterex.input{
                 global::draterex.input.Replay.isReading = false;
                 {
                     int i = default(int);
-                    global::draterex.input.Player k = default(global::draterex.input.Player);
+                    global::draterex.Player k = default(global::draterex.Player);
                     global::System.Action<int> l = default(global::System.Action<int>);
                     c = 0;
                     while (( c < b )) {
                         i = c++;
-                        k = ( (global::draterex.input.Player) (( a[i] )) );
-                        if (( k != default(global::draterex.input.Player) )) {
+                        k = ( (global::draterex.Player) (( a[i] )) );
+                        if (( k != default(global::draterex.Player) )) {
                             // Players owned by this machine are kept so local play can go on after
                             // the replay ends.
                             if (( k.uid == global::draterex.MP.uid )) {
@@ -483,8 +483,8 @@ namespace draterex.input{
                             }
                             
                             k.destroy();
-                            a[i] = default(global::draterex.input.Player);
-                            l = global::draterex.input.Player.onChange;
+                            a[i] = default(global::draterex.Player);
+                            l = global::draterex.Player.onChange;
                             if (( l != default(global::System.Action<int>) )) {
                                 l(i);
                             }
@@ -524,9 +524,9 @@ namespace draterex.input{
             global::draterex.input.Replay.isPlaying = false;
             // The buffer is destroyed even when play supplied it, so callers must not use it after
             // reset.
-            if (( global::draterex.input.Replay.buffer != default(global::draterex.input.Buffer) )) {
+            if (( global::draterex.input.Replay.buffer != default(global::draterex.Buffer) )) {
                 (global::draterex.input.Replay.buffer).destroy();
-                global::draterex.input.Replay.buffer = default(global::draterex.input.Buffer);
+                global::draterex.input.Replay.buffer = default(global::draterex.Buffer);
             }
             
             global::draterex.input.Replay.path = string.Empty;
@@ -537,7 +537,7 @@ namespace draterex.input{
             global::draterex.input.Replay.isRecording = false;
             global::draterex.input.Replay.isPlaying = false;
             global::draterex.input.Replay.isReading = false;
-            global::draterex.input.Replay.buffer = default(global::draterex.input.Buffer);
+            global::draterex.input.Replay.buffer = default(global::draterex.Buffer);
             global::draterex.input.Replay.path = string.Empty;
             global::draterex.input.Replay.viewUID = 0;
             global::draterex.input.Replay.frames = 0;

@@ -43,7 +43,7 @@ namespace draterex.input {
 		/// Returns null instead of failing for an empty player slot or an index outside 0 to length
 		/// minus 1.
 		/// </summary>
-		public static global::draterex.input.Buffer buffer(int player, int index) {
+		public static global::draterex.Buffer buffer(int player, int index) {
 			unchecked {
 				#line 31 "src/draterex/input/Sequence.hx"
 				if (( ( draterex.Player.list[player] != default(global::draterex.Player) ) && ( index >= 0 ) )) {
@@ -52,11 +52,11 @@ namespace draterex.input {
 					#line 32 "src/draterex/input/Sequence.hx"
 					if (( index < this1.length )) {
 						#line 32 "src/draterex/input/Sequence.hx"
-						return ((global::draterex.input.Buffer) (this1[index]) );
+						return ((global::draterex.Buffer) (this1[index]) );
 					}
 				}
 				#line 38 "src/draterex/input/Sequence.hx"
-				return default(global::draterex.input.Buffer);
+				return default(global::draterex.Buffer);
 			}
 		}
 		
@@ -74,7 +74,7 @@ namespace draterex.input {
 					#line 42 "src/draterex/input/Sequence.hx"
 					if (( index < this1.length )) {
 						#line 42 "src/draterex/input/Sequence.hx"
-						return ((global::draterex.input.Buffer) (this1[index]) ).length;
+						return ((global::draterex.Buffer) (this1[index]) ).length;
 					}
 				}
 				#line 48 "src/draterex/input/Sequence.hx"
@@ -83,7 +83,7 @@ namespace draterex.input {
 		}
 		
 		
-		public static bool send(global::draterex.input.Buffer buffer) {
+		public static bool send(global::draterex.Buffer buffer) {
 			unchecked {
 				#line 51 "src/draterex/input/Sequence.hx"
 				return global::draterex.input.Sequence.send(buffer, default(global::haxe.lang.Null<int>), default(global::haxe.lang.Null<int>));
@@ -91,7 +91,7 @@ namespace draterex.input {
 		}
 		
 		
-		public static bool send(global::draterex.input.Buffer buffer, int player) {
+		public static bool send(global::draterex.Buffer buffer, int player) {
 			unchecked {
 				#line 53 "src/draterex/input/Sequence.hx"
 				return global::draterex.input.Sequence.send(buffer, new global::haxe.lang.Null<int>(player, true), default(global::haxe.lang.Null<int>));
@@ -103,7 +103,7 @@ namespace draterex.input {
 		/// Queues a copy of the first size bytes only when the player belongs to this machine's
 		/// uid; otherwise it returns false and queues nothing.
 		/// </summary>
-		public static bool send(global::draterex.input.Buffer buffer, global::haxe.lang.Null<int> player, global::haxe.lang.Null<int> size) {
+		public static bool send(global::draterex.Buffer buffer, global::haxe.lang.Null<int> player, global::haxe.lang.Null<int> size) {
 			unchecked {
 				#line 56 "src/draterex/input/Sequence.hx"
 				// Without an explicit player the local slot is used, and without an explicit size
@@ -117,7 +117,7 @@ namespace draterex.input {
 					#line 60 "src/draterex/input/Sequence.hx"
 					// The data goes into a new buffer so the caller can reuse or change its own
 					// buffer after the send.
-					global::draterex.input.Buffer sndb = new global::draterex.input.Buffer(size1);
+					global::draterex.Buffer sndb = new global::draterex.Buffer(size1);
 					#line 61 "src/draterex/input/Sequence.hx"
 					sndb.blit(((int) (0) ), buffer, ((int) (0) ), size1);
 					#line 62 "src/draterex/input/Sequence.hx"

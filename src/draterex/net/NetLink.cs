@@ -48,9 +48,9 @@ namespace draterex.net {
 			__hx_this.unsent = global::draterex.collections.ArrayList.@_new<object>();
 			__hx_this.sentId = 0;
 			__hx_this.sent = global::draterex.collections.ArrayList.@_new<object>();
-			__hx_this.accLast = default(global::draterex.core.Buffer);
+			__hx_this.accLast = default(global::draterex.Buffer);
 			__hx_this.accLength = 0;
-			__hx_this.acc = default(global::draterex.core.Buffer);
+			__hx_this.acc = default(global::draterex.Buffer);
 			__hx_this.idOut = 0;
 			__hx_this.idIn = 0;
 			__hx_this.hiTime = ((double) (-1) );
@@ -94,9 +94,9 @@ namespace draterex.net {
 			__hx_this.unsent = global::draterex.collections.ArrayList.@_new<object>();
 			__hx_this.sentId = 0;
 			__hx_this.sent = global::draterex.collections.ArrayList.@_new<object>();
-			__hx_this.accLast = default(global::draterex.core.Buffer);
+			__hx_this.accLast = default(global::draterex.Buffer);
 			__hx_this.accLength = 0;
-			__hx_this.acc = default(global::draterex.core.Buffer);
+			__hx_this.acc = default(global::draterex.Buffer);
 			__hx_this.idOut = 0;
 			__hx_this.idIn = 0;
 			__hx_this.hiTime = ((double) (-1) );
@@ -140,9 +140,9 @@ namespace draterex.net {
 			__hx_this.unsent = global::draterex.collections.ArrayList.@_new<object>();
 			__hx_this.sentId = 0;
 			__hx_this.sent = global::draterex.collections.ArrayList.@_new<object>();
-			__hx_this.accLast = default(global::draterex.core.Buffer);
+			__hx_this.accLast = default(global::draterex.Buffer);
 			__hx_this.accLength = 0;
-			__hx_this.acc = default(global::draterex.core.Buffer);
+			__hx_this.acc = default(global::draterex.Buffer);
 			__hx_this.idOut = 0;
 			__hx_this.idIn = 0;
 			__hx_this.hiTime = ((double) (-1) );
@@ -186,9 +186,9 @@ namespace draterex.net {
 			__hx_this.unsent = global::draterex.collections.ArrayList.@_new<object>();
 			__hx_this.sentId = 0;
 			__hx_this.sent = global::draterex.collections.ArrayList.@_new<object>();
-			__hx_this.accLast = default(global::draterex.core.Buffer);
+			__hx_this.accLast = default(global::draterex.Buffer);
 			__hx_this.accLength = 0;
-			__hx_this.acc = default(global::draterex.core.Buffer);
+			__hx_this.acc = default(global::draterex.Buffer);
 			__hx_this.idOut = 0;
 			__hx_this.idIn = 0;
 			__hx_this.hiTime = ((double) (-1) );
@@ -279,11 +279,11 @@ namespace draterex.net {
 			}
 			
 			if (tell) {
-				global::draterex.core.Buffer _out = global::draterex.core.MpTools.@out;
+				global::draterex.Buffer _out = global::draterex.core.MpTools.@out;
 				_out.position = 0;
 				_out.writeByteUnsigned(((int) (244) ));
 				int frame = 0;
-				if (global::draterex.net.Flow.isActive) {
+				if (global::draterex.Flow.isActive) {
 					frame = global::draterex.MP.currentFrame;
 				}
 				
@@ -310,7 +310,7 @@ namespace draterex.net {
 					i = 0;
 					while (( i < n )) {
 						i++;
-						( (( (global::draterex.net.LinkRelPacket) (ary[(i - 1)]) )).destroy() );
+						(( (global::draterex.net.LinkRelPacket) (ary[(i - 1)]) )).destroy();
 					}
 					
 					ary.splice(0, ary.length);
@@ -328,26 +328,26 @@ namespace draterex.net {
 			i = 0;
 			while (( i < n )) {
 				i++;
-				( dic[((int) (ids[(i - 1)]) )].destroy() );
+				dic[((int) (ids[(i - 1)]) )].destroy();
 			}
 			
 			this.unread = default(global::System.Collections.Generic.Dictionary<int, global::draterex.net.LinkRelPacket>);
 			ids.splice(0, ids.length);
 			this.unreadIds = default(global::haxe.root.Array<int>);
-			if (( this.acc != default(global::draterex.core.Buffer) )) {
+			if (( this.acc != default(global::draterex.Buffer) )) {
 				global::draterex.core.MpTools.freeBuffer(this.acc);
-				this.acc = default(global::draterex.core.Buffer);
+				this.acc = default(global::draterex.Buffer);
 			}
 			
-			if (( this.accLast != default(global::draterex.core.Buffer) )) {
+			if (( this.accLast != default(global::draterex.Buffer) )) {
 				global::draterex.core.MpTools.freeBuffer(this.accLast);
-				this.accLast = default(global::draterex.core.Buffer);
+				this.accLast = default(global::draterex.Buffer);
 			}
 			
 		}
 		
 		
-		public virtual bool readData( global::draterex.core.Buffer b, int size, global::draterex.net.LinkRelPacket rel ) {
+		public virtual bool readData( global::draterex.Buffer b, int size, global::draterex.net.LinkRelPacket rel ) {
 			double cur = ( ((double) ((int) (( ( global::haxe.root.Sys.time() - global::draterex.core.MpTools.haxeTimeOffset ) * 1000.0 )) ) ) - ((double) (global::draterex.core.MpTools.timeOffset) ) );
 			this.receiveTime = cur;
 			this.remindTime = cur;
@@ -391,7 +391,7 @@ namespace draterex.net {
 					global::draterex.core.Debug.log("Rel", global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat("Data checksum mismatch (", global::haxe.lang.Runtime.toString(((object) (crc11) ))), "\\"), global::haxe.lang.Runtime.toString(((object) (crc2) ))), ") on #"), global::haxe.lang.Runtime.toString(((object) (id) ))));
 				}
 				
-				global::draterex.core.Buffer out1 = global::draterex.core.MpTools.@out;
+				global::draterex.Buffer out1 = global::draterex.core.MpTools.@out;
 				out1.position = 0;
 				out1.writeByteUnsigned(((int) (174) ));
 				out1.writeIntUnsigned(id);
@@ -406,7 +406,7 @@ namespace draterex.net {
 				}
 				
 				if (( ( rel == default(global::draterex.net.LinkRelPacket) ) && ! (this.unread.ContainsKey(((int) (id) ))) )) {
-					global::draterex.core.Buffer buf = global::draterex.core.MpTools.makeBuffer(size);
+					global::draterex.Buffer buf = global::draterex.core.MpTools.makeBuffer(size);
 					buf.blit(0, b, start, size);
 					global::System.Collections.Generic.Dictionary<int, global::draterex.net.LinkRelPacket> this1 = this.unread;
 					int id1 = ((int) (id) );
@@ -436,9 +436,9 @@ namespace draterex.net {
 				return false;
 			}
 			
-			global::draterex.core.Buffer buffer = this.acc;
+			global::draterex.Buffer buffer = this.acc;
 			int bufLen = 0;
-			if (( buffer == default(global::draterex.core.Buffer) )) {
+			if (( buffer == default(global::draterex.Buffer) )) {
 				buffer = global::draterex.core.MpTools.makeBuffer(size);
 				bufLen = 0;
 			}
@@ -457,13 +457,13 @@ namespace draterex.net {
 				int host = ((int) (this.container) );
 				switch (host) {
 					case 1:{
-						global::draterex.net.Link.handle(this, buffer);
+						global::draterex.Link.handle(this, buffer);
 					}
 					
 					break;
 					
 					case 2:{
-						global::draterex.net.Hub.handle(this, buffer);
+						global::draterex.Hub.handle(this, buffer);
 					}
 					
 					break;
@@ -486,7 +486,7 @@ namespace draterex.net {
 				}
 				
 				buffer.destroy();
-				this.acc = default(global::draterex.core.Buffer);
+				this.acc = default(global::draterex.Buffer);
 			}
 			 else {
 				this.acc = buffer;
@@ -510,7 +510,7 @@ namespace draterex.net {
 			
 			global::draterex.net.LinkRelPacket packet = ( ( ! (this.unread.ContainsKey(((int) (this.idIn) ))) ) ? default(global::draterex.net.LinkRelPacket) : this.unread[((int) (this.idIn) )] );
 			if (( packet != default(global::draterex.net.LinkRelPacket) )) {
-				global::draterex.core.Buffer b1 = packet.buffer;
+				global::draterex.Buffer b1 = packet.buffer;
 				this.readData(b1, packet.length, packet);
 			}
 			
@@ -523,7 +523,7 @@ namespace draterex.net {
 		}
 		
 		
-		public virtual bool handle( global::draterex.core.Buffer b, int size ) {
+		public virtual bool handle( global::draterex.Buffer b, int size ) {
 			if (this.isDestroyed) {
 				return false;
 			}
@@ -613,7 +613,7 @@ namespace draterex.net {
 				
 				case 211:
 				case 212:{
-					global::draterex.core.Buffer _out = global::draterex.core.MpTools.@out;
+					global::draterex.Buffer _out = global::draterex.core.MpTools.@out;
 					if (( ((int) (_byte) ) == 211 )) {
 						if (global::draterex.core.Debug.state) {
 							global::draterex.core.Debug.log("State", global::haxe.lang.Runtime.concat("Got UDP hi from ", this.print()));
@@ -667,9 +667,9 @@ namespace draterex.net {
 				return;
 			}
 			
-			if (( this.accLast != default(global::draterex.core.Buffer) )) {
+			if (( this.accLast != default(global::draterex.Buffer) )) {
 				global::draterex.core.MpTools.freeBuffer(this.accLast);
-				this.accLast = default(global::draterex.core.Buffer);
+				this.accLast = default(global::draterex.Buffer);
 			}
 			
 			while (( this.unsent.length > 0 )) {
@@ -684,7 +684,7 @@ namespace draterex.net {
 			}
 			
 			double cur = ( ((double) ((int) (( ( global::haxe.root.Sys.time() - global::draterex.core.MpTools.haxeTimeOffset ) * 1000.0 )) ) ) - ((double) (global::draterex.core.MpTools.timeOffset) ) );
-			global::draterex.core.Buffer _out = global::draterex.core.MpTools.@out;
+			global::draterex.Buffer _out = global::draterex.core.MpTools.@out;
 			if (( ( this.hiTime != -1 ) && ( cur > this.hiTime ) )) {
 				_out.position = 0;
 				_out.writeByteUnsigned(((int) (211) ));
@@ -728,12 +728,12 @@ namespace draterex.net {
 		}
 		
 		
-		public virtual bool sendRaw( global::draterex.core.Buffer buffer ) {
+		public virtual bool sendRaw( global::draterex.Buffer buffer ) {
 			return this.sendRaw(buffer, default(global::haxe.lang.Null<int>));
 		}
 		
 		
-		public virtual bool sendRaw( global::draterex.core.Buffer buffer, global::haxe.lang.Null<int> size ) {
+		public virtual bool sendRaw( global::draterex.Buffer buffer, global::haxe.lang.Null<int> size ) {
 			if (this.socket == default(object)) {
 				if (global::draterex.core.Debug.warnings) {
 					global::draterex.core.Debug.log("Warning", global::haxe.lang.Runtime.concat(global::haxe.lang.Runtime.concat("Sending to nowhere (", this.print()), ")"));
@@ -759,12 +759,12 @@ namespace draterex.net {
 		}
 		
 		
-		public virtual bool send( global::draterex.core.Buffer buffer ) {
+		public virtual bool send( global::draterex.Buffer buffer ) {
 			return this.send(buffer, default(global::haxe.lang.Null<int>));
 		}
 		
 		
-		public virtual bool send( global::draterex.core.Buffer buffer, global::haxe.lang.Null<int> size ) {
+		public virtual bool send( global::draterex.Buffer buffer, global::haxe.lang.Null<int> size ) {
 			int len = 0;
 			if (( ! (size.hasValue) )) {
 				len = buffer.position;
@@ -783,10 +783,10 @@ namespace draterex.net {
 				}
 				
 				int sz = ( blockLen + 15 );
-				global::draterex.core.Buffer buf = global::draterex.core.MpTools.makeBuffer(sz);
+				global::draterex.Buffer buf = global::draterex.core.MpTools.makeBuffer(sz);
 				buf.position = 0;
 				buf.writeByteUnsigned(((int) (171) ));
-				global::draterex.core.Buffer this1 = buf;
+				global::draterex.Buffer this1 = buf;
 				int _this = ((int) (this.idOut++) );
 				this1.writeIntUnsigned(_this);
 				if (( ( pos + blockLen ) < len )) {
@@ -855,11 +855,11 @@ namespace draterex.net {
 		
 		public global::haxe.root.Array<object> sent;
 		
-		public global::draterex.core.Buffer accLast;
+		public global::draterex.Buffer accLast;
 		
 		public int accLength;
 		
-		public global::draterex.core.Buffer acc;
+		public global::draterex.Buffer acc;
 		
 		public int idOut;
 		
@@ -1091,7 +1091,7 @@ namespace draterex.net {
 				
 				
 				case 170417207:{
-					this.accLast = ((global::draterex.core.Buffer) (value) );
+					this.accLast = ((global::draterex.Buffer) (value) );
 					return value;
 				}
 				
@@ -1103,7 +1103,7 @@ namespace draterex.net {
 				
 				
 				case 4845889:{
-					this.acc = ((global::draterex.core.Buffer) (value) );
+					this.acc = ((global::draterex.Buffer) (value) );
 					return value;
 				}
 				
@@ -1565,12 +1565,12 @@ namespace draterex.net {
 				
 				
 				case 1280347464:{
-					return this.send(((global::draterex.core.Buffer) (dynargs[0]) ), global::haxe.lang.Null<object>.ofDynamic<int>(dynargs[1]));
+					return this.send(((global::draterex.Buffer) (dynargs[0]) ), global::haxe.lang.Null<object>.ofDynamic<int>(dynargs[1]));
 				}
 				
 				
 				case 681278848:{
-					return this.sendRaw(((global::draterex.core.Buffer) (dynargs[0]) ), global::haxe.lang.Null<object>.ofDynamic<int>(dynargs[1]));
+					return this.sendRaw(((global::draterex.Buffer) (dynargs[0]) ), global::haxe.lang.Null<object>.ofDynamic<int>(dynargs[1]));
 				}
 				
 				
@@ -1581,7 +1581,7 @@ namespace draterex.net {
 				
 				
 				case 939361192:{
-					return this.handle(((global::draterex.core.Buffer) (dynargs[0]) ), global::haxe.lang.Runtime.toInt(dynargs[1]));
+					return this.handle(((global::draterex.Buffer) (dynargs[0]) ), global::haxe.lang.Runtime.toInt(dynargs[1]));
 				}
 				
 				
@@ -1591,7 +1591,7 @@ namespace draterex.net {
 				
 				
 				case 1784361120:{
-					return this.readData(((global::draterex.core.Buffer) (dynargs[0]) ), global::haxe.lang.Runtime.toInt(dynargs[1]), ((global::draterex.net.LinkRelPacket) (dynargs[2]) ));
+					return this.readData(((global::draterex.Buffer) (dynargs[0]) ), global::haxe.lang.Runtime.toInt(dynargs[1]), ((global::draterex.net.LinkRelPacket) (dynargs[2]) ));
 				}
 				
 				

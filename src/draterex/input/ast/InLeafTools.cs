@@ -17,7 +17,7 @@ namespace draterex.input.ast{
 		/// unary, binary and Func1/2/3/X children.
 		/// </summary>
 		public static bool contains( global::draterex.input.ast.InLeaf a, global::draterex.input.ast.InLeaf b ) {
-			if (global::draterex.input.ast.InLeafTools.equals(a, b)) {
+			if (Equals(a, b)) {
 				return true;
 			}
 			// a must not be null: its index is read with no null check.

@@ -221,8 +221,8 @@ namespace draterex.@input.ast
 							// the shorter half-side, so the ratio reaches 1 at that edge; on a
 							// 1920x1080 screen, mouse x 1500 gives (1500-960)/540 = 1.0, and x
 							// 1920 gives about 1.78.
-							double halfWidth = ((double) (((double) (global::MP.screenWidth) / 2)) );
-							double halfHeight = ((double) (((double) (global::MP.screenHeight) / 2)) );
+							double halfWidth = ((double) (((double) (MP.screenWidth) / 2)) );
+							double halfHeight = ((double) (((double) (MP.screenHeight) / 2)) );
 							double vecMag = ((double) (global::System.Math.Min(((double) (halfWidth) ), ((double) (halfHeight) ))) );
 							if ((type == 3))
 							{
@@ -274,9 +274,9 @@ namespace draterex.@input.ast
 					// holds no player; otherwise it scans every gamepad.
 					if ((i < 0))
 					{
-						if (global::Flow.isActive)
+						if (Flow.isActive)
 						{
-							global::draterex.@global.Player P = ((global::draterex.@global.Player) (global::draterex.@global.Player.list[((int) (slot) )]) );
+							global::draterex.Player P = ((global::draterex.Player) (global::draterex.Player.list[((int) (slot) )]) );
 							if ((P == null))
 							{
 								return 0.0;
@@ -307,7 +307,7 @@ namespace draterex.@input.ast
 						return 0.0;
 					}
 					
-					global::draterex.@global.Player P1 = ((global::draterex.@global.Player) (global::draterex.@global.Player.list[((int) (slot) )]) );
+					global::draterex.Player P1 = ((global::draterex.Player) (global::draterex.Player.list[((int) (slot) )]) );
 					// An explicit gamepad index binds a player slot with no gamepad (negative) to
 					// that index, so later "any gamepad" reads for the slot go straight to it
 					// while the flow is active; a slot already bound keeps its gamepad.
@@ -338,9 +338,9 @@ namespace draterex.@input.ast
 					// at least 0.5.
 					if ((i1 < 0))
 					{
-						if (global::Flow.isActive)
+						if (Flow.isActive)
 						{
-							global::draterex.@global.Player P2 = ((global::draterex.@global.Player) (global::draterex.@global.Player.list[((int) (slot) )]) );
+							global::draterex.Player P2 = ((global::draterex.Player) (global::draterex.Player.list[((int) (slot) )]) );
 							if ((P2 == null))
 							{
 								return 0.0;
@@ -371,7 +371,7 @@ namespace draterex.@input.ast
 						return 0.0;
 					}
 					
-					global::draterex.@global.Player P3 = ((global::draterex.@global.Player) (global::draterex.@global.Player.list[((int) (slot) )]) );
+					global::draterex.Player P3 = ((global::draterex.Player) (global::draterex.Player.list[((int) (slot) )]) );
 					// Same binding rule as for buttons: an explicit index binds an unbound player
 					// slot, and a bound slot is left alone.
 					if ((P3 != null))
