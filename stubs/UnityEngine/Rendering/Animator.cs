@@ -69,7 +69,7 @@ namespace UnityEngine
         readonly Dictionary<int, object> prm = new Dictionary<int, object>();
         readonly List<Layer> layers = new List<Layer>();
         RuntimeAnimatorController ctl;
-        [System.NonSerialized] float spd = 1f, extra;
+        [System.NonSerialized] float spd = 1f, extra, born = Time.time;
 
         public RuntimeAnimatorController runtimeAnimatorController { get => ctl; set { ctl = value; layers.Clear(); } }
         public bool applyRootMotion { get; set; }
@@ -90,7 +90,7 @@ namespace UnityEngine
             if (i < 0) i = 0;
             while (layers.Count <= i) layers.Add(new Layer { state = ctl != null ? ctl.defaultState : "", weight = layers.Count == 0 ? 1f : 0f });
             var l = layers[i];
-            if (!l.started) { l.started = true; l.entered = Now; }
+            if (!l.started) { l.started = true; l.entered = born; }
             Advance(l);
             return l;
         }
