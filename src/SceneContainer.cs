@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Root of a loaded scene. Registers with GameInfoManager, which shows the scene by activating
-/// ObjectsContainer once loading finishes; until then the contents stay hidden, so a scene can
-/// be preloaded in the background.
+/// Root of a loaded scene. Registers with GameInfoManager, which shows and hides the scene by
+/// activating ObjectsContainer (a scene meant for preloading keeps it inactive until shown).
 /// </summary>
 public class SceneContainer : MonoBehaviour
 {
@@ -16,17 +15,14 @@ public class SceneContainer : MonoBehaviour
 	[SerializeField]
 	private bool requiresCompletionEvent;
 
-	public string SceneName { get { return sceneName; } set { sceneName = value; } }
-	public GameObject ObjectsContainer { get { return objectsContainer; } set { objectsContainer = value; } }
-	public string[] ScenesToUnload { get { return scenesToUnload; } set { scenesToUnload = value; } }
-	public bool RequiresCompletionEvent { get { return requiresCompletionEvent; } set { requiresCompletionEvent = value; } }
+	public string SceneName { get { return sceneName; } }
+	public GameObject ObjectsContainer { get { return objectsContainer; } }
+	public string[] ScenesToUnload { get { return scenesToUnload; } }
+	public bool RequiresCompletionEvent { get { return requiresCompletionEvent; } }
 
 	void Awake()
 	{
 		Singleton<GameInfoManager>.Instance.AddScene(this);
-
-		if (objectsContainer != null)
-			objectsContainer.SetActive(false);
 	}
 
 	void OnDestroy()
