@@ -198,11 +198,11 @@ namespace draterex
 		public void writePlayerId(int id) { writeByteUnsigned(id); }
 		public int readPlayerId() { return readByteUnsigned(); }
 
-		/// <summary>An object as its type name and JSON; only types of this game are read back.</summary>
+		/// <summary>An object as its type name and engine JSON; only types of this game are read back.</summary>
 		public void writeObject(object o)
 		{
 			writeString(o == null ? string.Empty : o.GetType().FullName);
-			writeString(o == null ? string.Empty : Newtonsoft.Json.JsonConvert.SerializeObject(o));
+			writeString(o == null ? string.Empty : UnityEngine.JsonUtility.ToJson(o));
 		}
 
 		public object readObject()
@@ -210,7 +210,7 @@ namespace draterex
 			string typeName = readString();
 			string json = readString();
 			Type type = typeName.Length == 0 ? null : typeof(Buffer).Assembly.GetType(typeName);
-			return type == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject(json, type);
+			return type == null ? null : UnityEngine.JsonUtility.FromJson(json, type);
 		}
 	}
 }
