@@ -131,8 +131,9 @@ public static class SaveLoadUtilities
 	}
 
 	/// <summary>
-	/// True when the name, with trailing spaces trimmed as it will be saved, is empty, is one of
-	/// the list's own entries ("Guest", "New Profile") or already names a profile, ignoring case.
+	/// True when the name, with trailing spaces trimmed as it will be saved, is empty, would be
+	/// taken for a guest ("Guest" names are left out of the profile list), is "New Profile" or
+	/// already names a profile, ignoring case.
 	/// </summary>
 	public static bool CheckForDuplicate(string aName, DATA_TYPE aDataType)
 	{
@@ -140,7 +141,7 @@ public static class SaveLoadUtilities
 		if (aDataType != DATA_TYPE.profile)
 			return DoesFileExist(name, aDataType);
 
-		if (name.Length == 0 || name == "Guest" || name == "New Profile")
+		if (name.Length == 0 || name.Contains("Guest") || name == "New Profile")
 			return true;
 
 		foreach (string profileName in profiles.Keys)
