@@ -17,6 +17,8 @@ namespace FMODUnity
         public static readonly List<OneShot> Played = new List<OneShot>();
         public static bool Muted { get; private set; }
 
+        static RuntimeManager() { EngineHost.Resetting += () => { Instances.Clear(); Played.Clear(); Muted = false; }; }
+
         public static EventInstance CreateInstance(string path)
         {
             Instances.RemoveAll(i => i.released);

@@ -6,13 +6,9 @@ namespace Rewired
 {
     public class Player
     {
-        class ActionState
-        {
-            public float value, observed;
-            public int frame = -1;
-            public bool pending;
-            public float since;
-        }
+        // Host-set values become the action states at the start of the next frame (EngineHost.PreUpdate),
+        // so Down/Up last one frame, as with polled hardware.
+        class ActionState { public float next, value, prev, since; }
 
         readonly Dictionary<string, ActionState> actions = new Dictionary<string, ActionState>();
 
@@ -35,47 +31,25 @@ namespace Rewired
 
         public void SetAxis(string actionName, float value)
         {
-            ActionState s = Get(actionName);
-            Observe(s);
-            if (s.pending) {
-                s.value = value;
-                if (value == s.observed) s.pending = false;
-            } else if (value != s.value) {
-                s.observed = s.value;
-                s.value = value;
-                s.pending = true;
-            }
-        }
-
-        public void ClearInput() { foreach (string a in new List<string>(actions.Keys)) SetAxis(a, 0f); }
-
-        ActionState Get(string actionName)
-        {
             ActionState s;
             if (!actions.TryGetValue(actionName, out s)) actions[actionName] = s = new ActionState();
-            return s;
+            s.next = value;
         }
 
-        static ActionState Observe(ActionState s)
+        internal void BeginFrame()
         {
-            if (s.pending) {
-                s.pending = false;
-                s.frame = Time.frameCount;
-                if (s.observed == 0f) s.since = Time.time;
-            } else if (s.frame != Time.frameCount) {
-                s.observed = s.value;
+            foreach (ActionState s in actions.Values) {
+                s.prev = s.value;
+                s.value = s.next;
+                if (s.value != 0f && s.prev == 0f) s.since = Time.time;
             }
-            return s;
         }
 
-        ActionState Read(string actionName)
-        {
-            ActionState s;
-            return actions.TryGetValue(actionName, out s) ? Observe(s) : null;
-        }
+        internal void Clear() { actions.Clear(); controllers.ClearAllControllers(); controllers.maps.Clear(); }
 
-        static bool Down(ActionState s) { return s != null && s.frame == Time.frameCount && s.value != 0f && s.observed == 0f; }
-        static bool Up(ActionState s) { return s != null && s.frame == Time.frameCount && s.value == 0f && s.observed != 0f; }
+        ActionState Read(string actionName) { ActionState s; return actionName != null && actions.TryGetValue(actionName, out s) ? s : null; }
+        static bool Down(ActionState s) { return s != null && s.value != 0f && s.prev == 0f; }
+        static bool Up(ActionState s) { return s != null && s.value == 0f && s.prev != 0f; }
         static float Held(ActionState s) { return s != null && s.value != 0f ? Time.time - s.since : 0f; }
 
         public bool GetButton(string actionName) { ActionState s = Read(actionName); return s != null && s.value != 0f; }
@@ -85,8 +59,8 @@ namespace Rewired
         public float GetAxis(string actionName) { ActionState s = Read(actionName); return s != null ? s.value : 0f; }
         public float GetAxisTimeActive(string actionName) { return Held(Read(actionName)); }
 
-        public bool GetAnyButtonDown() { foreach (ActionState s in actions.Values) if (Down(Observe(s))) return true; return false; }
-        public bool GetAnyButtonUp() { foreach (ActionState s in actions.Values) if (Up(Observe(s))) return true; return false; }
+        public bool GetAnyButtonDown() { foreach (ActionState s in actions.Values) if (Down(s)) return true; return false; }
+        public bool GetAnyButtonUp() { foreach (ActionState s in actions.Values) if (Up(s)) return true; return false; }
 
         public class ControllerHelper
         {
@@ -128,6 +102,7 @@ namespace Rewired
             readonly ControllerHelper owner;
             readonly List<ControllerMap> maps = new List<ControllerMap>();
             internal MapHelper(ControllerHelper aOwner) { owner = aOwner; }
+            internal void Clear() { maps.Clear(); }
 
             public ControllerMap AddMap(Controller controller, string categoryName, bool enabled)
             {

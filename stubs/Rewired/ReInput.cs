@@ -1,6 +1,7 @@
 // Stand-in for Rewired, not the library.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Rewired
 {
@@ -16,6 +17,20 @@ namespace Rewired
         public static readonly ControllerHelper controllers = new ControllerHelper();
 
         public static bool isReady { get { return true; } }
+
+        static ReInput()
+        {
+            EngineHost.PreUpdate += () => { foreach (Player p in players.Players) p.BeginFrame(); };
+            EngineHost.Resetting += Reset;
+        }
+
+        // As after a restart: no joysticks, no listeners, players without states or controllers.
+        static void Reset()
+        {
+            ControllerConnectedEvent = ControllerPreDisconnectEvent = ControllerDisconnectedEvent = null;
+            controllers.Clear();
+            foreach (Player p in players.Players) p.Clear();
+        }
 
         public class PlayerHelper
         {
@@ -46,6 +61,7 @@ namespace Rewired
             }
 
             internal void Remove(Joystick j) { joysticks.Remove(j); }
+            internal void Clear() { foreach (Joystick j in joysticks) j.isConnected = false; joysticks.Clear(); nextJoystickId = 0; }
         }
 
         public static Joystick ConnectJoystick(string name, Guid hardwareTypeGuid, bool supportsVibration = true, Player assignTo = null)

@@ -26,6 +26,8 @@ namespace SmartLocalization
 
         public static bool HasInstance { get { return instance != null; } }
 
+        static LanguageManager() { EngineHost.Resetting += () => instance = null; }
+
         public static LanguageManager Instance
         {
             get {

@@ -13,6 +13,8 @@ namespace Steamworks
         internal static readonly Dictionary<ulong, Action<object>> waiting = new Dictionary<ulong, Action<object>>();
         internal static readonly Dictionary<Type, List<WeakReference>> listeners = new Dictionary<Type, List<WeakReference>>();
 
+        internal static void Clear() { results.Clear(); posted.Clear(); waiting.Clear(); listeners.Clear(); }
+
         internal static SteamAPICall_t Call(object result)
         {
             var h = new SteamAPICall_t(nextCall++);

@@ -1,6 +1,7 @@
 // Stand-in for Steamworks.NET, not the library.
 using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 
 namespace Steamworks
 {
@@ -8,6 +9,18 @@ namespace Steamworks
     {
         internal static bool initialized;
         internal static AppId_t appId;
+
+        // A fresh client state for each host/test Reset.
+        static SteamAPI()
+        {
+            EngineHost.Resetting += () => {
+                initialized = false;
+                Dispatcher.Clear();
+                SteamUserStats.Clear();
+                SteamApps.Clear();
+                SteamFriends.Clear();
+            };
+        }
 
         // One local user and no Steam client: Init succeeds; the app id comes from steam_appid.txt when present.
         public static bool Init()
@@ -48,6 +61,8 @@ namespace Steamworks
         // Test-facing: nothing is installed unless a test says so.
         public static void SetInstalled(AppId_t app, bool value) { if (value) installed.Add(app.m_AppId); else installed.Remove(app.m_AppId); }
 
+        internal static void Clear() { installed.Clear(); }
+
         public static bool BIsDlcInstalled(AppId_t appID) { return SteamAPI.initialized && installed.Contains(appID.m_AppId); }
         public static bool BIsAppInstalled(AppId_t appID) { return SteamAPI.initialized && installed.Contains(appID.m_AppId); }
     }
@@ -65,6 +80,8 @@ namespace Steamworks
             names[id.m_SteamID] = personaName;
             if (isFriend && !friends.Contains(id)) friends.Add(id);
         }
+
+        internal static void Clear() { LocalPersonaName = "Player"; names.Clear(); friends.Clear(); OverlayRequests.Clear(); }
 
         internal static bool IsFriend(CSteamID id) { return friends.Contains(id); }
 

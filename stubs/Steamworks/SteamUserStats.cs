@@ -31,6 +31,12 @@ namespace Steamworks
         static ulong nextDownload = 1;
         static long uploadOrder;
 
+        internal static void Clear()
+        {
+            intStats.Clear(); floatStats.Clear(); achievements.Clear(); unstoredAchievements.Clear();
+            boards.Clear(); downloads.Clear(); downloadDetails.Clear();
+        }
+
         static ulong GameID { get { return (ulong)new CGameID(SteamAPI.appId); } }
 
         public static bool RequestCurrentStats()

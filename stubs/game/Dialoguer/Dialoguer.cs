@@ -33,6 +33,7 @@ public class DialoguerEvents
     public event TextPhaseHandler onTextPhase;
     public event WindowCloseHandler onWindowClose;
 
+    internal void Clear() { onStarted = null; onEnded = null; onInstantlyEnded = null; onTextPhase = null; onWindowClose = null; }
     internal void Started() { if (onStarted != null) onStarted(); }
     internal void Ended() { if (onEnded != null) onEnded(); }
     internal void InstantlyEnded() { if (onInstantlyEnded != null) onInstantlyEnded(); }
@@ -53,6 +54,17 @@ public static class Dialoguer
     public static bool isInitialized { get; private set; }
     public static int currentDialogue { get; private set; } = -1;
     public static POSITION position { get; private set; }
+
+    static Dialoguer()
+    {
+        UnityEngine.EngineHost.Resetting += () => {
+            events.Clear();
+            globalFloats.Clear();
+            endCallback = null;
+            currentDialogue = -1;
+            isInitialized = false;
+        };
+    }
 
     public static void Initialize()
     {
