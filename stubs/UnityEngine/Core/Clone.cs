@@ -60,6 +60,13 @@ namespace UnityEngine
             }
         }
 
+        // [Serializable] on the class or a base class (the game relies on derived classes of a [Serializable] base being kept).
+        static bool HasSerializable(Type t)
+        {
+            for (; t != null && t != typeof(object); t = t.BaseType) if ((t.Attributes & TypeAttributes.Serializable) != 0) return true;
+            return false;
+        }
+
         internal static bool IsSerializable(Type t, bool engine)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
@@ -68,7 +75,7 @@ namespace UnityEngine
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t.IsPointer) return false;
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Nullable<>)) return false;
             if (t.IsValueType) return true;
-            return (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(IDictionary).IsAssignableFrom(t) && !typeof(ICollection).IsAssignableFrom(t) || engine && EngineType(t) && !typeof(IEnumerable).IsAssignableFrom(t);
+            return HasSerializable(t) && !typeof(IDictionary).IsAssignableFrom(t) && !typeof(ICollection).IsAssignableFrom(t) || engine && EngineType(t) && !typeof(IEnumerable).IsAssignableFrom(t);
         }
     }
 
