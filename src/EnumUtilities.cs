@@ -15,7 +15,7 @@ public static class EnumUtilities
     }
 
     /// <summary>The single-bit values contained in aFlags, lowest first.</summary>
-    public static IEnumerable<T> GetIndividualFlags<T>(T aFlags) where T : struct, Enum
+    public static IEnumerable<T> GetIndividualFlags<T>(this T aFlags) where T : struct, Enum
     {
         long flags = Convert.ToInt64(aFlags);
         List<T> result = new List<T>();

@@ -8,7 +8,7 @@ using UnityEngine;
 public static class GameObjectUtilities
 {
     /// <summary>Repools every pooled object below aObject, nested ones (inside pooled ones) first.</summary>
-    public static void RepoolRecursively(GameObject aObject)
+    public static void RepoolRecursively(this GameObject aObject)
     {
         foreach (Transform child in Children(aObject))
         {
@@ -20,7 +20,7 @@ public static class GameObjectUtilities
     }
 
     /// <summary>Repools the topmost pooled objects below aObject, searching through unpooled children.</summary>
-    public static void RepoolChildrenRecursively(GameObject aObject)
+    public static void RepoolChildrenRecursively(this GameObject aObject)
     {
         foreach (Transform child in Children(aObject))
         {
