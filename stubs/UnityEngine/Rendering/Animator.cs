@@ -34,7 +34,7 @@ namespace UnityEngine
             if (!clips.TryGetValue(name, out var c) || c == null) clips[name] = c = new AnimationClip { name = name };
             c.length = length; c.isLooping = loop;
         }
-        // Host-facing: SetTrigger(trigger) moves every layer to "state".
+        // Host-facing: SetTrigger(name), or SetBool(name, true) on a change, moves every layer to "state".
         public void AddTransition(string trigger, string state) { triggers[trigger] = state; }
         internal State Get(string n) => n != null && states.TryGetValue(n, out var s) ? s : null;
         internal AnimationClip Clip(string n) => n != null && clips.TryGetValue(n, out var c) ? c : null;
@@ -147,8 +147,13 @@ namespace UnityEngine
 
         // Parameters.
         object P(int id) => prm.TryGetValue(id, out var o) ? o : null;
-        public void SetBool(string n, bool v) { prm[StringToHash(n)] = v; }
-        public void SetBool(int id, bool v) { prm[id] = v; }
+        public void SetBool(string n, bool v) { SetBool(StringToHash(n), v); }
+        public void SetBool(int id, bool v)
+        {
+            bool was = GetBool(id);
+            prm[id] = v;
+            if (v && !was && ctl != null && ctl.triggers.TryGetValue(Unhash(id), out var to)) for (int i = 0; i < layerCount; i++) Enter(L(i), to, 0f);
+        }
         public bool GetBool(string n) => GetBool(StringToHash(n));
         public bool GetBool(int id) => P(id) is bool b && b;
         public void SetFloat(string n, float v) { prm[StringToHash(n)] = v; }
