@@ -7,6 +7,8 @@ using haxe.lang;
 
 namespace draterex
 {
+	using State = input.State;
+
 	/// <summary>
 	/// The lockstep engine. Every peer polls its local players each frame and sends that state
 	/// (230) to the others; a state is played delay frames later, once every player's state for

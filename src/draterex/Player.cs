@@ -5,6 +5,7 @@ using haxe.lang;
 
 namespace draterex
 {
+	using State = input.State;
 	public class Player : HxObject
 	{
 		#region Public events
