@@ -41,8 +41,7 @@ namespace Rewired
     {
         public string name { get; private set; }
         public int controllerId { get; private set; }
-        public ControllerType controllerType { get; private set; }
-        public ControllerStatusChangedEventArgs(Controller c) { name = c.name; controllerId = c.id; controllerType = c.type; }
+        public ControllerStatusChangedEventArgs(Controller c) { name = c.name; controllerId = c.id; }
     }
 
     public class ActionElementMap

@@ -14,16 +14,12 @@ namespace Rewired
 
         public int id { get; private set; }
         public string name { get; private set; }
-        public string descriptiveName { get; private set; }
-        public bool isPlaying { get; set; }
         public ControllerHelper controllers { get; private set; }
 
         internal Player(int aId)
         {
             id = aId;
             name = "Player" + aId;
-            descriptiveName = "Player " + (aId + 1);
-            isPlaying = true;
             controllers = new ControllerHelper(this);
         }
 

@@ -16,8 +16,6 @@ namespace Rewired
         public static readonly PlayerHelper players = new PlayerHelper();
         public static readonly ControllerHelper controllers = new ControllerHelper();
 
-        public static bool isReady { get { return true; } }
-
         static ReInput()
         {
             EngineHost.PreUpdate += () => { foreach (Player p in players.Players) p.BeginFrame(); };

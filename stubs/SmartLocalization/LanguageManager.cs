@@ -6,12 +6,6 @@ namespace SmartLocalization
 {
     public delegate void ChangeLanguageEventHandler(LanguageManager thisLanguageManager);
 
-    public class SmartCultureInfo
-    {
-        public string languageCode;
-        public SmartCultureInfo(string code) { languageCode = code; }
-    }
-
     // Language files are Resources text assets "SmartLocalizationLanguage/Language.<code>" holding key=value lines.
     public class LanguageManager
     {
@@ -22,7 +16,6 @@ namespace SmartLocalization
         readonly Dictionary<string, string> texts = new Dictionary<string, string>();
 
         public event ChangeLanguageEventHandler OnChangeLanguage;
-        public SmartCultureInfo CurrentlyLoadedCulture { get; private set; }
 
         public static bool HasInstance { get { return instance != null; } }
 
@@ -53,7 +46,6 @@ namespace SmartLocalization
                 if (eq <= 0 || line.StartsWith("#")) continue;
                 texts[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Replace("\\n", "\n");
             }
-            CurrentlyLoadedCulture = new SmartCultureInfo(code);
             return true;
         }
 

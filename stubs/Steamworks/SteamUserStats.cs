@@ -63,8 +63,6 @@ namespace Steamworks
             return true;
         }
 
-        public static bool ClearAchievement(string name) { if (!SteamAPI.initialized) return false; achievements[name] = false; unstoredAchievements.Remove(name); return true; }
-
         // Display texts live in the app's Steam configuration, which is not here.
         public static string GetAchievementDisplayAttribute(string name, string key) { return string.Empty; }
 
@@ -92,7 +90,6 @@ namespace Steamworks
             return Dispatcher.Call(new LeaderboardFindResult_t { m_hSteamLeaderboard = new SteamLeaderboard_t((ulong)i + 1), m_bLeaderboardFound = 1 });
         }
 
-        public static string GetLeaderboardName(SteamLeaderboard_t h) { Board b = BoardOf(h); return b != null ? b.name : string.Empty; }
         public static int GetLeaderboardEntryCount(SteamLeaderboard_t h) { Board b = BoardOf(h); return b != null ? b.entries.Count : 0; }
 
         public static SteamAPICall_t UploadLeaderboardScore(SteamLeaderboard_t h, ELeaderboardUploadScoreMethod method, int score, int[] details, int cDetailsCount)

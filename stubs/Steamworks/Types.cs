@@ -17,10 +17,7 @@ namespace Steamworks
         public static readonly CSteamID Nil = new CSteamID();
         public ulong m_SteamID;
         public CSteamID(ulong id) { m_SteamID = id; }
-        public bool IsValid() { return m_SteamID != 0; }
-        public uint GetAccountID() { return (uint)(m_SteamID & 0xFFFFFFFFul); }
         public static explicit operator ulong(CSteamID id) { return id.m_SteamID; }
-        public static explicit operator CSteamID(ulong id) { return new CSteamID(id); }
         public static bool operator ==(CSteamID a, CSteamID b) { return a.m_SteamID == b.m_SteamID; }
         public static bool operator !=(CSteamID a, CSteamID b) { return a.m_SteamID != b.m_SteamID; }
         public bool Equals(CSteamID o) { return m_SteamID == o.m_SteamID; }
@@ -35,7 +32,6 @@ namespace Steamworks
         public uint m_AppId;
         public AppId_t(uint value) { m_AppId = value; }
         public static explicit operator AppId_t(uint value) { return new AppId_t(value); }
-        public static explicit operator uint(AppId_t id) { return id.m_AppId; }
         public static bool operator ==(AppId_t a, AppId_t b) { return a.m_AppId == b.m_AppId; }
         public static bool operator !=(AppId_t a, AppId_t b) { return a.m_AppId != b.m_AppId; }
         public bool Equals(AppId_t o) { return m_AppId == o.m_AppId; }
