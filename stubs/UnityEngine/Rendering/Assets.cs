@@ -73,23 +73,6 @@ namespace UnityEngine
         internal static string NameOf(int id) { lock (ids) foreach (var kv in ids) if (kv.Value == id) return kv.Key; return "#" + id; }
     }
 
-    public class MaterialPropertyBlock
-    {
-        internal Dictionary<string, object> v = new Dictionary<string, object>();
-        public MaterialPropertyBlock() { }
-        internal MaterialPropertyBlock(MaterialPropertyBlock o) { CopyFrom(o); }
-        internal void CopyFrom(MaterialPropertyBlock o) { v = o == null ? new Dictionary<string, object>() : new Dictionary<string, object>(o.v); }
-        public void Clear() { v.Clear(); }
-        public bool isEmpty => v.Count == 0;
-        public void SetColor(string n, Color c) { v[n] = c; }
-        public void SetFloat(string n, float f) { v[n] = f; }
-        public void SetTexture(string n, Texture t) { v[n] = t; }
-        public void SetVector(string n, Vector4 x) { v[n] = x; }
-        public Color GetColor(string n) => v.TryGetValue(n, out var o) && o is Color c ? c : default;
-        public float GetFloat(string n) => v.TryGetValue(n, out var o) && o is float f ? f : 0f;
-        public Texture GetTexture(string n) => v.TryGetValue(n, out var o) ? o as Texture : null;
-    }
-
     public class Material : Object
     {
         readonly Dictionary<string, object> v = new Dictionary<string, object>();

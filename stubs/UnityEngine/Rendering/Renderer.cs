@@ -47,9 +47,6 @@ namespace UnityEngine
             foreach (var cam in cams) if (cam.Sees(b, gameObject.layer)) return true;
             return false;
         }
-        public void SetPropertyBlock(MaterialPropertyBlock p) { block = p == null ? null : new MaterialPropertyBlock(p); }
-        public void GetPropertyBlock(MaterialPropertyBlock p) { p.CopyFrom(block); }
-        [System.NonSerialized] MaterialPropertyBlock block;
     }
 
     public class SpriteRenderer : Renderer
