@@ -591,7 +591,7 @@ public class AIManager : MonoBehaviour
                 if(rushVignette) hive.GameUI.Vignette.DisplayVignette(Color.red);
                 
                 // Rumble the camera                
-                if(rushShake) GameInfoManager.Instance.MainCameraShake.StartShake(0.01f, 3.0f, duration: 3.0f);
+                if(rushShake) GameInfoManager.Instance.MainCameraShake.StartShake(0.01f, 3.0f, 3.0f);
 
                 RushWave currentWave = rushWaves[NetRandom.Range(0, rushWaves.Length)];
                 RushEntity[] entities = currentWave.Entities;

@@ -38,7 +38,7 @@ public class CaretakerIdle : State
 		currentTime = 0;
 		// Move actions are not recorded as previous, so a following repeat check compares against
 		// the last non-move action.
-		if(sharedData.CurrentAction.Type != BossAction.TYPE.move) sharedData.PreviousAction = sharedData.CurrentAction;
+		if(sharedData.CurrentAction.Type != BossAction.TYPE.movement) sharedData.PreviousAction = sharedData.CurrentAction;
 		sharedData.CurrentAction = GetNextAction();
 	}
 
@@ -76,7 +76,7 @@ public class CaretakerIdle : State
 	private bool IsNotAcceptableAction(CaretakerAction aAction)
 	{
 		if(aAction.Type == BossAction.TYPE.action && sharedData.CurrentActionsCount >= sharedData.MaxActionsBeforeMove) return true;
-		if(aAction.Type == BossAction.TYPE.move && sharedData.CurrentMovesCount >= sharedData.MaxMovesBeforeAction) return true;
+		if(aAction.Type == BossAction.TYPE.movement && sharedData.CurrentMovesCount >= sharedData.MaxMovesBeforeAction) return true;
 		if(aAction.Action == sharedData.PreviousAction.Action && aAction.Type == BossAction.TYPE.action) return true; // finish out other moves.
 		
 		return false;

@@ -138,7 +138,7 @@ public class ExitRelicRoom : RebuildLevel
 		sharedData.EnablePlayerInput(true);
 		sharedData.EnableBackpackThrow(true);
 		sharedData.EnablePlayerSpawning(true);
-		sharedData.OutOfBounds.StartCheck();
+		sharedData.OutOfBounds.StartCheck(true);
 
 		AIManager aiManager = sharedData.AIManager;
 		aiManager.TurnOnBugSpawning();

@@ -172,11 +172,11 @@ public class MoveLimbs : State
 
             var actualOffset = Vector3.zero;
 
-            // First-level limbs get the platform above them by Offset.y, and other levels get it
+            // Top-level limbs get the platform above them by Offset.y, and other levels get it
             // below. Left-side limbs mirror the x offset and flip the scale on x.
-            actualOffset.y = limb.Level == CaretakerLimb.LEVEL.First ? platformAttributes.Offset.y : -platformAttributes.Offset.y;
+            actualOffset.y = limb.Level == CaretakerLimb.LEVEL.top ? platformAttributes.Offset.y : -platformAttributes.Offset.y;
 
-            if (limb.Side == CaretakerLimb.SIDE.left)
+            if (limb.Side == SIDE.left)
             {
                 actualOffset.x = -platformAttributes.Offset.x;
                 platform.transform.localScale = new Vector3(-1, 1, 1);

@@ -53,11 +53,11 @@ public class OutOfBounds : MonoBehaviour
                     {
                         Debug.Log("Player out of bounds");
                         bool displayAlert = true;
-                        if (Network.Status.isOnline)
+                        if (draterex.Status.isOnline)
                         {
                             // When online, every client moves the player but only the player's own
                             // client shows the alert.
-                            displayAlert = Network.Slot.isLocal(playerDescription.playerNumber); 
+                            displayAlert = draterex.Slot.isLocal(playerDescription.playerNumber); 
                         }
                         // reset player
                         RespositionAtDoor(playerDescription.Player, "UI-Alert_PlayerOutOfBounds", displayAlert);

@@ -207,8 +207,8 @@ public class PathRunner : MonoBehaviour
 				}
 				
 				// A one-node path means start and goal share a cell; that is reported as
-				// NoPathFound and is never cached.
-				return currentPath.Count > 1 ? PATH_RESULT.Success : PATH_RESULT.NoPathFound;
+				// SuccessWithoutPath and is never cached.
+				return currentPath.Count > 1 ? PATH_RESULT.Success : PATH_RESULT.SuccessWithoutPath;
 			}
 
 			// Closed once expanded, so CheckAdjacentNode skips it when neighbours look back at it.

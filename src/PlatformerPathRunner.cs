@@ -80,8 +80,8 @@ public class PlatformerPathRunner : PathRunner {
                     pathEnvironment.CachePath(startNode, ENEMY_TYPE.Ground, new List<PathNode>(currentPath));
                 }
                 // A result of one node means the start already was the goal, reported as
-                // SuccessDirect so callers can move straight there.
-                return currentPath.Count > 1 ? PATH_RESULT.Success : PATH_RESULT.SuccessDirect;
+                // SuccessWithoutPath so callers can move straight there.
+                return currentPath.Count > 1 ? PATH_RESULT.Success : PATH_RESULT.SuccessWithoutPath;
             }
             else {
                 // Closing the node before expanding keeps the neighbour checks below from

@@ -33,7 +33,7 @@ public class PlayerDialogue : State
             // when both are at the same x.
             playerSharedData.PhysSharedData.AnimationWalkDirection =
                 (Singleton<GameInfoManager>.Instance.DialogueUI.targetNPC.transform.position.x < transform.position.x) ? 
-                    (int)Phys2dSharedData.AnimationWalkDirections.L : (int)Phys2dSharedData.AnimationWalkDirections.R;
+                    1 : 2;
         }
         // With no target NPC, the player idles in the direction already stored.
         playerSharedData.IdleInDirection(playerSharedData.PhysSharedData.AnimationWalkDirection, true, true);

@@ -116,8 +116,8 @@ public class ScorcherIdle : State
 		if (sharedData.CurrentAction == aAction && sharedData.CurrentNode.Row != ScorcherNode.ROW.bottom)
 			return true;
 
-		// Once MaxActionsPerNode is reached, only main actions may be picked.
-		if (sharedData.CurrentActionsOnNode >= sharedData.MaxActionsPerNode && aAction.Type != ScorcherAction.TYPE.main)
+		// Once MaxActionsPerNode is reached, only movement actions may be picked.
+		if (sharedData.CurrentActionsOnNode >= sharedData.MaxActionsPerNode && aAction.Type != ScorcherAction.TYPE.movement)
 			return true;
 
 		// While the shield holds, diving is excluded.

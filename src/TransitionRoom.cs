@@ -133,7 +133,7 @@ public class TransitionRoom : State
 
 	public void ProcessContinueByMouse(ObjectIdentifier aIdentifier)
 	{
-		NetMsg.SendInterfaceType(Singleton<GameInfoManager>.Instance.HostDescription.InputDevice, aIdentifier.ID);
+		NetMsg.SendInterfaceType(Singleton<GameInfoManager>.Instance.HostDescription.InputDevice, aIdentifier.ID, 2);
 	}
 
 	/// <summary>
@@ -158,7 +158,7 @@ public class TransitionRoom : State
 
 	public void ProcessAbortByMouse(ObjectIdentifier aIdentifier)
 	{
-		NetMsg.SendInterfaceType(Singleton<GameInfoManager>.Instance.HostDescription.InputDevice, aIdentifier.ID);
+		NetMsg.SendInterfaceType(Singleton<GameInfoManager>.Instance.HostDescription.InputDevice, aIdentifier.ID, 2);
 	}
 
 	public void ProcessAbort()
