@@ -86,7 +86,7 @@ namespace UnityEngine
             set { float t = T; Close(t); playStart = t - value; Open(); }
         }
 
-        IEnumerable<ParticleSystem> Sys(bool children) => children ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
+        IEnumerable<ParticleSystem> Sys(bool children) => children ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play(bool withChildren = true) { foreach (var p in Sys(withChildren)) p.Play1(); }
         void Play1()
         {
