@@ -21,6 +21,11 @@ public static class NetTools
         return new FixedVector2(aPosition.x, aPosition.y);
     }
 
+    public static Fixed32 ToFixed(double aValue)
+    {
+        return aValue;
+    }
+
     /// <summary>Seconds into the current state of the animator's base layer.</summary>
     public static float GetCurrentTime(Animator aAnimator)
     {
