@@ -4,7 +4,7 @@ using System;
 /// Fixed-point number (48.16) for lockstep simulation: every peer computes the same bits.
 /// </summary>
 [Serializable]
-public struct Fixed32 : IEquatable<Fixed32>, IComparable<Fixed32>
+public struct Fixed32 : IEquatable<Fixed32>
 {
     public const int FractionBits = 16;
     public const long OneRaw = 1L << FractionBits;
@@ -22,7 +22,6 @@ public struct Fixed32 : IEquatable<Fixed32>, IComparable<Fixed32>
     public static implicit operator Fixed32(float aValue) { return FromRaw((long)Math.Round((double)aValue * OneRaw)); }
     public static implicit operator Fixed32(double aValue) { return FromRaw((long)Math.Round(aValue * OneRaw)); }
     public static explicit operator int(Fixed32 aValue) { return (int)(aValue.RawValue >> FractionBits); }
-    public static explicit operator long(Fixed32 aValue) { return aValue.RawValue >> FractionBits; }
     public static implicit operator float(Fixed32 aValue) { return (float)((double)aValue.RawValue / OneRaw); }
     public static explicit operator double(Fixed32 aValue) { return (double)aValue.RawValue / OneRaw; }
 
@@ -47,8 +46,6 @@ public struct Fixed32 : IEquatable<Fixed32>, IComparable<Fixed32>
     public bool Equals(Fixed32 aOther) { return RawValue == aOther.RawValue; }
     public override bool Equals(object aOther) { return aOther is Fixed32 && ((Fixed32)aOther).RawValue == RawValue; }
     public override int GetHashCode() { return RawValue.GetHashCode(); }
-    public int CompareTo(Fixed32 aOther) { return RawValue.CompareTo(aOther.RawValue); }
 
     public override string ToString() { return ((double)this).ToString("0.#####", System.Globalization.CultureInfo.InvariantCulture); }
-    public string ToString(string aFormat) { return ((double)this).ToString(aFormat); }
 }

@@ -7,7 +7,6 @@ public static class FixedMath
     public static readonly Fixed32 HalfPI = Fixed32.FromRaw(102944);
     public static readonly Fixed32 TwoPI = Fixed32.FromRaw(411775);
     public static readonly Fixed32 Deg2Rad = Fixed32.FromRaw(1144);
-    public static readonly Fixed32 Rad2Deg = Fixed32.FromRaw(3754936);
 
     public static Fixed32 Abs(Fixed32 aValue) { return aValue.RawValue < 0 ? -aValue : aValue; }
 
@@ -15,7 +14,6 @@ public static class FixedMath
     public static Fixed32 Sign(Fixed32 aValue) { return aValue.RawValue < 0 ? -1 : 1; }
 
     public static Fixed32 Max(Fixed32 a, Fixed32 b) { return a > b ? a : b; }
-    public static Fixed32 Min(Fixed32 a, Fixed32 b) { return a < b ? a : b; }
 
     public static Fixed32 Clamp(Fixed32 aValue, Fixed32 aMin, Fixed32 aMax)
     {

@@ -24,8 +24,6 @@ public struct FixedVector2 : IEquatable<FixedVector2>
     public Fixed32 magnitude { get { return FixedMath.Sqrt(sqrMagnitude); } }
     public FixedVector2 normalized { get { return Normalize(this); } }
 
-    public void Normalize() { this = Normalize(this); }
-
     public static FixedVector2 Normalize(FixedVector2 aVector)
     {
         Fixed32 length = aVector.magnitude;
