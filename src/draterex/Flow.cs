@@ -341,7 +341,7 @@ namespace draterex
 				return;
 			int seed = Slot.getSeed(refSlot), flags = 0;
 			for (int i = 0; i < Player.list.length; i++)
-				if (Slot.isActive(i) && Slot.getSeed(i) != seed)
+				if (Slot.isActive(i) && !leaving.Contains(i) && Slot.getSeed(i) != seed)
 					flags |= 1 << (i & 31);
 			if (flags != 0 && !desynced)
 			{

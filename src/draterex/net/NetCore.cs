@@ -43,10 +43,10 @@ namespace draterex.net
 			pending = ArrayList._new<object>();
 		}
 
-		/// <summary>Drops every link and closes the sockets opened here (the hub's stays).</summary>
+		/// <summary>Leaves every link (telling it) and closes the sockets opened here (the hub's stays).</summary>
 		public static void reset()
 		{
-			Link.clear(false);
+			Link.clear(true);
 			for (int i = 0; i < pending.length; i++)
 				((NetLink) pending[i]).destroy(false);
 			pending.splice(0, pending.length);
