@@ -131,9 +131,9 @@ public class EditorRemoveModule : State
 			levelWriter = new StreamWriter (Application.dataPath + "/Resources/" + data.filePath + data.fileName + ".txt");
 			levelWriter.Write (newLevelList);
 			levelWriter.Close ();
-		} else if (data.listType == EditorSharedData.ListType.IntroList) {
+		} else if (data.listType == EditorSharedData.ListType.ModuleList) {
 			string[] lines = data.listFile.text.Split ('\n');
-			// Intro list layout: lines 2 to 15 hold fourteen counts, and module records of three
+			// Module list layout: lines 2 to 15 hold fourteen counts, and module records of three
 			// lines each start at line 16.
 			int[] moduleCount = new int[] { int.Parse (lines [2]), int.Parse (lines [3]), int.Parse (lines [4]), int.Parse (lines [5]), int.Parse (lines [6]), int.Parse (lines [7]), int.Parse (lines [8]), int.Parse (lines [9]), int.Parse (lines [10]), int.Parse (lines [11]), int.Parse (lines [12]), int.Parse (lines [13]), int.Parse (lines [14]), int.Parse (lines [15]) };
 			List<string> moduleLines = new List<string> ();
@@ -242,7 +242,7 @@ public class EditorRemoveModule : State
 		if (data.listType == EditorSharedData.ListType.ObstacleList) {
 			listCharsToSkip = 2;
 			typeMultiplier = 3;
-		} else if (data.listType == EditorSharedData.ListType.IntroList) {
+		} else if (data.listType == EditorSharedData.ListType.ModuleList) {
 			listCharsToSkip = 16;
 			typeMultiplier = 3;
 		} else if (data.listType == EditorSharedData.ListType.StaticLevelList) {
