@@ -54,8 +54,11 @@ public class NameGenerator : MonoBehaviour
 
         string[] nameArray = this.allNames[aPlayerSex];
 
-        // Rerolls until an unused name comes up, so this never returns once every name of that sex
-        // has been used.
+        // Once every name of that sex is used, they are all free again; then it rerolls until an
+        // unused name comes up.
+        if (Array.TrueForAll(nameArray, n => this.usedNames.Contains(n)))
+            this.usedNames.ExceptWith(nameArray);
+
         do
         {
             name = nameArray[NetRandom.Range(0, nameArray.Length)];
