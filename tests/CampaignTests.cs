@@ -1,0 +1,154 @@
+using System.Collections.Generic;
+using HiveJump.Campaign;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace HiveJump.Campaign.Tests
+{
+using HiveJump.Campaign.States;
+
+    public class CampaignTests : EngineTest
+    {
+        GameInfoManager game;
+        PlayerDescription host;
+        CampaignInfo info;
+        CampaignNode fort, hive, empty;
+
+        /// <summary>The boot object, a host profile and a three-node map: a fort next to a hive and to open ground.</summary>
+        void Build(int level, int goo)
+        {
+            GameObject boot = new GameObject("Boot");
+            game = boot.AddComponent<GameInfoManager>();
+            Set(game, "dialogueUI", boot.AddComponent<DialogueUI>());
+            boot.AddComponent<SteamAchievements>();
+            host = new PlayerDescription(0, new NetPlayer(0, Rewired.ReInput.players.GetPlayer(0)));
+            host.Profile = new ProfileData("Ann");
+            host.Profile.Goo = goo;
+            host.Profile.campaignResults = new CampaignResults();
+            game.GameSettings = new GameSettingsData();
+            game.SetPlayerDescription(host);
+
+            fort = Node(1, Faction.Human);
+            hive = Node(2, Faction.Alien);
+            hive.nodeData.hiveLevel = 2;
+            hive.nodeData.hasQueen = true;
+            empty = Node(3, Faction.Unoccupied);
+            fort.connectedNodes.Add(hive);
+            fort.connectedNodes.Add(empty);
+            info = new GameObject("Campaign").AddComponent<CampaignInfo>();
+            info.campaignLevel = level;
+        }
+
+        static CampaignNode Node(int id, Faction faction)
+        {
+            CampaignNode node = new GameObject("Node" + id).AddComponent<CampaignNode>();
+            node.nodeData.nodeId = id;
+            node.nodeData.faction = faction;
+            return node;
+        }
+
+        StateMachine Map(out CampaignStart start, out CampaignPlayerTurn turn)
+        {
+            GameObject go = new GameObject("CampaignStates");
+            go.SetActive(false);
+            StateMachine machine = go.AddComponent<StateMachine>();
+            CampaignInitialization init = go.AddComponent<CampaignInitialization>();
+            init.campaignInfo = info;
+            start = go.AddComponent<CampaignStart>();
+            start.cutsceneBackground = new GameObject("Cutscene");
+            start.cursor = new GameObject("Cursor");
+            GameObject fade = new GameObject("Fade");
+            fade.AddComponent<CanvasGroup>();
+            start.fadeUI = fade.AddComponent<FadeUI>();
+            turn = go.AddComponent<CampaignPlayerTurn>();
+            Transitions(init, "Finished", "CampaignStart");
+            Transitions(start, "Finished", "CampaignPlayerTurn");
+            Transitions(turn);
+            StateList(machine, init, init, start, turn);
+            go.SetActive(true);
+            return machine;
+        }
+
+        [Fact]
+        public void StartPlaysIntroOnceUnlocksCodexAndTheTurnSaves()
+        {
+            Build(1, 1000);
+            StateMachine machine = Map(out CampaignStart start, out CampaignPlayerTurn turn);
+            EngineHost.RunFrame();
+
+            Assert.Same(start, machine.CurrentState);
+            Assert.True(host.Profile.campaignResults.campaignDialogueViewed[0]);
+            Assert.True(start.cutsceneBackground.activeSelf);
+            Assert.Equal("Fort Alpha", fort.nodeData.baseName);
+
+            Dialoguer.ContinueDialogue();
+            Assert.True(EngineHost.RunUntil(() => machine.CurrentState == turn, 600));
+            Assert.False(start.cutsceneBackground.activeSelf);
+
+            // The player turn saved the campaign into the profile and wrote the profile file.
+            Assert.True(host.Profile.campaignData.validData);
+            Assert.Equal(1, host.Profile.campaignData.campaignLevel);
+            Assert.Equal(3, host.Profile.campaignData.nodeData.Count);
+            Assert.True(SaveLoadUtilities.DoesFileExist("Ann", DATA_TYPE.profile));
+        }
+
+        [Fact]
+        public void SavedCampaignIsRestoredNodeByNode()
+        {
+            Build(2, 0);
+            host.Profile.campaignResults.campaignDialogueViewed[1] = true;
+            host.Profile.campaignData = new HiveJump.Campaign.CampaignData { validData = true, campaignLevel = 2, bombardments = 4 };
+            host.Profile.campaignData.nodeData.Add(new CampaignNodeData { nodeId = 3, faction = Faction.Human, troopCount = 77 });
+            StateMachine machine = Map(out CampaignStart start, out CampaignPlayerTurn turn);
+            EngineHost.RunFrames(2);
+
+            Assert.Same(turn, machine.CurrentState);
+            Assert.Equal(4, info.bombardments);
+            Assert.Equal(Faction.Human, empty.nodeData.faction);
+            Assert.Equal(77, empty.nodeData.troopCount);
+        }
+
+        static T Pane<T>() where T : MonoBehaviour
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            T pane = go.AddComponent<T>();
+            foreach (System.Reflection.FieldInfo f in typeof(T).GetFields())
+            {
+                if (f.FieldType == typeof(Button)) f.SetValue(pane, new GameObject(f.Name).AddComponent<Button>());
+                if (f.FieldType == typeof(Text)) f.SetValue(pane, new GameObject(f.Name).AddComponent<Text>());
+            }
+            return pane;
+        }
+
+        [Fact]
+        public void NodeActionsSpendTheirGooAndTooLittleGooRefuses()
+        {
+            Build(1, 9000);
+            HumanInfoPane human = Pane<HumanInfoPane>();
+            human.ActivatePane(fort);
+            human.OnReinforcePointerClick();
+            human.OnTrapPointerClick();
+            human.OnMechPointerClick();
+            Assert.Equal(200, fort.nodeData.troopCount);
+            Assert.True(fort.nodeData.isTrapped && fort.nodeData.isMechOnline);
+            Assert.Equal(1500, info.Goo);
+
+            AlienInfoPane alien = Pane<AlienInfoPane>();
+            alien.ActivatePane(hive);
+            alien.OnScanPointerClick();
+            Assert.True(hive.nodeData.scanned);
+            Assert.Equal("Depth: 9", alien.depthText.text);
+            Assert.Equal(1000, info.Goo);
+            Assert.False(alien.bombardButton.interactable);
+
+            UnoccupiedInfoPane open = Pane<UnoccupiedInfoPane>();
+            open.ActivatePane(empty);
+            open.OnReconPointerClick();
+            Assert.True(empty.nodeData.connectionsKnown);
+            Assert.Equal(500, info.Goo);
+            Assert.False(open.quickBuildButton.interactable);
+            Assert.Equal(8500, info.gooSpent);
+        }
+    }
+}
