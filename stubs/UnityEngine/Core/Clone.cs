@@ -60,12 +60,8 @@ namespace UnityEngine
             }
         }
 
-        // [Serializable] on the class or a base class (the game relies on derived classes of a [Serializable] base being kept).
-        static bool HasSerializable(Type t)
-        {
-            for (; t != null && t != typeof(object); t = t.BaseType) if ((t.Attributes & TypeAttributes.Serializable) != 0) return true;
-            return false;
-        }
+        // [Serializable] on the class itself, as the engine asks (a derived class without it, e.g. GlobalStats, is not kept).
+        static bool HasSerializable(Type t) { return (t.Attributes & TypeAttributes.Serializable) != 0; }
 
         internal static bool IsSerializable(Type t, bool engine)
         {

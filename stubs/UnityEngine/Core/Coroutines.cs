@@ -143,7 +143,8 @@ namespace UnityEngine
                 bool moved;
                 try { moved = top.MoveNext(); }
                 catch (Exception e) { Debug.LogException(e, mb); Finish(co, false); return; }
-                if (co.Done) return;
+                // Stopped during this step (its object deactivated): one that ended here still resumes its waiters.
+                if (co.Done) { if (!moved && co.Stack.Count == 1) Finish(co, true); return; }
                 if (!moved) { co.Stack.Pop(); if (co.Stack.Count == 0) { Finish(co, true); return; } continue; }
                 var v = top.Current;
                 if (v is IEnumerator ie && !(v is CustomYieldInstruction)) { co.Stack.Push(ie); continue; }
