@@ -363,7 +363,7 @@ public class NetControllerImpl : NetController {
 				if(textmsg[0] != '/') {
 					FiniteSingleton<ChatController>.Instance.AddMessage(textmsg, i);
 				} else {
-					FiniteSingleton<ChatController>.Instance.RunCommand(i, textmsg);
+					FiniteSingleton<ChatController>.Instance?.RunCommand(i, textmsg);
 				}
 			}
 

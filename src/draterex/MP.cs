@@ -43,9 +43,9 @@ namespace draterex
 		/// </summary>
 		public static bool chatting = false;
 
-		public static string hubURL = "203.0.113.10";
+		public static string hubURL = Environment.GetEnvironmentVariable("HUB_URL") ?? "203.0.113.10";
 
-		public static int hubPort = 5394;
+		public static int hubPort = int.Parse(Environment.GetEnvironmentVariable("HUB_PORT") ?? "5394");
 
 		public static int screenWidth = 1024;
 

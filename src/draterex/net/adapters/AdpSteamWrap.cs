@@ -8,7 +8,7 @@ namespace draterex.net.adapters
 	{
 		public override object host(int port, int capacity)
 		{
-			return base.host(port < 1024 ? MP.hubPort : port, capacity);
+			return base.host(port < 1024 ? 5394 : port, capacity);
 		}
 	}
 }
