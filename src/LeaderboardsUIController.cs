@@ -522,6 +522,7 @@ public class LeaderboardsUIController : BaseUIController {
     public void Close() {
         EnablePlayerInput(true);
         DisplayUI = false;
+        opened = false;
         if (closingCallback != null) {
             closingCallback();
         }
