@@ -454,7 +454,7 @@ namespace draterex
 							}
 						}
 					}
-					else if (((int)((Sys.time() - MpTools.haxeTimeOffset) * 1000) - MpTools.timeOffset) <= Hub.searchRefreshAt)
+					else if (((int)((Sys.time() - MpTools.haxeTimeOffset) * 1000) - MpTools.timeOffset) >= Hub.searchRefreshAt)
 					{
 						Hub.searchRefreshAt = (now + 3000);
 						global::draterex.Hub.searchRefreshTries++;
@@ -466,7 +466,7 @@ namespace draterex
 						}
 						else
 						{
-							Hub.refreshEntries();
+							Hub.refreshEntries(); loading = true;
 						}
 					}
 				}

@@ -184,7 +184,10 @@ namespace draterex.net
 			if (link != null)
 				link.container = NetLink.CTR_CURRENT;
 			else if (Hub.link != null && Hub.link.@is(socket, url, port))
+			{
 				link = Hub.link;
+				link.container = NetLink.CTR_HUB;
+			}
 			else
 			{
 				for (int i = 0; i < pending.length && link == null; i++)
