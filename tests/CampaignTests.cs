@@ -20,6 +20,7 @@ using HiveJump.Campaign.States;
         {
             GameObject boot = new GameObject("Boot");
             game = boot.AddComponent<GameInfoManager>();
+            boot.AddComponent<MenuHighlight>();
             Set(game, "dialogueUI", boot.AddComponent<DialogueUI>());
             boot.AddComponent<SteamAchievements>();
             host = new PlayerDescription(0, new NetPlayer(0, Rewired.ReInput.players.GetPlayer(0)));
@@ -27,6 +28,10 @@ using HiveJump.Campaign.States;
             host.Profile.Goo = goo;
             host.Profile.campaignResults = new CampaignResults();
             game.GameSettings = new GameSettingsData();
+            GameObject camera = EngineHost.NewPrefab("MainCamera");
+            camera.AddComponent<Camera>();
+            Set(game, "mainCameraPrefab", camera);
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             game.SetPlayerDescription(host);
 
             fort = Node(1, Faction.Human);
@@ -62,6 +67,7 @@ using HiveJump.Campaign.States;
             fade.AddComponent<CanvasGroup>();
             start.fadeUI = fade.AddComponent<FadeUI>();
             turn = go.AddComponent<CampaignPlayerTurn>();
+            turn.cursor = new GameObject("Cursor");
             Transitions(init, "Finished", "CampaignStart");
             Transitions(start, "Finished", "CampaignPlayerTurn");
             Transitions(turn);
@@ -150,5 +156,83 @@ using HiveJump.Campaign.States;
             Assert.False(open.quickBuildButton.interactable);
             Assert.Equal(8500, info.gooSpent);
         }
+
+            [Fact]
+            public void HiveJumpIsRecordedAndASuccessfulReturnTurnsTheNodeHuman()
+            {
+                Build(1, 0);
+                GameObject fade = new GameObject("UniversalFade");
+                fade.AddComponent<CanvasGroup>();
+                Set(game, "universalFadeUI", fade.AddComponent<FadeUI>());
+                info.JumpHive(hive);
+    
+                Assert.True(host.Profile.campaignData.wasHiveJumped);
+                Assert.Equal(2, host.Profile.campaignData.jumpedHiveId);
+                Assert.True(HiveManager.Instance.JumpStarted);
+                Assert.Equal(9, HiveManager.Instance.HiveDepth);
+                Assert.True(HiveManager.Instance.HasQueen);
+                Assert.Equal(GAME_TYPE.Campaign, game.GameType);
+                Assert.True(game.IsLoading);
+    
+                // Back from the hive, won: the map applies the jump.
+                EngineHost.Reset();
+                HiveJump.Campaign.CampaignData saved = host.Profile.campaignData;
+                Build(1, 0);
+                host.Profile.campaignData = saved;
+                host.Profile.campaignResults.campaignDialogueViewed[0] = true;
+                HiveManager.Instance.JumpStarted = true;
+                HiveManager.Instance.JumpSuccess = true;
+                StateMachine machine = Map(out CampaignStart start, out CampaignPlayerTurn turn);
+                Assert.True(EngineHost.RunUntil(() => machine.CurrentState == turn, 400));
+    
+                Assert.Equal(1, info.hivesCleared);
+                Assert.Equal(1, info.queensEliminated);
+                Assert.True(info.attackedThisTurn);
+                Assert.Equal(Faction.Human, hive.nodeData.faction);
+                Assert.Equal(info.troopsFromHiveJump, hive.nodeData.troopCount);
+            }
+    
+            [Fact]
+            public void VictoryWhenNoAlienQueenIsLeft()
+            {
+                Build(2, 0);
+                host.Profile.campaignResults.campaignDialogueViewed[1] = true;
+                hive.nodeData.hasQueen = false;
+                GameObject go = new GameObject("CampaignStates");
+                go.SetActive(false);
+                StateMachine machine = go.AddComponent<StateMachine>();
+                CampaignPlayerTurn turn = go.AddComponent<CampaignPlayerTurn>();
+                turn.cursor = new GameObject("Cursor");
+            CampaignVictory victory = go.AddComponent<CampaignVictory>();
+                GameObject card = new GameObject("ReportCard");
+                card.SetActive(false);
+            Menu menu = card.AddComponent<Menu>();
+            Set(menu, "container", new GameObject("Container"));
+            GameObject continueButton = new GameObject("Continue");
+            Button button = continueButton.AddComponent<Button>();
+            button.image = continueButton.AddComponent<Image>();
+            new GameObject("Label").AddComponent<Text>().transform.SetParent(continueButton.transform);
+            Set(menu, "buttons", new[] { button });
+            card.SetActive(true);
+                victory.reportCard = card.AddComponent<CampaignReportCard>();
+                victory.reportCard.statisticsText = card.AddComponent<Text>();
+                GameObject result = new GameObject("Result");
+                result.AddComponent<Animator>();
+                new GameObject("Label").AddComponent<Text>().transform.SetParent(result.transform);
+                victory.screenResult = result.AddComponent<AlienAttackScreenResult>();
+                GameObject fade = new GameObject("Fade");
+                fade.AddComponent<CanvasGroup>();
+                victory.fadeUI = fade.AddComponent<FadeUI>();
+                Transitions(turn, "HumansWin", "CampaignVictory");
+                Transitions(victory);
+                StateList(machine, turn, turn, victory);
+                host.Profile.campaignData = new HiveJump.Campaign.CampaignData { validData = true, campaignLevel = 2 };
+                go.SetActive(true);
+    
+                Assert.True(EngineHost.RunUntil(() => victory.reportCard.statisticsText.text.Contains("Queens eliminated"), 600));
+                Assert.True(host.Profile.campaignResults.campaignMediumCompleted);
+                Assert.False(host.Profile.campaignData.validData);
+                Assert.Contains("\"campaignMediumCompleted\":true", System.IO.File.ReadAllText(System.IO.Path.Combine(SaveDir, "Profiles", "Ann.json")));
+            }
     }
 }
