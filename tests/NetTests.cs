@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Runtime.Loader;
 using System.Threading;
 using draterex;
-using draterex.net;
 using HubStandIn;
 using Rewired;
 using UnityEngine;
