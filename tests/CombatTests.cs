@@ -1,5 +1,6 @@
 using System;
 using Rewired;
+using UnityEngine.UI;
 using UnityEngine;
 using Xunit;
 
@@ -32,6 +33,11 @@ public class CombatTests : EngineTest
         GameObject levelObject = new GameObject("Level");
         levelObject.AddComponent<StateMachine>().enabled = false;
         level = levelObject.AddComponent<InitLevelSharedData>();
+        NameGenerator names = levelObject.AddComponent<NameGenerator>();
+        foreach (string sex in new[] { "female", "male", "unisex", "robot" })
+            Set(names, sex + "NamesPath", "Names/" + sex);
+        names.InitializeNamesList();
+        Set(level, "nameGenerator", names);
         HiveManager.Instance.Clear();
         HiveManager.Instance.Initialize(levelObject.AddComponent<InitLevel>(), null);
     }
@@ -97,6 +103,134 @@ public class CombatTests : EngineTest
         return pd;
     }
 
+    /// <summary>The rest of the player prefab (health, stats, weapons, utility, goo) and its HUD, joined as InitLevel's InitializePlayerUI does.</summary>
+    PlayerDescription FullPlayer(Vector3 at)
+    {
+        PlayerDescription pd = Player(at);
+        GameObject go = pd.Player;
+        go.tag = "Player";
+        pd.palette = Child(go, "Palette").AddComponent<PlayerPalette>();
+        go.AddComponent<Health>();
+        go.AddComponent<PlayerStats>();
+        go.AddComponent<GooManager>();
+        go.AddComponent<UtilityManager>();
+        InputWeaponManager weapons = go.AddComponent<InputWeaponManager>();
+        weapons.enabled = false;
+        weapons.weaponAnimator = Child(go, "Weapon").AddComponent<Animator>();
+        weapons.weaponParent = weapons.weaponAnimator.gameObject;
+        weapons.torsoObject = Child(go, "TorsoAnchor");
+        weapons.numOfShootSprites = 5;
+        Set(weapons, "bodyAnimator", pd.PlayerSharedData.MasterAnimator.animators[1]);
+        Set(weapons, "jetpackAnchorObject", Child(go, "JetpackAnchor"));
+        Set(weapons, "laserSight", Child(go, "Laser").AddComponent<LineRenderer>());
+        pd.PlayerSharedData.Initialize(pd);
+
+        GameObject ui = new GameObject("PlayerUI");
+        ui.SetActive(false);
+        ui.AddComponent<Animator>();
+        PlayerUIController hud = ui.AddComponent<PlayerUIController>();
+        foreach (string f in new[] { "icon", "healthBar", "healthBarFrame", "overshieldBar", "backgroundFade", "backpackIcon" })
+            Set(hud, f, Child(ui, f).AddComponent<Image>());
+        foreach (string f in new[] { "nameTextField", "gooTextField", "bombTextField", "incomingTextField", "incomingCountdown", "reinforcementTextField" })
+            Set(hud, f, Child(ui, f).AddComponent<Text>());
+        foreach (string f in new[] { "healthSlider", "shieldSlider", "overheatSlider", "utilitySlider" })
+            Set(hud, f, Child(ui, f).AddComponent<Slider>());
+        Set(hud, "OptionalElements", new[] { Child(ui, "Utility") });
+        hud.Initialize(pd, true);
+        return pd;
+    }
+
+    /// <summary>InitLevel.InitializeWeapon's steps: the pattern from the supplier, its bullet pool, the thrown weapon and its bomb pool.</summary>
+    static void Arm(PlayerDescription pd, WeaponSupplier supplier)
+    {
+        InputWeaponManager weapons = pd.PlayerSharedData.WeaponManager;
+        weapons.Initialize();
+        GameObject pattern = (GameObject)UnityEngine.Object.Instantiate(supplier.GetPatternPrefab(WeaponSupplier.eWeaponTypes.PulseRifleLevel1));
+        pattern.GetComponent<Weapon>().SetBulletType(supplier.GetBulletPool(WeaponSupplier.eWeaponTypes.PulseRifleLevel1));
+        GameObject thrown = (GameObject)UnityEngine.Object.Instantiate(supplier.GetPatternPrefab(WeaponSupplier.eWeaponTypes.Thrown));
+        thrown.GetComponent<LaunchThrownWeapon>().Initialize(weapons.PlayerUI, 0, 0);
+        weapons.SwapWeapons(pattern);
+        weapons.SwapThrownWeapons(thrown);
+        weapons.SwapThrownWeaponsAmmoType(supplier.GetBombPool(WeaponSupplier.eBombTypes.Standard), supplier.GetBombData("Standard"));
+        weapons.enabled = true;
+        weapons.EnableWeapon(true);
+    }
+
+    /// <summary>The level's weapon supplier with the pulse rifle, the standard bomb and their explosions, as its tables would hold them.</summary>
+    static WeaponSupplier Supplier(out Explosion bombBlast)
+    {
+        GameObject bullet = EngineHost.NewPrefab("PulseBullet");
+        bullet.AddComponent<Rigidbody2DExtended>().CollisionLayers = LayerMask.GetMask("Ground");
+        PulseRifleProjectile shot = bullet.AddComponent<PulseRifleProjectile>();
+        shot.poolSize = 5;
+        Set(shot, "timeToDestroy", 5f);
+        Set(shot, "effectLength", 5f);
+        Set(shot, "mySprite", bullet.AddComponent<SpriteRenderer>());
+        Set(shot, "collisionParticle", bullet.AddComponent<ParticleSystem>());
+
+        GameObject rifle = EngineHost.NewPrefab("PulseRifle");
+        PulseRifle gun = rifle.AddComponent<PulseRifle>();
+        gun.mainPivot = Child(rifle, "Pivot");
+        gun.aimObjects = new GameObject[12];
+        for (int i = 0; i < 12; i++) gun.aimObjects[i] = Child(rifle, "Aim" + i);
+        Set(gun, "muzzleFlashObjects", new GameObject[0]);
+        Set(gun, "fireRate", 0.1f);
+        Set(gun, "force", 600f);
+        Set(gun, "accuracy", 0f);
+        Set(gun, "explodeModulo", 1000);
+        gun.doesOverheat = true;
+        gun.overheatRate = 600;
+        gun.recoveryRate = 100;
+        gun.overheatRecoveryAmount = 20;
+
+        GameObject blast = EngineHost.NewPrefab("BombBlast");
+        bombBlast = blast.AddComponent<Explosion>();
+        bombBlast.poolSize = 2;
+        Set(bombBlast, "timeToDestroy", 1f);
+        Set(bombBlast, "bombRadius", 3f);
+        Set(bombBlast, "damage", 40);
+        Set(bombBlast, "damageLayers", (LayerMask)LayerMask.GetMask("Default"));
+        GameObject bomb = EngineHost.NewPrefab("Bomb");
+        bomb.AddComponent<Rigidbody2DExtended>().CollisionLayers = LayerMask.GetMask("Ground");
+        LaunchThrownWeaponProjectile grenade = bomb.AddComponent<LaunchThrownWeaponProjectile>();
+        grenade.poolSize = 2;
+        Set(grenade, "timeToDestroy", 10f);
+        Set(grenade, "fuseTime", 1f);
+        Set(grenade, "explosion", bombBlast);
+        Set(grenade, "mySprite", bomb.AddComponent<SpriteRenderer>());
+        GameObject thrower = EngineHost.NewPrefab("Thrown");
+        thrower.AddComponent<LaunchThrownWeapon>().linearForce = 60;
+
+        GameObject go = new GameObject("WeaponSupplier");
+        go.SetActive(false);
+        WeaponSupplier supplier = go.AddComponent<WeaponSupplier>();
+        WeaponTypeHashTable patterns = new WeaponTypeHashTable(), bullets = new WeaponTypeHashTable();
+        patterns.keyList.Add(WeaponSupplier.eWeaponTypes.PulseRifleLevel1); patterns.valueList.Add(rifle);
+        patterns.keyList.Add(WeaponSupplier.eWeaponTypes.Thrown); patterns.valueList.Add(thrower);
+        bullets.keyList.Add(WeaponSupplier.eWeaponTypes.PulseRifleLevel1); bullets.valueList.Add(bullet);
+        BombTypeHashTable bombs = new BombTypeHashTable();
+        bombs.keyList.Add(WeaponSupplier.eBombTypes.Standard); bombs.valueList.Add(grenade);
+        ExplosionTypeHashTable blasts = new ExplosionTypeHashTable();
+        blasts.keyList.Add(WeaponSupplier.eExplosionTypes.Pulse); blasts.valueList.Add(bombBlast);
+        Set(supplier, "allPatterns", patterns);
+        Set(supplier, "allBulletTypes", bullets);
+        Set(supplier, "allBombTypes", bombs);
+        Set(supplier, "allExplosionTypes", blasts);
+        go.SetActive(true);
+        return supplier;
+    }
+
+    /// <summary>An enemy body: collider on its layer, Health and a state machine that only waits for "Died".</summary>
+    static Health Target(string name, Vector3 at, int hp, string layer = "Default")
+    {
+        GameObject go = Block(name, at.x, at.y, 1, 1, layer);
+        go.tag = "Enemy";
+        Health health = go.AddComponent<Health>();
+        health.maxHealth = hp;
+        health.spriteRenderers = new SpriteRenderer[0];
+        return health;
+    }
+
     static Rewired.Player Pad { get { return ReInput.players.GetPlayer(0); } }
 
     [Fact]
@@ -140,5 +274,42 @@ public class CombatTests : EngineTest
         Assert.True(player.position.x > 1f);
         EngineHost.RunFrames(120);
         Assert.InRange(player.position.x, 4.9f, 5.1f);
+    }
+
+    [Fact]
+    public void ShootLaunchesPooledShotsOverheatsCoolsAndGrenadesHurtTheirRadius()
+    {
+        Boot();
+        Block("Floor", 0, -0.5f, 40, 1);
+        PlayerDescription pd = FullPlayer(new Vector3(0, 1, 0));
+        WeaponSupplier supplier = Supplier(out Explosion blast);
+        Arm(pd, supplier);
+        Weapon rifle = pd.PlayerSharedData.WeaponManager.CurrentWeapon;
+        ObjectPool shots = supplier.GetBulletPool(WeaponSupplier.eWeaponTypes.PulseRifleLevel1);
+        EngineHost.RunFrame();
+
+        Pad.SetAxis("Aim Horizontal", 1);
+        Pad.SetButton("Fire", true);
+        EngineHost.RunFrames(10);
+        Assert.True(shots.GetPooledObjects().Count < 5);
+        PulseRifleProjectile shot = UnityEngine.Object.FindObjectOfType<PulseRifleProjectile>();
+        Assert.True(shot.transform.position.x > 1f);
+        Assert.Equal(1f, shot.transform.position.y, 1);
+        Assert.True(EngineHost.RunUntil(() => rifle.Overheated, 120));
+        Pad.SetButton("Fire", false);
+        Assert.True(EngineHost.RunUntil(() => !rifle.Overheated, 180));
+        Assert.True(rifle.CurrentHeat <= 20f);
+
+        Health near = Target("Near", new Vector3(3, 1, 0), 100), far = Target("Far", new Vector3(12, 1, 0), 100);
+        EngineHost.RunFrame();
+        int bombs = pd.PlayerSharedData.WeaponManager.GetBombAmmo();
+        Pad.SetButton("Throw", true);
+        EngineHost.RunFrame();
+        Pad.SetButton("Throw", false);
+        EngineHost.RunFrame();
+        Assert.Equal(bombs - 1, pd.PlayerSharedData.WeaponManager.GetBombAmmo());
+        Assert.True(EngineHost.RunUntil(() => near.health < 100, 120));
+        Assert.Equal(60, near.health);
+        Assert.Equal(100, far.health);
     }
 }
