@@ -43,7 +43,7 @@ namespace draterex
 		/// </summary>
 		public static bool chatting = false;
 
-		public static string hubURL = Environment.GetEnvironmentVariable("HUB_URL") ?? "203.0.113.10";
+		public static string hubURL = Environment.GetEnvironmentVariable("HUB_URL") ?? "127.0.0.1"; // the setting that points the released hub address (203.0.113.10) at this machine
 
 		public static int hubPort = int.Parse(Environment.GetEnvironmentVariable("HUB_PORT") ?? "5394");
 
