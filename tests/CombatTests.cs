@@ -312,4 +312,59 @@ public class CombatTests : EngineTest
         Assert.Equal(60, near.health);
         Assert.Equal(100, far.health);
     }
+
+    class Alive : State
+    {
+        public override System.Collections.Generic.List<string> SetupTransitionKeys() { return new System.Collections.Generic.List<string> { "Died" }; }
+    }
+
+    [Fact]
+    public void DamageAppliesReductionsWeakSpotAndShieldThenDeathCountsTheKillAndDropsLoot()
+    {
+        Boot();
+        PlayerDescription pd = FullPlayer(new Vector3(-5, 1, 0));
+        GameObject goo = EngineHost.NewPrefab("Goo");
+        goo.AddComponent<Rigidbody2DExtended>();
+        goo.AddComponent<PooledTimedDestroy>().poolSize = 3;
+        Set(goo.GetComponent<PooledTimedDestroy>(), "timeToDestroy", 100f);
+        LootManager loot = new GameObject("LootManager").AddComponent<LootManager>();
+        loot.gameObject.AddComponent<LootDropper>();
+        StringHashTable table = new StringHashTable();
+        table.keyList.Add("Goo"); table.valueList.Add(goo);
+        Set(loot, "lootTable", table);
+        loot.Initialize();
+
+        Health enemy = Target("Bug", new Vector3(0, 1, 0), 100);
+        GameObject body = enemy.gameObject;
+        body.SetActive(false);
+        body.AddComponent<MasterAnimator>().animators = new[] { body.AddComponent<Animator>() };
+        StateMachine machine = body.AddComponent<StateMachine>();
+        Alive alive = body.AddComponent<Alive>();
+        DeathState death = body.AddComponent<DeathState>();
+        LootAttribute drop = new LootAttribute();
+        Set(drop, "prefab", goo); Set(drop, "amount", 2);
+        Set(death, "dropsLoot", true); Set(death, "loot", drop);
+        Transitions(alive, "Died", "DeathState");
+        Transitions(death);
+        StateList(machine, alive, alive, death);
+        enemy.usesReductions = true;
+        enemy.fireReduction = 25;
+        body.SetActive(true);
+        EngineHost.RunFrame();
+
+        enemy.DoDamage(10, pd.Player, Health.DamageTYPE.fire);
+        Assert.Equal(92, enemy.health);
+        enemy.DoDamage(5, pd.Player, Health.DamageTYPE.fire, true);
+        Assert.Equal(72, enemy.health);
+        enemy.InitializeShield(30);
+        enemy.DoDamage(50, pd.Player, Health.DamageTYPE.fire, true);
+        Assert.Equal(72, enemy.health);
+        Assert.Equal(0f, enemy.ShieldCapacity);
+
+        enemy.DoDamage(200, pd.Player, Health.DamageTYPE.phys);
+        Assert.Same(death, machine.CurrentState);
+        Assert.True(enemy.isDead);
+        Assert.Equal(1, pd.Player.GetComponent<PlayerStats>().TotalKills);
+        Assert.Single(HiveManager.Instance.GetPool(goo).GetPooledObjects());
+    }
 }
