@@ -110,7 +110,7 @@ public class MissileLauncher : InputWeapon
         currentProjectile.transform.position = aPivot.transform.position;
         currentProjectile.SetDirection(aDirection);
         FixedVector2 launchDirection = ApplyOffsetToLaunch(aDirection, currentProjectile.gameObject);
-        currentProjectile.Launch(initialForce, launchDirection, transform.root.gameObject, transform.root.position);
+        currentProjectile.Launch(initialForce, (Vector3)launchDirection, transform.root.gameObject, transform.root.position);
     }
 
     private void SplitMissile()

@@ -138,7 +138,7 @@ public class MissileLauncherProjectile : Projectile {
         birdie.SetDirection(aDirection);
 
         FixedVector2 finalDirection = ApplyOffsetToLaunch(aDirection, aAdditionalOffset);
-        birdie.Launch((Fixed32)aInitialForce, finalDirection, shooter);
+        birdie.Launch(aInitialForce, (Vector3)finalDirection, shooter);
     }
 
     private FixedVector2 ApplyOffsetToLaunch(FixedVector2 aDirection, float aAdditionalOffset)
