@@ -70,7 +70,8 @@ namespace UnityEngine
             if (s_axes.TryGetValue(axisName, out var v)) return v;
             return axisName == "Mouse ScrollWheel" ? mouseScrollDelta.y * 0.1f : 0f;
         }
-        public static float GetAxisRaw(string axisName) { var v = GetAxis(axisName); return v > 0 ? Mathf.Ceil(v) : v < 0 ? Mathf.Floor(v) : 0f; }
+        // Axes are not smoothed here, so the raw value is the one the host set (analog for pad axes).
+        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
         public static bool anyKey { get { return s_frame.Count > 0; } }
         public static bool anyKeyDown { get { return s_frame.Any(id => !s_last.Contains(id)); } }
         public static string[] GetJoystickNames() { return new string[0]; }

@@ -17,13 +17,12 @@ namespace draterex.collections._Dictionary{
 		
 		
 		/// <summary>
-		/// TryGetValue overwrites result with default(V) on a miss, so the fallback v is never
-		/// returned.
+		/// Returns the fallback v when the key is absent.
 		/// </summary>
 		public static V get<K,V>(global::System.Collections.Generic.Dictionary<K,V> this1, K k, V v){
 
             V result = v;
-			this1.TryGetValue(k,out result);
+			if(!this1.TryGetValue(k,out result))result=v;
 			return global::haxe.lang.Runtime.genericCast<V>(result);
 		}
 		

@@ -435,6 +435,10 @@ namespace draterex.input.ast
 							op = 0;
 							continue;
 
+						case 47: // '/'
+							op = 1;
+							continue;
+
 						case 43: // '+'
 							op = 16;
 							continue;
@@ -542,7 +546,7 @@ namespace draterex.input.ast
 				{
 					int op = ops[index];
 					// Binary operators are folded in six passes by precedence level, the opcode's
-					// high nibble: level 0 holds * and %, 1 holds + and -, 2 holds the ordered
+					// high nibble: level 0 holds *, / and %, 1 holds + and -, 2 holds the ordered
 					// comparisons, 3 holds == and <>, 4 holds &&, 5 holds ||. Each pass scans left
 					// to right, so equal-precedence operators group from the left; for example
 					// "1-2-3" folds to (1-2)-3 = -4.
