@@ -70,12 +70,12 @@ public class LoadoutInitialize : State {
     
     CreateRoom();
     CreateJumperStations();
+    CreateBackground();
     
     foreach (PlayerDescription description in Singleton<GameInfoManager>.Instance.AllPlayerDescriptions) {
       AddExistingPlayer(description);
     }
     
-    CreateBackground();
     
     // When the loadout scene needs a completion event, the transition waits for that event instead
     // of firing at once.

@@ -68,6 +68,7 @@ public class LoadoutTests : EngineTest
         boot.AddComponent<SteamManager>();
         boot.AddComponent<SteamLeaderboards>();
         boot.AddComponent<SteamGameManager>();
+        boot.AddComponent<SteamAchievements>();
         boot.SetActive(true);
         SceneManager.sceneLoaded += AddContainer;
         AddContainer(SceneManager.GetActiveScene(), LoadSceneMode.Single);
@@ -89,6 +90,343 @@ public class LoadoutTests : EngineTest
         player.Profile = new ProfileData(profile);
         info.SetPlayerDescription(player);
         return player;
+    }
+
+    // ---- the Loadout scene ----
+    static Sprite NewSprite(string name)
+    {
+        Sprite sprite = Sprite.Create(new Texture2D(100, 100), new Rect(0, 0, 100, 100), new Vector2(0.5f, 0.5f));
+        sprite.name = name;
+        return sprite;
+    }
+
+    static GameObject Prefab(string name, params Type[] components)
+    {
+        GameObject go = EngineHost.NewPrefab(name);
+        foreach (Type t in components) go.AddComponent(t);
+        return go;
+    }
+
+    static GameObject RectGo(string name, GameObject parent, params Type[] components)
+    {
+        GameObject go = Go(name, parent);
+        go.AddComponent<RectTransform>();
+        foreach (Type t in components) go.AddComponent(t);
+        return go;
+    }
+
+    static Image[] Icons(GameObject parent)
+    {
+        return Enumerable.Range(0, 3).Select(i => { Image icon = Add<Image>("Option", parent); Go("Lock", icon.gameObject); return icon; }).ToArray();
+    }
+
+    static T[] MenuButtons<T>(GameObject main, params string[] names) where T : struct
+    {
+        return names.Select(n =>
+        {
+            Button b = Btn(n, main);
+            object button = new T();
+            Set(button, "name", n); Set(button, "background", b.image); Set(button, "menuButton", b); Set(button, "selectedBorder", Go("Border", b.gameObject));
+            return (T)button;
+        }).ToArray();
+    }
+
+    /// <summary>A store or customization dialog: main menu buttons, three picker sections found by name, the locked state.</summary>
+    static GameObject Dialog<TMode, TPick>(string name, GameObject station, OmniUIController omni, string[] sections, string[] buttons)
+        where TMode : State where TPick : State
+    {
+        GameObject d = Go(name, station, false);
+        d.AddComponent<Animator>();
+        StateMachine machine = d.AddComponent<StateMachine>();
+        GameObject main = Go("MainMenu", d);
+        main.AddComponent<CanvasGroup>();
+        TMode mode = d.AddComponent<TMode>();
+        Set(mode, "omniUI", omni); Set(mode, "menuDialog", main); Set(mode, "dialogCanvasGroup", d.AddComponent<CanvasGroup>());
+        GameObject picker = Go("Picker", d);
+        picker.AddComponent<CanvasGroup>();
+        foreach (string section in sections)
+        {
+            GameObject sec = RectGo(section, picker, typeof(CanvasGroup), typeof(Animator));
+            Btn("Left Arrow", sec); Btn("Right Arrow", sec);
+            Add<Animator>(section + "Select", picker);
+            GameObject unlock = Go("UnlockPanel", sec);
+            unlock.AddComponent<Animator>(); Add<Text>("Cost", unlock);
+            Add<Text>("Equipment Name", sec); Add<Text>("Equipment Detail", sec); Go("Equipment Input Prompt", sec);
+        }
+        TPick pick = d.AddComponent<TPick>();
+        Set(pick, "omniUI", omni);
+        BaseModeLocked locked = Set(d.AddComponent<BaseModeLocked>(), "omniUI", omni);
+        Transitions(mode, "ModeSelect", typeof(TPick).Name, "Lock", "BaseModeLocked");
+        Transitions(pick, "GoBack", typeof(TMode).Name);
+        Transitions(locked, "Unlock", typeof(TMode).Name);
+        StateList(machine, mode, mode, pick, locked);
+        if (mode is JumperModeSelect)
+        {
+            Set(mode, "menuButtons", MenuButtons<JumperModeSelect.MenuButton>(main, buttons));
+            Set(pick, "customizationDialog", picker);
+            Set(pick, "colorIcons", Icons(picker)); Set(pick, "insigniaIcons", Icons(picker)); Set(pick, "skinIcons", Icons(picker));
+            Set(pick, "lockTextField", Add<Text>("Locked", picker)); Set(pick, "lockDescriptionField", Add<Text>("Locked Detail", picker));
+        }
+        else
+        {
+            Set(mode, "menuButtons", MenuButtons<StoreModeSelect.MenuButton>(main, buttons));
+            Set(pick, "equipDialog", picker);
+            Set(pick, "weaponIcons", Icons(picker)); Set(pick, "bombIcons", Icons(picker)); Set(pick, "utilityIcons", Icons(picker));
+            GameObject upgrade = Go("Upgrade", picker);
+            upgrade.AddComponent<Animator>(); Add<Text>("Cost", upgrade);
+            Set(pick, "upgradePanel", new StoreEquipmentSelect.Panel(upgrade));
+        }
+        return d;
+    }
+
+    /// <summary>One jumper station: its state machine, omni UI with both dialogs, and its profile editor.</summary>
+    static GameObject StationPrefab(LoadoutSharedData shared)
+    {
+        GameObject st = EngineHost.NewPrefab("Station");
+        StateMachine machine = st.AddComponent<StateMachine>();
+        LoadoutUIController ui = st.AddComponent<LoadoutUIController>();
+        LoadoutJoin join = st.AddComponent<LoadoutJoin>();
+        join.joinTextBlock = Add<Text>("Press to join", st);
+        LoadoutProfileSelect profile = st.AddComponent<LoadoutProfileSelect>();
+        LoadoutJumperSelect jumper = Set(st.AddComponent<LoadoutJumperSelect>(), "loadoutSharedData", shared);
+        LoadoutEquipmentSelect equipment = st.AddComponent<LoadoutEquipmentSelect>();
+        LoadoutReady ready = st.AddComponent<LoadoutReady>();
+        Transitions(join, "Finished", "LoadoutProfileSelect");
+        Transitions(profile, "Finished", "LoadoutJumperSelect", "Back", "LoadoutJoin", "Reset", "LoadoutJoin");
+        Transitions(jumper, "Finished", "LoadoutEquipmentSelect", "Back", "LoadoutProfileSelect", "Reset", "LoadoutJoin");
+        Transitions(equipment, "Finished", "LoadoutReady", "Back", "LoadoutJumperSelect", "Reset", "LoadoutJoin");
+        Transitions(ready, "Back", "LoadoutEquipmentSelect", "Reset", "LoadoutJoin");
+        StateList(machine, join, join, profile, jumper, equipment, ready);
+
+        OmniUIController omni = st.AddComponent<OmniUIController>();
+        omni.background = Add<Image>("Background", st);
+        omni.banner = Add<Image>("Banner", st);
+        omni.banner.gameObject.AddComponent<Animator>();
+        omni.icon = Add<Image>("Icon", st);
+        omni.iconAnimator = omni.icon.gameObject.AddComponent<Animator>();
+        omni.profileNameField = Add<Text>("Name", st);
+        omni.bankTextField = Add<Text>("Bank", st);
+        GameObject customization = Dialog<JumperModeSelect, JumperCustomizationSelect>("Customization", st, omni, new[] { "Color", "Icon", "Skin" }, new[] { "Color Select", "Icon Select", "Skin Select", "Ready" });
+        Set(customization.GetComponent<JumperCustomizationSelect>(), "loadoutUI", ui);
+        omni.dialogs = new[] { customization, Dialog<StoreModeSelect, StoreEquipmentSelect>("Store", st, omni, new[] { "Weapon", "Bomb", "Utility" }, new[] { "Weapon Select", "Bomb Select", "Utility Select", "Ready" }) };
+
+        GameObject editor = Go("Profile Editor", st);
+        StateMachine editorMachine = editor.AddComponent<StateMachine>();
+        Set(ui, "profileEditorData", editor.AddComponent<ProfileEditorData>());
+        GameObject select = Go("Select", editor, false);
+        ProfileEditorIdle idle = editor.AddComponent<ProfileEditorIdle>();
+        idle.selectScreen = select;
+        idle.createScreen = Go("Create", editor, false);
+        ProfileEditorSelect list = editor.AddComponent<ProfileEditorSelect>();
+        Set(list, "selectScreen", select);
+        Set(list, "profileFields", Enumerable.Range(0, 3).Select(i => { Button b = Btn("Listing", select); Add<Animator>("Delete", b.gameObject); return b.gameObject; }).ToArray());
+        Set(list, "arrowUp", Btn("Up", select)); Set(list, "arrowDown", Btn("Down", select)); Set(list, "deletePrompt", Go("Delete Prompt", select));
+        Transitions(idle, "Open", "ProfileEditorSelect");
+        Transitions(list, "Close", "ProfileEditorIdle");
+        StateList(editorMachine, idle, idle, list);
+        return st;
+    }
+
+    static GameObject JumperPrefab()
+    {
+        GameObject j = Prefab("Jumper", typeof(BoxCollider2D), typeof(Phys2dCollision), typeof(Phys2dSharedData), typeof(Health), typeof(GooManager));
+        PlayerPaletteController palette = j.AddComponent<PlayerPaletteController>();
+        GameObject legs = Go("Jumper_Legs", j), torso = Go("Jumper_Torso", Go("TorsoAnchor", legs));
+        palette.legsSpriteRenderer = legs.AddComponent<SpriteRenderer>();
+        palette.legsAnimator = legs.AddComponent<Animator>();
+        palette.torsoSpriteRenderer = torso.AddComponent<SpriteRenderer>();
+        palette.torsoAnimator = torso.AddComponent<Animator>();
+        palette.playerIcon = Add<SpriteRenderer>("Indicator Icon", j);
+        palette.hoverRenderer = Add<ParticleSystemRenderer>("Hover", j);
+        palette.hoverRenderer.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+        j.AddComponent<MasterAnimator>().animators = new[] { palette.legsAnimator, palette.torsoAnimator };
+        InputWeaponManager weapons = j.AddComponent<InputWeaponManager>();
+        weapons.torsoObject = torso;
+        weapons.weaponAnimator = Add<Animator>("Weapon", torso);
+        weapons.enabled = false;
+        j.AddComponent<PlayerSharedData>();
+        return j;
+    }
+
+    static EquipmentData Item(string name, EQUIPMENT_TYPE type, bool owned, params int[] costThenDemoCost)
+    {
+        EquipmentData e = new EquipmentData { equipmentName = name, displayName = name, statKey = name.ToLower(), details = new[] { name }, equipmentType = type, icons = new EquipmentIcon() };
+        Set(e, "defaultUnlock", owned);
+        e.equipmentLevelData = Enumerable.Range(0, costThenDemoCost.Length / 2).Select(i => new EquipmentLevelData { level = i + 1, rank = i + 1, cost = costThenDemoCost[2 * i], demoCost = costThenDemoCost[2 * i + 1] }).ToArray();
+        return e;
+    }
+
+    static PlayerPalette Palette(GameObject parent, string name, Color color)
+    {
+        PlayerPalette p = Add<PlayerPalette>(name, parent);
+        p.primaryColor = color; p.highlightColor = color * 1.2f; p.lowlightColor = color * 0.5f;
+        p.colorIcon = NewSprite(name);
+        return p;
+    }
+
+    static Skin NewSkin(string name, uint dlc, params PlayerPalette[] palettes)
+    {
+        Skin skin = new Skin { name = name, statKey = name.ToLower(), icon = NewSprite(name), palettes = palettes };
+        LockEquipmentData lockData = new LockEquipmentData();
+        Set(lockData, "locked", dlc > 0); Set(lockData, "appId", dlc);
+        Set(skin, "lockData", lockData);
+        return skin;
+    }
+
+    static SkinSupplier.Insignia NewInsignia(string key)
+    {
+        SkinSupplier.Insignia insignia = new SkinSupplier.Insignia();
+        Set(insignia, "key", key); Set(insignia, "playerIcon", NewSprite(key)); Set(insignia, "loadoutIcon", NewSprite(key + " Large"));
+        Set(insignia, "lockData", new LockEquipmentData());
+        return insignia;
+    }
+
+    static Menu NewMenu(string name, GameObject parent)
+    {
+        Menu menu = Add<Menu>(name, parent);
+        Set(menu, "container", Go("Container", menu.gameObject, false));
+        Set(menu, "buttons", new[] { Btn("Button", menu.gameObject) });
+        return menu;
+    }
+
+    /// <summary>The Loadout scene as its scene data holds it: the lobby state machine, suppliers, scene UI and four stations.</summary>
+    protected LoadoutSharedData Lobby()
+    {
+        SceneManager.LoadScene("Loadout", LoadSceneMode.Additive);
+        EngineHost.RunFrame();
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName("Loadout"));
+        GameObject lobby = Go("Lobby", null, false);
+        StateMachine machine = lobby.AddComponent<StateMachine>();
+        LoadoutSharedData shared = lobby.AddComponent<LoadoutSharedData>();
+        LoadoutInitialize init = lobby.AddComponent<LoadoutInitialize>();
+        LoadoutLocal local = lobby.AddComponent<LoadoutLocal>();
+        Transitions(init, "Local", "LoadoutLocal");
+        StateList(machine, init, init, local);
+
+        WeaponSupplier weapons = Add<WeaponSupplier>("Weapons", lobby);
+        weapons.equipmentData = new System.Collections.Generic.List<EquipmentData> {
+            Item("Rifle", EQUIPMENT_TYPE.weapon, true, 0, 0, 100, 40, 200, 80), Item("Laser", EQUIPMENT_TYPE.weapon, false, 150, 60, 200, 20),
+            Item("Grenade", EQUIPMENT_TYPE.bomb, true, 0, 0), Item("Cluster", EQUIPMENT_TYPE.bomb, false, 80, 30) };
+        UtilitySupplier utilities = Add<UtilitySupplier>("Utilities", lobby);
+        utilities.equipmentData = new System.Collections.Generic.List<EquipmentData> { Item("Shield", EQUIPMENT_TYPE.utility, true, 0, 0), Item("Jetpack", EQUIPMENT_TYPE.utility, false, 120, 50) };
+        SkinSupplier skins = Add<SkinSupplier>("Skins", lobby);
+        GameObject palettes = Go("Palettes", lobby);
+        skins.skins = new[] {
+            NewSkin("Classic", 0, Palette(palettes, "Classic_Red", new Color(1, 0, 0, 1)), Palette(palettes, "Classic_Blue", new Color(0, 0, 1, 1))),
+            NewSkin("Robot", 999, Palette(palettes, "Robot_Grey", new Color(0.5f, 0.5f, 0.5f, 1))) };
+        skins.defaultPalette = skins.skins[0].palettes[0];
+        Set(skins, "insignias", new[] { NewInsignia("Star"), NewInsignia("Skull") });
+        skins.defaultIcon = skins.Insignias[0].PlayerIcon;
+        NameGenerator names = Add<NameGenerator>("Names", lobby);
+        foreach (string sex in new[] { "female", "male", "unisex", "robot" })
+            Set(names, sex + "NamesPath", "Names/" + sex);
+
+        LoadoutSceneUI sceneUI = Add<LoadoutSceneUI>("Scene UI", lobby);
+        CountdownTimerUI countdown = Add<CountdownTimerUI>("Countdown", sceneUI.gameObject);
+        Set(countdown, "countdownTextField", Add<Text>("Text", countdown.gameObject));
+        Set(countdown, "startingCountdown", 3);
+        countdown.gameObject.SetActive(false);
+        Set(sceneUI, "countdownTimerUI", countdown);
+        ChatController chat = Add<ChatController>("Chat", sceneUI.gameObject);
+        Set(chat, "chatInputField", Add<InputField>("Input", chat.gameObject));
+        Set(sceneUI, "chatUI", chat);
+        Set(sceneUI, "leaveMenu", NewMenu("Leave", sceneUI.gameObject));
+        Set(sceneUI, "modeSwitchMenu", NewMenu("Mode Switch", sceneUI.gameObject));
+
+        GameObject tile = Prefab("Tile", typeof(SpriteRenderer), typeof(BoxCollider2D));
+        tile.GetComponent<SpriteRenderer>().sprite = NewSprite("Tile");
+        GameObject door = Prefab("Exit Door");
+        Add<Animator>("Door", door); Add<Animator>("Light", door);
+        foreach (var f in new (string, GameObject)[] { ("borderTile", tile), ("floorTile", tile), ("jumperPrefab", JumperPrefab()), ("jumperPlatformPrefab", Prefab("Platform")),
+            ("doorOverlayPrefab", Prefab("Door Overlay", typeof(Animator))), ("doorUnderlayPrefab", Prefab("Door Underlay", typeof(Animator))), ("wallPrefab", Prefab("Wall")),
+            ("exitDoorPrefab", door), ("spaceBackgroundPrefab", Prefab("Space")) })
+            Set(init, f.Item1, f.Item2);
+
+        foreach (var f in new (string, object)[] { ("weaponSupplier", weapons), ("utilitySupplier", utilities), ("skinSupplier", skins), ("nameGenerator", names),
+            ("mainCanvas", Add<Canvas>("Canvas", lobby)), ("loadoutUI", sceneUI) })
+            Set(shared, f.Item1, f.Item2);
+        GameObject station = StationPrefab(shared);
+        Set(shared, "playerUI", Enumerable.Range(0, 4).Select(i => UnityEngine.Object.Instantiate(station).GetComponent<LoadoutUIController>()).ToArray());
+        lobby.SetActive(true);
+        EngineHost.RunFrames(20);
+        return shared;
+    }
+
+    /// <summary>Presses and releases one menu action on the given devices.</summary>
+    static void Press(string action, params int[] devices)
+    {
+        foreach (int d in devices) NetPlayer.Players[d].source.SetButton(action, true);
+        EngineHost.RunFrame();
+        foreach (int d in devices) NetPlayer.Players[d].source.SetButton(action, false);
+        EngineHost.RunFrames(2);
+    }
+
+    static void Choose(int button, params int[] devices)
+    {
+        for (int i = 0; i < button; i++) Press("mDown", devices);
+        Press("mAccept", devices);
+        EngineHost.RunFrames(20);
+    }
+
+    /// <summary>Joins a device and takes it to its station's store: guest profile, then ready in the customization menu.</summary>
+    static PlayerDescription ToStore(GameInfoManager info, int device)
+    {
+        Press("mAccept", device);
+        EngineHost.RunFrames(20);
+        Press("mAccept", device);
+        EngineHost.RunFrames(20);
+        Choose(3, device);
+        return info.GetPlayerDescription(NetPlayer.Players[device]);
+    }
+
+    /// <summary>The host comes from the main menu with a saved profile, as player 0 on device 0.</summary>
+    static PlayerDescription Host(GameInfoManager info)
+    {
+        PlayerDescription host = Join(info, 0, "Host");
+        SaveLoadUtilities.SaveProfile(host.Profile);
+        return host;
+    }
+
+    [Fact]
+    public void CouchPlayersJoinStepThroughTheStationsAndTheCountdownLoadsTheHive()
+    {
+        GameInfoManager info = Boot();
+        Host(info);
+        LoadoutSharedData lobby = Lobby();
+        Assert.IsType<LoadoutJumperSelect>(lobby.PlayerUI[0].StateMachine.CurrentState);
+
+        Press("mAccept", 3);
+        Press("mAccept", 1, 2, 4);
+        Assert.Equal(new[] { 0, 3, 1, 2 }, Enumerable.Range(0, 4).Select(n => info.GetPlayerDescriptionByPlayerNumber(n).InputDevice.index));
+        Assert.Null(info.GetPlayerDescription(NetPlayer.Players[4]));
+        EngineHost.RunFrames(20);
+        Assert.All(lobby.PlayerUI.Skip(1), ui => Assert.IsType<LoadoutProfileSelect>(ui.StateMachine.CurrentState));
+
+        // The first listing offers the free saved profiles, then Guest.
+        Press("mAccept", 1, 2, 3);
+        EngineHost.RunFrames(20);
+        Assert.Equal(new[] { "Guest 1", "Guest 2", "Guest 3", "Host" }, info.AllPlayerDescriptions.Select(p => p.Profile.name).OrderBy(n => n));
+        Assert.All(lobby.PlayerUI, ui => Assert.IsType<LoadoutJumperSelect>(ui.StateMachine.CurrentState));
+
+        int[] devices = { 0, 1, 2, 3 };
+        Choose(3, devices);
+        Assert.All(lobby.PlayerUI, ui => Assert.IsType<LoadoutEquipmentSelect>(ui.StateMachine.CurrentState));
+        Choose(3, devices);
+        Assert.All(lobby.PlayerUI, ui => Assert.IsType<LoadoutReady>(ui.StateMachine.CurrentState));
+        Assert.True(PlayerVotingManager.Instance.AllPlayersVoted());
+        EngineHost.RunFrames(5);
+        Assert.True(lobby.LoadoutUI.CountdownTimer.InProgress);
+
+        // Backing out withdraws the vote and stops the countdown; readying again restarts it.
+        Press("mBack", 2);
+        Assert.False(PlayerVotingManager.Instance.PlayerVoted(3));
+        Assert.IsType<LoadoutEquipmentSelect>(lobby.PlayerUI[3].StateMachine.CurrentState);
+        Assert.False(lobby.LoadoutUI.CountdownTimer.InProgress);
+        EngineHost.RunFrames(200);
+        Assert.Equal("Loadout", SceneManager.GetActiveScene().name);
+
+        Choose(3, 2);
+        Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "Hive", 600));
     }
 
     // ---- names ----
