@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using draterex;
 using draterex.input;
 using draterex.input.ast;
@@ -70,5 +72,80 @@ public class InputTests : EngineTest
         state = poll();
         Assert.True(state.getButton("jump"));
         Assert.Equal(0, state.getAxis("bad"));
+    }
+
+    static void StartGameController()
+    {
+        new GameObject("GameInfoManager").AddComponent<GameInfoManager>();
+        new GameObject("NetController").AddComponent<NetControllerImpl>();
+        EngineHost.RunFrame();
+    }
+
+    [Fact]
+    public void NetPlayersAnswerFromRewiredWhenNotOnline()
+    {
+        StartGameController();
+        Rewired.Player second = Rewired.ReInput.players.GetPlayer(1);
+        second.SetButton("Jump", true);
+        second.SetAxis("Move Horizontal", -0.5f);
+        EngineHost.RunFrame();
+
+        NetPlayer player = NetPlayer.Players[1];
+        Assert.False(NetPlayer.UseNet);
+        Assert.True(player.GetButton("Jump") && player.GetButtonDown("Jump"));
+        Assert.Equal(-0.5f, player.GetAxis("Move Horizontal"));
+        Assert.False(NetPlayer.Players[0].GetButton("Jump"));
+        EngineHost.RunFrame();
+        Assert.True(player.GetButton("Jump"));
+        Assert.False(player.GetButtonDown("Jump"));
+
+        InState polled = new InState(), other = new InState();
+        polled.poll(null, 1);
+        other.poll(null, 0);
+        Assert.True(polled.getButton("Jump"));
+        Assert.Equal(-0.5, polled.getAxis("Move Horizontal"));
+        Assert.False(other.getButton("Jump"));
+    }
+
+    static List<string> Frame()
+    {
+        var states = new List<string>();
+        for (int i = 0; i < Player.list.length; i++) states.Add(((Player)Player.list[i]).current.print());
+        return states;
+    }
+
+    [Fact]
+    public void ReplayPlaysBackTheRecordedStates()
+    {
+        StartGameController();
+        new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        NetControllerImpl.StartLocal();
+        Assert.True(MP.start());
+        EngineHost.RunFrame();
+        Assert.True(Flow.isActive);
+        string path = Path.Combine(SaveDir, "match.replay");
+        Assert.True(Replay.record(path));
+
+        var recorded = new List<List<string>>();
+        for (int f = 0; f < 4; f++)
+        {
+            Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", f % 2 == 0);
+            Rewired.ReInput.players.GetPlayer(3).SetAxis("Aim Vertical", f * 0.25f);
+            EngineHost.RunFrame();
+            recorded.Add(Frame());
+        }
+        Flow.reset();
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Jump", false);
+
+        Assert.Equal(string.Empty, Replay.play(draterex.Buffer.load(path)));
+        EngineHost.RunFrame();
+        var played = new List<List<string>>();
+        for (int f = 0; f < 4; f++)
+        {
+            EngineHost.RunFrame();
+            played.Add(Frame());
+        }
+        Assert.Equal(recorded, played);
+        Assert.NotEqual(recorded[0], recorded[1]);
     }
 }

@@ -210,6 +210,7 @@ namespace draterex.input{
             global::draterex.input.Replay.buffer = buf;
             global::draterex.input.Replay.isRecording = false;
             global::draterex.input.Replay.isPlaying = true;
+            global::draterex.input.Replay.isReading = true;
             // A negative port means local viewing: the delay is dropped and the match starts at
             // once. With a port, viewers may join and the start is left to the lobby.
             if (( port < 0 )) {
