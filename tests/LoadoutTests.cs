@@ -313,7 +313,7 @@ public class LoadoutTests : EngineTest
         GameObject palettes = Go("Palettes", lobby);
         skins.skins = new[] {
             NewSkin("Classic", 0, Palette(palettes, "Classic_Red", new Color(1, 0, 0, 1)), Palette(palettes, "Classic_Blue", new Color(0, 0, 1, 1))),
-            NewSkin("Robot", 999, Palette(palettes, "Robot_Grey", new Color(0.5f, 0.5f, 0.5f, 1))) };
+            NewSkin("Robot", 999, Palette(palettes, "Robot_Grey", new Color(0.5f, 0.5f, 0.5f, 1)), Palette(palettes, "Robot_Gold", new Color(1, 0.8f, 0, 1))) };
         skins.defaultPalette = skins.skins[0].palettes[0];
         Set(skins, "insignias", new[] { NewInsignia("Star"), NewInsignia("Skull") });
         skins.defaultIcon = skins.Insignias[0].PlayerIcon;
@@ -427,6 +427,89 @@ public class LoadoutTests : EngineTest
 
         Choose(3, 2);
         Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "Hive", 600));
+    }
+
+    [Fact]
+    public void StoreBuysTheNextLevelForGooAndEquipsIt()
+    {
+        GameInfoManager info = Boot();
+        Host(info);
+        Lobby();
+        Press("mAccept", 1);
+        EngineHost.RunFrames(20);
+        PlayerDescription player = info.GetPlayerDescription(NetPlayer.Players[1]);
+        Press("mAccept", 1);
+        EngineHost.RunFrames(20);
+        Choose(3, 1);
+        player.Profile.Goo = 130;
+        player.Player.GetComponent<GooManager>().SetDiscount(DISCOUNT_TYPE.weapon, 75);
+
+        Choose(0, 1);
+        Press("mRight", 1);
+        Press("mInteract", 1);
+        Assert.Equal(130 - 112, player.Profile.Goo);
+        Assert.Equal(1, player.Profile.FindEquipment("Laser").Level);
+        Assert.Equal("Laser", player.Profile.GetActiveEquipmentData(EQUIPMENT_TYPE.weapon).EquipmentName);
+
+        Press("mInteract", 1);
+        Assert.Equal(18, player.Profile.Goo);
+        Assert.Equal(1, player.Profile.FindEquipment("Laser").Level);
+
+        // The Starter challenge prices at demoCost.
+        info.GameType = GAME_TYPE.Challenge;
+        info.CurrentChallenge = NewChallenge("Daily", "", Challenge.DURATION.Daily, Challenge.TYPE.Starter);
+        Press("mInteract", 1);
+        Assert.Equal(18 - 15, player.Profile.Goo);
+        Assert.Equal(2, player.Profile.FindEquipment("Laser").Level);
+        info.GameType = GAME_TYPE.Arcade;
+
+        Press("mAccept", 1);
+        EngineHost.RunFrames(20);
+        Choose(3, 1);
+        ProfileData saved = SaveLoadUtilities.LoadProfile(player.Profile.name);
+        Assert.Equal(3, saved.Goo);
+        Assert.Equal("Laser", saved.GetActiveEquipmentData(EQUIPMENT_TYPE.weapon).EquipmentName);
+        Assert.Equal(2, saved.GetActiveEquipmentData(EQUIPMENT_TYPE.weapon).Level);
+    }
+
+    [Fact]
+    public void CustomizationWritesColourAndInsigniaKeepsDlcSkinsLockedAndBackRestores()
+    {
+        GameInfoManager info = Boot();
+        Host(info);
+        LoadoutSharedData lobby = Lobby();
+        Press("mAccept", 1);
+        EngineHost.RunFrames(20);
+        Press("mAccept", 1);
+        EngineHost.RunFrames(20);
+        PlayerDescription player = info.GetPlayerDescription(NetPlayer.Players[1]);
+        PlayerPalette[] classic = lobby.SkinSupplier.skins[0].palettes;
+        StateMachine dialog = lobby.PlayerUI[1].omniUI.dialogs[0].GetComponent<StateMachine>();
+
+        Choose(0, 1);
+        Press("mRight", 1);
+        Press("mAccept", 1);
+        Assert.Equal("0/0/1/1", player.Profile.color);
+        Assert.Same(classic[1], player.palette);
+
+        EngineHost.RunFrames(20);
+        Choose(1, 1);
+        Press("mRight", 1);
+        Press("mAccept", 1);
+        Assert.Equal("Skull", player.Profile.icon);
+        Assert.Equal("Skull", player.icon.name);
+
+        EngineHost.RunFrames(20);
+        Choose(1, 1);
+        Press("mRight", 1);
+        Press("mAccept", 1);
+        Assert.IsType<JumperCustomizationSelect>(dialog.CurrentState);
+        Press("mBack", 1);
+        Assert.IsType<JumperModeSelect>(dialog.CurrentState);
+        EngineHost.RunFrames(40);
+        Assert.Equal("Classic", player.Profile.skin);
+        Assert.Same(classic[1], player.palette);
+        Assert.Equal("Skull", player.icon.name);
     }
 
     // ---- names ----
