@@ -185,9 +185,8 @@ public class EditorLoadStaticRoom : EditorLoadFile
 			// Create it on the hard drive.
 			StreamWriter _newFile = new StreamWriter(Application.dataPath + "/Resources/"
 				+ filePath + fileName + ".txt");
-			// Put default information at the top.
-			_newFile.Write(moduleWidth + "\n" + moduleHeight + "\n" + "0\n0\n0\n0\n" +
-			               "0\n0\n0\n0\n0\n0\n0\n0\n0\n0");
+			// A static room list has no header: EditorSave writes each room with its own size.
+			_newFile.Write(string.Empty);
 			// Close it now that we're done with it.
 			_newFile.Close();
 		}

@@ -131,6 +131,7 @@ public class EditorRemoveModule : State
 			levelWriter = new StreamWriter (Application.dataPath + "/Resources/" + data.filePath + data.fileName + ".txt");
 			levelWriter.Write (newLevelList);
 			levelWriter.Close ();
+			data.listFile = new TextAsset (newLevelList);
 		} else if (data.listType == EditorSharedData.ListType.ModuleList) {
 			string[] lines = data.listFile.text.Split ('\n');
 			// Module list layout: lines 2 to 15 hold fourteen counts, and module records of three
@@ -189,6 +190,7 @@ public class EditorRemoveModule : State
 			levelWriter = new StreamWriter (Application.dataPath + "/Resources/" + data.filePath + data.fileName + ".txt");
 			levelWriter.Write (newLevelList);
 			levelWriter.Close ();
+			data.listFile = new TextAsset (newLevelList);
 		} else if (data.listType == EditorSharedData.ListType.StaticLevelList) {
 			List<string> lines = new List<string> (data.listFile.text.Split ('\n'));
 			// Static level records are five lines each with no header. Only the first match is
@@ -211,11 +213,10 @@ public class EditorRemoveModule : State
 			levelWriter = new StreamWriter (Application.dataPath + "/Resources/" + data.filePath + data.fileName + ".txt");
 			levelWriter.Write (newLevelList);
 			levelWriter.Close ();
+			data.listFile = new TextAsset (newLevelList);
 		}
 
 		showAllNames = false;
-		// The name list is rebuilt from data.listFile, so it only reflects the rewrite if that
-		// asset has been reloaded.
 		FindAllModuleNames ();
 	}
 
@@ -262,7 +263,7 @@ public class EditorRemoveModule : State
 			return;
 		}
 		int namesCount = 0;
-		for (int i = listCharsToSkip; i < lines.Length; i += typeMultiplier) {
+		for (int i = listCharsToSkip; namesCount < allModuleNames.Length; i += typeMultiplier) {
 			allModuleNames [namesCount] = lines [i];
 			namesCount++;
 		}

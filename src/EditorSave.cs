@@ -61,11 +61,11 @@ public class EditorSave : State {
 
             if (data.listType == EditorSharedData.ListType.ObstacleList)
             {
-                GUI.Label(new Rect(0, Screen.height / 16, Screen.width / 4, Screen.height / 16), "Module Name", style);
+                GUI.Label(new Rect(0, Screen.height / 16, Screen.width / 4, Screen.height / 16), "Obstacle Name", style);
             }
             else if(data.listType == EditorSharedData.ListType.ModuleList)
             {
-                GUI.Label(new Rect(0, Screen.height / 16, Screen.width / 4, Screen.height / 16), "Obstacle Name", style);
+                GUI.Label(new Rect(0, Screen.height / 16, Screen.width / 4, Screen.height / 16), "Module Name", style);
             }
 
             name = GUI.TextField(new Rect(0, Screen.height / 16 * 2, Screen.width / 4, Screen.height / 16), name);
@@ -148,6 +148,7 @@ public class EditorSave : State {
             outStream = new StreamWriter(Application.dataPath + "/Resources/" + data.filePath + data.fileName + ".txt");
             outStream.Write(fileString);
             outStream.Close();
+            data.listFile = new TextAsset(fileString);
         }
         else if (data.listType == EditorSharedData.ListType.ModuleList)
         {
@@ -301,6 +302,7 @@ public class EditorSave : State {
             outStream = new StreamWriter(Application.dataPath + "/Resources/" + data.filePath + data.fileName + ".txt");
             outStream.Write(fileString);
             outStream.Close();
+            data.listFile = new TextAsset(fileString);
         }
         else if (data.listType == EditorSharedData.ListType.StaticLevelList)
         {
@@ -345,6 +347,7 @@ public class EditorSave : State {
             outStream = new StreamWriter(Application.dataPath + "/Resources/" + data.filePath + data.fileName + ".txt");
             outStream.Write(fileString);
             outStream.Close();
+            data.listFile = new TextAsset(fileString);
         }
     }
 

@@ -104,11 +104,13 @@ public class LevelPalette : MonoBehaviour
         if (meshes == null)
         {
             meshes = new Dictionary<string, GameObject>(staticMeshesValues.Length);
+            categorizedMeshes = new MultiDictionary<string, GameObject>();
             foreach (GameObject obj in staticMeshesValues)
             {
                 // The prefab name is the key, so a later prefab with the same name replaces an
                 // earlier one.
                 meshes[obj.name] = obj;
+                SeparateMesh(obj);
             }
         }
         // The tile size comes from the grid tile's renderer bounds, so gridTile must have a

@@ -13,6 +13,7 @@ public class ObjectIdentifier : MonoBehaviour
 
     public void Start()
     {
+        if (string.IsNullOrEmpty(id)) GenerateID();
         FiniteSingleton<LevelSerializer>.Instance.AddObject(id, this);
     }
 
