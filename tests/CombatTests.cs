@@ -9,12 +9,16 @@ public class CombatTests : EngineTest
 {
     GameInfoManager game;
     InitLevelSharedData level;
+    GameUIController gameUI;
+    readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
 
     /// <summary>The boot object (GameInfoManager, its NetControllerImpl child, camera prefab) and the level objects HiveManager hands out.</summary>
     void Boot()
     {
         GameObject camera = EngineHost.NewPrefab("Main Camera");
         camera.AddComponent<Camera>();
+        foreach (Type t in new[] { typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration), typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(UnityStandardAssets.ImageEffects.Fisheye), typeof(CameraSharedData), typeof(FollowAveragingTargets) })
+            camera.AddComponent(t);
         GameObject boot = new GameObject("GameInfoManager");
         boot.SetActive(false);
         game = boot.AddComponent<GameInfoManager>();
@@ -38,8 +42,22 @@ public class CombatTests : EngineTest
             Set(names, sex + "NamesPath", "Names/" + sex);
         names.InitializeNamesList();
         Set(level, "nameGenerator", names);
+        levelObject.AddComponent<LootDropper>();
+        gameUI = Child(levelObject, "GameUI").AddComponent<GameUIController>();
+        Set(gameUI, "backpackHealthUI", HealthBar("BackpackHealth"));
+        gameUI.bossUI = HealthBar("BossUI").gameObject.AddComponent<BossUIController>();
+        Set(gameUI.bossUI, "nameTextField", gameUI.bossUI.gameObject.AddComponent<Text>());
+        Set(level, "gameUI", gameUI);
         HiveManager.Instance.Clear();
         HiveManager.Instance.Initialize(levelObject.AddComponent<InitLevel>(), null);
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text + " " + stack); };
+    }
+
+    static HealthUIController HealthBar(string name)
+    {
+        HealthUIController bar = new GameObject(name).AddComponent<HealthUIController>();
+        Set(bar, "healthSlider", Child(bar.gameObject, "Slider").AddComponent<Slider>());
+        return bar;
     }
 
     static GameObject Block(string name, float x, float y, float w, float h, string layer = "Ground")
@@ -84,13 +102,19 @@ public class CombatTests : EngineTest
         InputPhys2dJumping jump = go.AddComponent<InputPhys2dJumping>();
         InputPhys2dFalling fall = go.AddComponent<InputPhys2dFalling>();
         InputJetpackMovement jetpack = go.AddComponent<InputJetpackMovement>();
+        PlayerDeathState death = go.AddComponent<PlayerDeathState>();
+        Set(death, "playerLegAnimator", anim.animators[0]);
+        Set(death, "playerTorsoAnimator", anim.animators[1]);
+        Set(death, "playerRenderers", new[] { go.AddComponent<SpriteRenderer>() });
+        anim.animators[0].AddTransition("Death", "Death");
         Set(fall, "fallSpeed", 20f);
         Set(jetpack, "momentumLoss", 20f);
-        Transitions(move, "TellToFall", "InputPhys2dFalling", "PressedJumpKey", "InputPhys2dJumping");
-        Transitions(jump, "TellToFall", "InputPhys2dFalling", "DoubleJump", "InputJetpackMovement");
-        Transitions(fall, "HitFloor", "InputPhys2dMovement", "PressedJumpKey", "InputJetpackMovement");
-        Transitions(jetpack, "Finished", "InputPhys2dFalling", "HitFloor", "InputPhys2dMovement");
-        StateList(machine, fall, move, jump, fall, jetpack);
+        Transitions(move, "TellToFall", "InputPhys2dFalling", "PressedJumpKey", "InputPhys2dJumping", "Died", "PlayerDeathState");
+        Transitions(jump, "TellToFall", "InputPhys2dFalling", "DoubleJump", "InputJetpackMovement", "Died", "PlayerDeathState");
+        Transitions(fall, "HitFloor", "InputPhys2dMovement", "PressedJumpKey", "InputJetpackMovement", "Died", "PlayerDeathState");
+        Transitions(jetpack, "Finished", "InputPhys2dFalling", "HitFloor", "InputPhys2dMovement", "Died", "PlayerDeathState");
+        Transitions(death, "Revive", "InputPhys2dFalling");
+        StateList(machine, fall, move, jump, fall, jetpack, death);
 
         PlayerDescription pd = new PlayerDescription(0, NetPlayer.Players[0]);
         pd.Profile = new ProfileData("Ann");
@@ -123,6 +147,17 @@ public class CombatTests : EngineTest
         Set(weapons, "bodyAnimator", pd.PlayerSharedData.MasterAnimator.animators[1]);
         Set(weapons, "jetpackAnchorObject", Child(go, "JetpackAnchor"));
         Set(weapons, "laserSight", Child(go, "Laser").AddComponent<LineRenderer>());
+        go.AddComponent<GibController>();
+        go.AddComponent<CollectableController>();
+        Set(go.AddComponent<PlayerBackpack>(), "backpackAttachPoint", Child(go, "BackpackAttach").transform);
+        Set(go.AddComponent<ReturnToBackpack>(), "spriteToCheck", go.GetComponent<SpriteRenderer>());
+        GameObject beam = EngineHost.NewPrefab("BeamIn");
+        BeamIn beamIn = beam.AddComponent<BeamIn>();
+        Set(beamIn, "sr", beam.AddComponent<SpriteRenderer>());
+        Set(beamIn, "beamLight", beam.AddComponent<Light>());
+        Set(beamIn, "teleportAnimation", new AnimationClip());
+        Set(beamIn, "speed", 10f);
+        Set(go.GetComponent<PlayerDeathState>(), "beamInObject", beam);
         pd.PlayerSharedData.Initialize(pd);
 
         GameObject ui = new GameObject("PlayerUI");
@@ -137,6 +172,8 @@ public class CombatTests : EngineTest
             Set(hud, f, Child(ui, f).AddComponent<Slider>());
         Set(hud, "OptionalElements", new[] { Child(ui, "Utility") });
         hud.Initialize(pd, true);
+        go.GetComponent<PlayerBackpack>().Initialize(hud);
+        go.GetComponent<PlayerDeathState>().playerUI = hud;
         return pd;
     }
 
@@ -231,6 +268,95 @@ public class CombatTests : EngineTest
         return health;
     }
 
+    /// <summary>The level's utility supplier holding the turret and its deployable, whose pools it builds.</summary>
+    static UtilitySupplier Utilities()
+    {
+        GameObject shot = EngineHost.NewPrefab("TurretShot");
+        shot.AddComponent<Rigidbody2DExtended>().CollisionLayers = LayerMask.GetMask("Default", "Ground");
+        DeployableTurretProjectile bullet = shot.AddComponent<DeployableTurretProjectile>();
+        bullet.poolSize = 4;
+        bullet.defaultDamage = 10;
+        Set(bullet, "damageLayers", (LayerMask)LayerMask.GetMask("Default"));
+        Set(bullet, "timeToDestroy", 5f);
+        Set(bullet, "mySprite", shot.AddComponent<SpriteRenderer>());
+        Set(bullet, "collisionParticle", shot.AddComponent<ParticleSystem>());
+
+        GameObject deployable = EngineHost.NewPrefab("DeployableTurret");
+        deployable.layer = LayerMask.NameToLayer("Ignore");
+        deployable.AddComponent<BoxCollider2D>().size = Vector2.one;
+        deployable.AddComponent<Phys2dCollision>();
+        Animator anim = deployable.AddComponent<Animator>();
+        anim.AddTransition("Activate", "Activate");
+        anim.AddTransition("Deactivate", "Deactivate");
+        anim.SetStateInfo("Deactivate", 0.5f, "Deactivation");
+        deployable.AddComponent<MasterAnimator>().animators = new[] { anim };
+        DeployableTurret turret = deployable.AddComponent<DeployableTurret>();
+        turret.poolSize = 1;
+        turret.ammoType = shot;
+        turret.projectileOrigin = deployable.transform;
+        turret.scanRange = 8;
+        turret.scanRate = 0.1f;
+        turret.targetLayers = LayerMask.GetMask("Default");
+        turret.blockingLayers = LayerMask.GetMask("Ground");
+        Set(turret, "groundedLayers", (LayerMask)LayerMask.GetMask("Ground"));
+        Set(turret, "fireRate", 0.2f);
+
+        GameObject item = EngineHost.NewPrefab("Turret");
+        Turret utility = item.AddComponent<Turret>();
+        utility.hasActiveAbility = true;
+        utility.cooldown = 2;
+        Set(utility, "deployableLifespan", 3f);
+
+        GameObject go = new GameObject("UtilitySupplier");
+        go.SetActive(false);
+        UtilitySupplier supplier = go.AddComponent<UtilitySupplier>();
+        UtilityTypeHashTable items = new UtilityTypeHashTable();
+        items.keyList.Add(UtilitySupplier.eUtilityTypes.Turret); items.valueList.Add(utility);
+        UtilityDeployableTypeHashTable deployables = new UtilityDeployableTypeHashTable();
+        deployables.keyList.Add(UtilitySupplier.eUtilityDeployableTypes.Turret); deployables.valueList.Add(turret);
+        Set(supplier, "allUtilityTypes", items);
+        Set(supplier, "allDeployableTypes", deployables);
+        go.SetActive(true);
+        return supplier;
+    }
+
+    /// <summary>InitLevel.InitializeUtility's steps, then the utility switched on as the level start does.</summary>
+    static UtilityManager Equip(PlayerDescription pd, UtilitySupplier supplier)
+    {
+        UtilityManager manager = pd.PlayerSharedData.UtilityManager;
+        manager.Initialize(pd);
+        Utility item = supplier.GetUtilityItem(UtilitySupplier.eUtilityTypes.Turret);
+        manager.deployablePool = supplier.GetDeployablePool(item.name);
+        manager.SwitchUtility((Utility)UnityEngine.Object.Instantiate(item));
+        manager.EnableUtility(true);
+        return manager;
+    }
+
+    /// <summary>The backpack prefab: body on its layer, health, physics, light and its idle and death states.</summary>
+    BackpackController Backpack(Vector3 at)
+    {
+        GameObject go = Block("Backpack", at.x, at.y, 1, 1, "Backpack");
+        go.SetActive(false);
+        go.AddComponent<Health>().spriteRenderers = new SpriteRenderer[0];
+        go.AddComponent<CheckForModification>();
+        go.AddComponent<Animator>();
+        go.AddComponent<Rigidbody2DExtended>().CollisionLayers = LayerMask.GetMask("Ground");
+        BackpackController pack = go.AddComponent<BackpackController>();
+        Set(pack, "backpackLight", Child(go, "Light").AddComponent<Light>());
+        Set(pack, "spriteToCheck", go.AddComponent<SpriteRenderer>());
+        Set(pack, "contextUI", Child(go, "Context"));
+        StateMachine machine = go.AddComponent<StateMachine>();
+        BackpackIdle idle = go.AddComponent<BackpackIdle>();
+        BackpackDeath death = go.AddComponent<BackpackDeath>();
+        Transitions(idle, "Died", "BackpackDeath");
+        Transitions(death);
+        StateList(machine, idle, idle, death);
+        go.SetActive(true);
+        pack.Initialize(level);
+        HiveManager.Instance.Initialize(HiveManager.Instance.InitLevel, pack);
+        return pack;
+    }
+
     static Rewired.Player Pad { get { return ReInput.players.GetPlayer(0); } }
 
     [Fact]
@@ -318,6 +444,8 @@ public class CombatTests : EngineTest
         public override System.Collections.Generic.List<string> SetupTransitionKeys() { return new System.Collections.Generic.List<string> { "Died" }; }
     }
 
+    class Failed : Alive { }
+
     [Fact]
     public void DamageAppliesReductionsWeakSpotAndShieldThenDeathCountsTheKillAndDropsLoot()
     {
@@ -366,5 +494,84 @@ public class CombatTests : EngineTest
         Assert.True(enemy.isDead);
         Assert.Equal(1, pd.Player.GetComponent<PlayerStats>().TotalKills);
         Assert.Single(HiveManager.Instance.GetPool(goo).GetPooledObjects());
+    }
+
+    [Fact]
+    public void DeadPlayerBeamsInAtTheBackpackAndADeadBackpackFailsTheMission()
+    {
+        Boot();
+        Block("Floor", 0, -0.5f, 40, 1);
+        PlayerDescription pd = FullPlayer(new Vector3(0, 1, 0));
+        Arm(pd, Supplier(out _));
+        Equip(pd, Utilities());
+        BackpackController pack = Backpack(Vector3.zero);
+        PlayerBackpack carry = pd.PlayerSharedData.PlayerBackpack;
+        carry.PickupBackpack(true);
+        StateMachine levelMachine = level.GetComponent<StateMachine>();
+        Alive running = level.gameObject.AddComponent<Alive>();
+        Failed failed = level.gameObject.AddComponent<Failed>();
+        Transitions(running, "MissionFailed", "Failed");
+        Transitions(failed);
+        StateList(levelMachine, running, running, failed);
+        levelMachine.InitializeStateMachine();
+        HiveManager.Instance.RespawnTimer = 2;
+        EngineHost.RunFrames(5);
+
+        carry.DropBackpack();
+        Pad.SetAxis("Move Horizontal", 1);
+        EngineHost.RunFrames(60);
+        Pad.SetAxis("Move Horizontal", 0);
+        Health health = pd.PlayerSharedData.Health;
+        Assert.True(pd.Player.transform.position.x > 3f);
+        health.DoDamage(1000, null);
+        Assert.IsType<PlayerDeathState>(pd.PlayerSharedData.StateMachine.CurrentState);
+        EngineHost.RunFrames(60);
+        Assert.True(health.isDead);
+        Assert.True(EngineHost.RunUntil(() => !health.isDead, 600));
+        Assert.Equal(pack.transform.position.x, pd.Player.transform.position.x, 1);
+        Assert.Equal(health.maxHealth, health.health);
+        Assert.True(carry.HasBackpack);
+
+        carry.DropBackpack();
+        HiveManager.Instance.RespawnTimer = 60;
+        EngineHost.RunFrames(90);
+        health.DoDamage(1000, null);
+        pack.health.DoDamage(1000, null);
+        Assert.True(EngineHost.RunUntil(() => levelMachine.CurrentState == failed, 600));
+        Assert.True(pack.IsDead);
+        Assert.False(pd.Player.activeSelf);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void TurretUtilityDeploysFromItsPoolShootsAndCoolsDown()
+    {
+        Boot();
+        Block("Floor", 0, -0.5f, 40, 1);
+        PlayerDescription pd = FullPlayer(new Vector3(0, 1, 0));
+        UtilityManager manager = Equip(pd, Utilities());
+        Utility turret = manager.CurrentUtility;
+        Health enemy = Target("Bug", new Vector3(4, 1, 0), 100);
+        ObjectPool pool = manager.deployablePool;
+        EngineHost.RunFrame();
+
+        Pad.SetButton("Activate Utility", true);
+        EngineHost.RunFrame();
+        Pad.SetButton("Activate Utility", false);
+        EngineHost.RunFrame();
+        Assert.True(turret.OnCooldown);
+        Assert.Empty(pool.GetPooledObjects());
+        DeployableTurret deployed = UnityEngine.Object.FindObjectOfType<DeployableTurret>();
+        Assert.Equal(0.5f, deployed.transform.position.y, 1);
+        Assert.True(EngineHost.RunUntil(() => enemy.health < 100, 180));
+
+        Pad.SetButton("Activate Utility", true);
+        EngineHost.RunFrame();
+        Pad.SetButton("Activate Utility", false);
+        EngineHost.RunFrame();
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<DeployableTurret>());
+        Assert.True(EngineHost.RunUntil(() => !turret.OnCooldown, 150));
+        Assert.True(EngineHost.RunUntil(() => pool.GetPooledObjects().Count == 1, 120));
+        Assert.Empty(errors);
     }
 }
