@@ -11,7 +11,7 @@ using InState = draterex.input.State;
 
 public class InputTests : EngineTest
 {
-    // The input registries are process-wide statics: each test starts and ends with empty ones.
+    // The input library's registries and session are process-wide statics: each test starts and ends with empty ones.
     static void ClearRegistries()
     {
         foreach (Type t in new[] { typeof(Button), typeof(Axis), typeof(Position) }) t.TypeInitializer.Invoke(null, null);
@@ -21,8 +21,7 @@ public class InputTests : EngineTest
 
     public override void Dispose()
     {
-        if (Flow.isActive) Flow.reset();
-        Replay.reset();
+        if (Player.list != null) MP.reset();
         NetPlayer.UseNet = false;
         ClearRegistries();
         base.Dispose();
