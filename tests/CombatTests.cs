@@ -357,6 +357,102 @@ public class CombatTests : EngineTest
         return pack;
     }
 
+    static readonly LayerMask ground = LayerMask.GetMask("Ground");
+
+    /// <summary>The soldier enemy: a leader prefab walking paths (idle, tracking) and a bug prefab whose claw hurts players.</summary>
+    static Enemy Soldier()
+    {
+        GameObject bug = EngineHost.NewPrefab("SoldierBug");
+        Animator look = Child(bug, "Sprite").AddComponent<Animator>();
+        SpriteRenderer sprite = look.gameObject.AddComponent<SpriteRenderer>();
+        sprite.sharedMaterial = new Material(Shader.Find("Sprites/Default")) { name = "Soldier" };
+        Set(HiveManager.Instance.InitLevel, "lightingMaterials", new UnityEngine.Object[] { sprite.sharedMaterial });
+        GameObject claw = Child(bug, "Claw");
+        claw.transform.localPosition = new Vector3(-0.8f, 0, 0);
+        claw.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
+        OnCollision hit = claw.AddComponent<OnCollision>();
+        Set(hit, "layerMask", (LayerMask)LayerMask.GetMask("Player"));
+        Set(Get(hit, "damageAttributes"), "doesDamage", true);
+        bug.AddComponent<Bug>();
+        StateMachine bugMachine = bug.AddComponent<StateMachine>();
+        BugIdle idle = bug.AddComponent<BugIdle>();
+        GroundAttack attack = bug.AddComponent<GroundAttack>();
+        Set(attack, "attackCollisionObject", claw);
+        Set(attack, "timeBetweenAttacks", 0.5f);
+        Set(attack, "lengthOfAttack", 0.2f);
+        Transitions(idle, "Attack", "GroundAttack");
+        Transitions(attack, "IdleLevel", "BugIdle");
+        StateList(bugMachine, idle, idle, attack);
+
+        GameObject leader = EngineHost.NewPrefab("SoldierLeader");
+        leader.layer = LayerMask.NameToLayer("Leader");
+        leader.AddComponent<BoxCollider2D>();
+        Set(Set(Set(leader.AddComponent<PlatformerPathRunner>(), "checkAgainst", ground), "jumpDistanceCheck", 4f), "updateThreshold", 0.1f);
+        SoldierLeaderData data = leader.AddComponent<SoldierLeaderData>();
+        Set(data, "enemyType", ENEMY_TYPE.Soldier);
+        Set(data, "enemyRank", ENEMY_RANK.Regular);
+        Set(data, "attackDistance", 1.5f);
+        Set(data, "defaultBugCount", 1);
+        Set(data, "checkAgainst", ground);
+        Set(data, "targetLayers", (LayerMask)LayerMask.GetMask("Player"));
+        Set(data, "vicinityRadius", 30f);
+        StateMachine leaderMachine = leader.AddComponent<StateMachine>();
+        LeaderIdle wait = leader.AddComponent<LeaderIdle>();
+        TrackTargetPlatformer track = leader.AddComponent<TrackTargetPlatformer>();
+        Set(track, "groundSpeed", 4f);
+        Transitions(wait, "Tracking", "TrackTargetPlatformer");
+        Transitions(track, "Idle", "LeaderIdle");
+        StateList(leaderMachine, wait, wait, track);
+
+        Enemy enemy = new Enemy();
+        Set(enemy, "type", ENEMY_TYPE.Soldier);
+        Set(enemy, "rank", ENEMY_RANK.Regular);
+        Set(enemy, "isStateBased", true);
+        Set(enemy, "leaderPrefab", leader);
+        Set(enemy, "leaderPoolSize", 1);
+        Set(enemy, "bugPrefab", bug);
+        Set(enemy, "bugPoolSize", 1);
+        return enemy;
+    }
+
+    /// <summary>A floor of tagged tiles, the AI manager with the soldier enemy, then InitLevel's SetupAI: the path environment from the tiles and AIManager.Setup.</summary>
+    AIManager Hive(System.Collections.Generic.List<GameObject> nodes, System.Collections.Generic.List<GameObject> stationary)
+    {
+        GameObject tiles = new GameObject("Tiles");
+        for (int x = 0; x < 24; x++)
+        {
+            GameObject tile = Block("Tile", x, -5, 1, 1);
+            tile.tag = "Ground";
+            tile.transform.SetParent(tiles.transform, true);
+        }
+        level.thisLevel = tiles;
+        level.widthOfTile = 1;
+        level.numOfTilesWide = 24;
+        level.numOfTilesHigh = 6;
+        level.numOfModulesWide = level.numOfModulesHigh = 1;
+        level.DestructibleTiles = new System.Collections.Generic.List<GameObject>();
+        level.NodeTiles = nodes;
+        level.StationaryEnemies = stationary;
+        GameObject go = new GameObject("AIManager");
+        go.SetActive(false);
+        AIManager ai = go.AddComponent<AIManager>();
+        go.AddComponent<HiveThreat>();
+        Set(ai, "enemies", new[] { Soldier() });
+        Set(ai, "enemyHealthPercentages", new float[] { 50, 50, 50, 50 });
+        Set(ai, "enemyCounts", new[] { 1, 1, 1, 1 });
+        Set(ai, "depthDifficultyDivisors", new float[] { 1, 1, 1, 1, 1 });
+        Set(ai, "spawnTimeDivisor", 100f);
+        Set(ai, "spawnerRange", new Vector2(0, 50));
+        go.SetActive(true);
+        Set(level, "aiManager", ai);
+        InitLevel init = HiveManager.Instance.InitLevel;
+        Set(init, "sharedData", level);
+        ai.Initialize();
+        ai.SetPathEnvironment(init.GeneratePathEnvironment());
+        ai.Setup(init);
+        return ai;
+    }
+
     static Rewired.Player Pad { get { return ReInput.players.GetPlayer(0); } }
 
     [Fact]
@@ -572,6 +668,83 @@ public class CombatTests : EngineTest
         Assert.Single(UnityEngine.Object.FindObjectsOfType<DeployableTurret>());
         Assert.True(EngineHost.RunUntil(() => !turret.OnCooldown, 150));
         Assert.True(EngineHost.RunUntil(() => pool.GetPooledObjects().Count == 1, 120));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void SpawnersLeaderPathsToThePlayerAndItsBugsAttack()
+    {
+        Boot();
+        PlayerDescription pd = FullPlayer(new Vector3(14, -3.5f, 0));
+        GameObject node = new GameObject("Spawner");
+        node.transform.position = new Vector3(2, -4, 0);
+        Set(node.AddComponent<PathRunner>(), "checkAgainst", ground);
+        Set(Set(node.AddComponent<PlatformerPathRunner>(), "checkAgainst", ground), "jumpDistanceCheck", 4f);
+        BugSpawner spawner = node.AddComponent<BugSpawner>();
+        spawner.EnemyType = ENEMY_TYPE.Soldier;
+        Set(spawner, "baseTime", 0.5f);
+        AIManager ai = Hive(new System.Collections.Generic.List<GameObject> { node }, null);
+        ai.EnableSpawningAggressiveAI(true);
+
+        Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<SoldierLeaderData>() != null, 120));
+        SoldierLeaderData leader = UnityEngine.Object.FindObjectOfType<SoldierLeaderData>();
+        Assert.Same(pd.Player, leader.Target);
+        Assert.Single(leader.Bugs);
+        Assert.True(EngineHost.RunUntil(() => leader.IsAttacking, 600));
+        Assert.InRange(leader.transform.position.x, 11.5f, 14f);
+        Assert.IsType<GroundAttack>(leader.Bugs[0].StateMachine.CurrentState);
+        Assert.True(EngineHost.RunUntil(() => pd.PlayerSharedData.Health.health < 100, 120));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void StationaryLurkerAttacksOnlyWithinRange()
+    {
+        Boot();
+        PlayerDescription pd = FullPlayer(new Vector3(20, -3.5f, 0));
+        Health health = pd.PlayerSharedData.Health;
+        GameObject go = Block("Lurker", 4, -4, 1, 1);
+        go.SetActive(false);
+        go.AddComponent<Health>().spriteRenderers = new SpriteRenderer[0];
+        StationaryEnemySharedData data = go.AddComponent<StationaryEnemySharedData>();
+        Animator anim = go.AddComponent<Animator>();
+        anim.AddTransition("Attack", "Attack");
+        Set(data, "animator", anim);
+        Set(data, "searchRadius", 4f);
+        Set(data, "searchRate", 0.2f);
+        Set(data, "targetLayers", (LayerMask)LayerMask.GetMask("Player"));
+        StateMachine machine = go.AddComponent<StateMachine>();
+        StationaryEnemyInit init = go.AddComponent<StationaryEnemyInit>();
+        StationaryEnemyIdle idle = go.AddComponent<StationaryEnemyIdle>();
+        TrapdoorAttack attack = go.AddComponent<TrapdoorAttack>();
+        foreach (string part in new[] { "triggerCollider", "damageCollider" })
+        {
+            BoxCollider2D box = Child(go, part).AddComponent<BoxCollider2D>();
+            box.size = new Vector2(3, 3);
+            Set(attack, part, box);
+        }
+        Set(attack, "damageLayers", (LayerMask)LayerMask.GetMask("Player"));
+        attack.Damage = 15;
+        attack.AttackRate = 0.2f;
+        Transitions(init, "FinishedInit", "StationaryEnemyIdle");
+        Transitions(idle, "WithinRange", "TrapdoorAttack");
+        Transitions(attack, "OutOfRange", "StationaryEnemyIdle");
+        StateList(machine, init, init, idle, attack);
+        go.SetActive(true);
+        Hive(new System.Collections.Generic.List<GameObject>(), new System.Collections.Generic.List<GameObject> { go });
+        Assert.Equal(50, go.GetComponent<Health>().maxHealth);
+
+        EngineHost.RunFrames(60);
+        Assert.Same(idle, machine.CurrentState);
+        pd.Player.transform.position = new Vector3(6, -3.5f, 0);
+        Assert.True(EngineHost.RunUntil(() => anim.GetCurrentAnimatorStateInfo(0).IsName("Attack"), 60));
+        Assert.Same(attack, machine.CurrentState);
+        attack.CheckForCollision();
+        attack.EndAttack();
+        Assert.Equal(85, health.health);
+
+        pd.Player.transform.position = new Vector3(20, -3.5f, 0);
+        Assert.True(EngineHost.RunUntil(() => machine.CurrentState == idle, 60));
         Assert.Empty(errors);
     }
 }
