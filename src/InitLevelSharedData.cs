@@ -675,7 +675,7 @@ public class InitLevelSharedData : MonoBehaviour
         if (draterex.Status.isOnline)
         {
             PlayerDescription attachedPlayerDescription = Singleton<GameInfoManager>.Instance.DialogueUI.EngagedPlayerDescription;
-            attachedPlayerDescription.PlayerSharedData.UtilityManager.CurrentUtility.OnDialogueStart();
+            attachedPlayerDescription.PlayerSharedData.UtilityManager.CurrentUtility.OnDialogueEnd();
             attachedPlayerDescription.PlayerSharedData.StateMachine.ReceiveMessage("EndDialogue");
             attachedPlayerDescription.SetActiveControllerMap("Default");
         }

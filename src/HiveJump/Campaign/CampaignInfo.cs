@@ -223,7 +223,7 @@ namespace HiveJump.Campaign
 			HiveManager.Instance.HiveDepth = data.hasQueen ? hiveDepthsWithQueen[level] : hiveDepthsWithoutQueen[level];
 			HiveManager.Instance.HasQueen = data.hasQueen;
 			HiveManager.Instance.Difficulty = (DIFFICULTY)Mathf.Clamp(campaignLevel - 1, 0, (int)DIFFICULTY.impossible);
-			HiveManager.Instance.CampaignLevel = campaignLevel;
+			HiveManager.Instance.CampaignLevel = campaignLevel - 1;
 			HiveManager.Instance.JumpSuccess = false;
 			GameInfoManager.Instance.GameType = GAME_TYPE.Campaign;
 
