@@ -747,4 +747,54 @@ public class CombatTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => machine.CurrentState == idle, 60));
         Assert.Empty(errors);
     }
+
+    static BossAction Act(string action)
+    {
+        BossAction act = new BossAction();
+        Set(act, "action", action);
+        Set(act, "timing", 0.25f);
+        return act;
+    }
+
+    [Fact]
+    public void BossSpawnerRaisesTheHarvesterWithScaledHealthAndItsActionsFollowTheList()
+    {
+        Boot();
+        FullPlayer(new Vector3(14, -3.5f, 0));
+        GameObject boss = EngineHost.NewPrefab("Harvester");
+        boss.AddComponent<Health>().maxHealth = 400;
+        boss.AddComponent<MasterAnimator>().animators = new[] { boss.AddComponent<Animator>() };
+        BossActionPattern pattern = new BossActionPattern();
+        Set(pattern, "actions", new[] { Act("TailShot"), Act("Vomit"), Act("Ingest") });
+        Set(boss.AddComponent<HarvesterSharedData>(), "patterns", new[] { pattern });
+        StateMachine machine = boss.AddComponent<StateMachine>();
+        HarvesterIdle idle = boss.AddComponent<HarvesterIdle>();
+        Transitions(idle);
+        StateList(machine, idle, idle);
+        GameObject tile = new GameObject("BossSpawner");
+        tile.transform.position = new Vector3(10, -3, 0);
+        Set(tile.AddComponent<BossSpawner>(), "prefab", boss);
+        level.BossSpawnerTiles = new System.Collections.Generic.List<GameObject> { tile };
+        level.CurrentLevelType = LEVEL_TYPE.Boss;
+
+        GameObject spawned = Hive(new System.Collections.Generic.List<GameObject>(), null).AllBosses[0];
+        Health health = spawned.GetComponent<Health>();
+        Assert.Equal(new Vector3(10, -3, 0), spawned.transform.position);
+        Assert.Equal(200, health.maxHealth);
+        Assert.Equal(200, health.health);
+        Assert.Equal("Harvester", ((Text)Get(gameUI.bossUI, "nameTextField")).text);
+        health.DoDamage(50, null);
+        Assert.Equal(0.75f, gameUI.bossUI.GetComponent<HealthUIController>().HealthSlider.value);
+
+        HarvesterSharedData data = spawned.GetComponent<HarvesterSharedData>();
+        System.Collections.Generic.List<string> fired = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < 300 && fired.Count < 4; i++)
+        {
+            BossAction last = data.CurrentAction;
+            EngineHost.RunFrame();
+            if (data.CurrentAction != last) fired.Add(data.CurrentAction.Action);
+        }
+        Assert.Equal(new[] { "TailShot", "Vomit", "Ingest", "TailShot" }, fired);
+        Assert.Empty(errors);
+    }
 }
