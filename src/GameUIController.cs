@@ -75,7 +75,7 @@ public class GameUIController : MonoBehaviour
 	{
 		alertUI.Initialize();
 		pauseUI.gameObject.SetActive(false);
-		evaluationUI.DisplayUI = false;
+		evaluationUI.gameObject.SetActive(false);
 		if (uploadUI != null)
 			uploadUI.gameObject.SetActive(false);
 		DisplayBackgroundCover = false;
@@ -84,11 +84,14 @@ public class GameUIController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Needs the players in place: the pause menu lists them and the markers follow them.
+	/// Needs the players in place: the pause menu lists them and the markers follow them. The menu is
+	/// briefly shown while it readies its buttons, whose labels only active objects give up.
 	/// </summary>
 	public void Initialize()
 	{
+		pauseUI.gameObject.SetActive(true);
 		pauseUI.Initialize();
+		pauseUI.gameObject.SetActive(false);
 		offscreenMarkerController.Initialize();
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -15,8 +16,8 @@ public class LevelTests : EngineTest
         GameObject boot = new GameObject("GameInfoManager");
         game = boot.AddComponent<GameInfoManager>();
         GameObject net = new GameObject("NetController");
-        net.SetActive(false);
-        NetControllerImpl.Instance = net.AddComponent<NetControllerImpl>();
+        net.transform.SetParent(boot.transform);
+        Set(game, "netController", NetControllerImpl.Instance = net.AddComponent<NetControllerImpl>());
     }
 
     /// <summary>A placeholder prefab: a blank sprite of the given size in world units.</summary>
@@ -27,11 +28,14 @@ public class LevelTests : EngineTest
         return go;
     }
 
-    /// <summary>A palette whose tiles are all blank placeholders, with the components the generator looks up.</summary>
-    static LevelPalette Palette(LevelPalette.PALETTE_TYPE type, params GameObject[] meshes)
+    /// <summary>A palette whose tiles are blank placeholders carrying the components the level code looks up,
+    /// with the marker and modifier meshes the lists name.</summary>
+    static LevelPalette Palette(LevelPalette.PALETTE_TYPE type)
     {
         LevelPalette palette = new GameObject("Palette " + type).AddComponent<LevelPalette>();
         palette.paletteType = type;
+        palette.widthInModules = 3;
+        palette.heightInModules = 2;
         foreach (FieldInfo f in typeof(LevelPalette).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
         {
             if (f.FieldType == typeof(GameObject)) f.SetValue(palette, Blank(f.Name));
@@ -40,8 +44,42 @@ public class LevelTests : EngineTest
         palette.backgroundTexture = Blank("background", 3.2f, 3.2f);
         palette.ColliderObject.AddComponent<BoxCollider2D>();
         palette.destructibleCollider.AddComponent<DestructibleTileDeath>();
-        palette.staticMeshesValues = meshes;
+        foreach (GameObject node in new[] { palette.enterTile, palette.exitTile, palette.destructibleSpawners[0] })
+        {
+            node.AddComponent<PathRunner>();
+            node.AddComponent<PlatformerPathRunner>();
+        }
+        foreach (BugNode node in new[] { Fill(palette.enterTile.AddComponent<BugNode>()), Fill(palette.exitTile.AddComponent<BugNode>()), Fill(palette.destructibleSpawners[0].AddComponent<BugSpawner>()) })
+            Set(node, "uiIndicator", null);
+        Fill(new GameObject("Door").AddComponent<EnterDoor>()).transform.SetParent(palette.enterTile.transform);
+        Fill(new GameObject("Door").AddComponent<ExitDoor>()).transform.SetParent(palette.exitTile.transform);
+        ((OffscreenMarkerIndicator)Get(Fill(palette.relicEnter.AddComponent<RelicRoomDoor>()), "uiIndicator")).Icon.gameObject.AddComponent<PoolableObject>().poolSize = 2;
+        Fill(palette.relicExit.AddComponent<RelicExitDoor>());
+        palette.relicEnter.AddComponent<BoxCollider2D>();
+        palette.relicExit.AddComponent<BoxCollider2D>();
+        List<GameObject> meshes = new List<GameObject>();
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject marker = Blank("PlayerMarker" + i);
+            marker.tag = "PlayerMarker";
+            Set(marker.AddComponent<LocationMarker>(), "identifier", i);
+            meshes.Add(marker);
+        }
+        meshes.Add(Blank("CameraMarker"));
+        meshes[2].tag = "CameraMarker";
+        meshes[2].AddComponent<LocationMarker>();
+        meshes.Add(Blank("DarkModifier"));
+        meshes[3].tag = "LevelModifier";
+        meshes[3].AddComponent<DarkLevelModifier>();
+        palette.staticMeshesValues = meshes.ToArray();
         palette.meshCategories = new string[0];
+        List<LightingPalette> lights = new List<LightingPalette>();
+        foreach (LightingPalette.LightType light in new[] { LightingPalette.LightType.Normal, LightingPalette.LightType.Dark, LightingPalette.LightType.Queen })
+        {
+            lights.Add(new GameObject(light + " light").AddComponent<LightingPalette>());
+            lights[lights.Count - 1].lightType = light;
+        }
+        Set(palette, "lightingPalettes", lights.ToArray());
         return palette;
     }
 
@@ -56,6 +94,198 @@ public class LevelTests : EngineTest
         generator.GenerateLevel(out GameObject start, out GameObject end);
         Assert.True(generator.FloodMap(start, end));
         return string.Join(",", generator.GetModuleNames) + ":" + string.Join(",", generator.thisLevel.GetComponentsInChildren<Transform>().Select(t => t.name + t.position));
+    }
+
+    /// <summary>Fills a component's unset serialized references as the scene's objects would: a blank child
+    /// carrying the field's type (arrays of four), a few levels down.</summary>
+    static T Fill<T>(T c, int depth = 2) where T : Component { FillFields(c, c.transform, depth); return c; }
+
+    static void FillFields(object target, Transform owner, int depth)
+    {
+        for (Type t = target.GetType(); t != typeof(MonoBehaviour) && t != typeof(State) && t != typeof(object) && t != null; t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+                object v = f.GetValue(target);
+                Type e = f.FieldType.GetElementType();
+                if (e != null && (v == null || ((Array)v).Length == 0) && (Part(e) || Plain(e)))
+                {
+                    Array a = Array.CreateInstance(e, 4);
+                    for (int i = 0; i < 4; i++) a.SetValue(Make(owner, e, f.Name + i, depth), i);
+                    f.SetValue(target, a);
+                }
+                else if (Part(f.FieldType) && !(v is UnityEngine.Object o && o != null)) f.SetValue(target, Make(owner, f.FieldType, f.Name, depth));
+                else if (v != null && Plain(f.FieldType) && depth > 0) FillFields(v, owner, depth - 1);
+            }
+    }
+
+    static bool Plain(Type t) { return t.IsClass && t.Assembly == typeof(InitLevel).Assembly && t.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(t); }
+
+    static TTable Table<TTable, TKey, TValue>(TKey key, TValue value) where TTable : SerializableHashTable<TKey, TValue>, new()
+    {
+        TTable table = new TTable();
+        table.keyList.Add(key);
+        table.valueList.Add(value);
+        return table;
+    }
+
+    static T Prefab<T>(string name) where T : Component
+    {
+        GameObject go = Blank(name);
+        go.AddComponent<Rigidbody2DExtended>();
+        return Fill(go.AddComponent<T>());
+    }
+
+    static bool Part(Type t) { return t == typeof(GameObject) || t == typeof(Sprite) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(StateMachine) && !typeof(State).IsAssignableFrom(t)); }
+
+    static object Make(Transform owner, Type t, string name, int depth)
+    {
+        if (t == typeof(Sprite)) return Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+        if (Plain(t))
+        {
+            object plain = t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            FillFields(plain, owner, depth);
+            return plain;
+        }
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(owner, false);
+        if (t == typeof(GameObject)) return go;
+        if (t == typeof(Transform)) return go.transform;
+        if (t.Assembly == typeof(InitLevel).Assembly) go.AddComponent<Animator>();
+        Component c = go.GetComponent(t) ?? go.AddComponent(t);
+        if (c is Renderer r) r.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+        if (c is UnityEngine.UI.Selectable button)
+        {
+            button.image = go.AddComponent<UnityEngine.UI.Image>();
+            Make(go.transform, typeof(UnityEngine.UI.Text), "Label", 0);
+        }
+        if (depth > 0) Fill(c, depth - 1);
+        return c;
+    }
+
+    readonly List<string> errors = new List<string>();
+    StateMachine level;
+    InitLevelSharedData data;
+
+    static T Add<T>(GameObject go, params string[] messageThenState) where T : Component
+    {
+        T c = go.AddComponent<T>();
+        if (c is State s) Transitions(s, messageThenState);
+        Fill(c);
+        return c;
+    }
+
+    /// <summary>The boot object as the Logos scene leaves it, with the given players signed in.</summary>
+    void Boot(int players)
+    {
+        GameObject camera = EngineHost.NewPrefab("Main Camera");
+        camera.AddComponent<Camera>().orthographicSize = 4.5f;
+        foreach (Type t in new[] { typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration), typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(UnityStandardAssets.ImageEffects.Fisheye), typeof(CameraSharedData), typeof(Shake) })
+            camera.AddComponent(t);
+        StateMachine cameraMachine = camera.AddComponent<StateMachine>();
+        FollowAveragingTargets average = Add<FollowAveragingTargets>(camera, "Store", "FollowTargetBoundless");
+        FollowTargetBoundless store = Add<FollowTargetBoundless>(camera, "FollowAveragingTargets", "FollowAveragingTargets");
+        StateList(cameraMachine, average, average, store);
+        Set(game, "mainCameraPrefab", camera);
+        Set(game, "dialogueUI", game.gameObject.AddComponent<DialogueUI>());
+        game.gameObject.AddComponent<SteamAchievements>();
+        game.gameObject.AddComponent<MenuHighlight>();
+        for (int i = 0; i < players; i++)
+        {
+            PlayerDescription pd = new PlayerDescription(i, new NetPlayer(i, Rewired.ReInput.players.GetPlayer(i)));
+            pd.Profile = new ProfileData("P" + i);
+            List<ProfileEquipmentData> owned = (List<ProfileEquipmentData>)Get(pd.Profile, "equipment");
+            owned.Add(new ProfileEquipmentData("PulseRifle", "Pulse Rifle", EQUIPMENT_TYPE.weapon, 1, 1, 0, true));
+            owned.Add(new ProfileEquipmentData("Standard", "Standard", EQUIPMENT_TYPE.bomb, 1, 1, 0, true));
+            owned.Add(new ProfileEquipmentData("BombBandolier", "Bomb Bandolier", EQUIPMENT_TYPE.utility, 1, 1, 0, true));
+            pd.palette = new GameObject("Palette" + i).AddComponent<PlayerPalette>();
+            game.SetPlayerDescription(pd);
+        }
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text + " " + stack); };
+    }
+
+    /// <summary>The Hive scene: the level state machine and shared data, AI, UI, suppliers, player and backpack prefabs.</summary>
+    void BuildHive()
+    {
+        GameObject root = new GameObject("Hive");
+        root.SetActive(false);
+        GameObject ai = new GameObject("AIManager");
+        ai.transform.SetParent(root.transform);
+        Set(Add<AIManager>(ai), "depthDifficultyDivisors", new float[] { 2, 2, 2, 2, 2 });
+        Set(ai.GetComponent<AIManager>(), "enemies", new Enemy[0]);
+        Add<HiveThreat>(ai);
+        GameObject ui = new GameObject("GameUI");
+        ui.transform.SetParent(root.transform);
+        ui.AddComponent<Canvas>();
+        GameUIController gameUI = Add<GameUIController>(ui);
+        Fill(gameUI.PauseUI.gameObject.AddComponent<SettingsController>());
+        foreach (OmniUIController store in gameUI.storeUIComponents) Set(store, "dialogs", new GameObject[0]);
+        gameUI.PauseUI.gameObject.SetActive(false);
+        gameUI.UploadUI.gameObject.SetActive(false);
+        GameObject suppliers = new GameObject("Suppliers");
+        suppliers.transform.SetParent(root.transform);
+        WeaponSupplier weapons = suppliers.AddComponent<WeaponSupplier>();
+        PulseRifleProjectile bullet = Prefab<PulseRifleProjectile>("PulseRifleShot");
+        bullet.poolSize = 2;
+        LaunchThrownWeaponProjectile bomb = Prefab<LaunchThrownWeaponProjectile>("StandardBomb");
+        bomb.poolSize = 2;
+        WeaponTypeHashTable patterns = Table<WeaponTypeHashTable, WeaponSupplier.eWeaponTypes, GameObject>(WeaponSupplier.eWeaponTypes.PulseRifleLevel1, Prefab<PulseRifle>("PulseRifle").gameObject);
+        patterns.keyList.Add(WeaponSupplier.eWeaponTypes.Thrown);
+        patterns.valueList.Add(Prefab<LaunchThrownWeapon>("Thrown").gameObject);
+        Set(weapons, "allPatterns", patterns);
+        Set(weapons, "allBulletTypes", Table<WeaponTypeHashTable, WeaponSupplier.eWeaponTypes, GameObject>(WeaponSupplier.eWeaponTypes.PulseRifleLevel1, bullet.gameObject));
+        Set(weapons, "allBombTypes", Table<BombTypeHashTable, WeaponSupplier.eBombTypes, LaunchThrownWeaponProjectile>(WeaponSupplier.eBombTypes.Standard, bomb));
+        UtilitySupplier utilities = suppliers.AddComponent<UtilitySupplier>();
+        Set(utilities, "allUtilityTypes", Table<UtilityTypeHashTable, UtilitySupplier.eUtilityTypes, Utility>(UtilitySupplier.eUtilityTypes.BombBandolier, Prefab<BombBandolier>("BombBandolier")));
+        NameGenerator names = suppliers.AddComponent<NameGenerator>();
+        foreach (string sex in new[] { "female", "male", "unisex", "robot" }) Set(names, sex + "NamesPath", "Names/" + sex);
+        RelicSupplier relics = Fill(suppliers.AddComponent<RelicSupplier>());
+        suppliers.AddComponent<NPCSupplier>();
+        SkinSupplier skins = Fill(suppliers.AddComponent<SkinSupplier>());
+
+        GameObject player = EngineHost.NewPrefab("Player");
+        StateMachine playerMachine = player.AddComponent<StateMachine>();
+        PlayerPausedGame paused = Add<PlayerPausedGame>(player);
+        foreach (Type t in new[] { typeof(PlayerSharedData), typeof(BoxCollider2D), typeof(Phys2dCollision), typeof(Health), typeof(ReturnToBackpack), typeof(Phys2dSharedData), typeof(UtilityManager), typeof(InputWeaponManager), typeof(MasterAnimator), typeof(JetpackSharedData), typeof(PlayerBackpack), typeof(CheckForModification), typeof(GooManager), typeof(PlayerPaletteController), typeof(PlayerDeathState), typeof(CheckForInput), typeof(PlayerBonusController) })
+            Fill(player.AddComponent(t));
+        StateList(playerMachine, paused, paused);
+
+        GameObject backpack = EngineHost.NewPrefab("Backpack");
+        StateMachine backpackMachine = backpack.AddComponent<StateMachine>();
+        BackpackIdle backpackIdle = Add<BackpackIdle>(backpack);
+        foreach (Type t in new[] { typeof(Health), typeof(CheckForModification), typeof(Animator), typeof(BoxCollider2D), typeof(Rigidbody2DExtended), typeof(BackpackController) })
+            Fill(backpack.AddComponent(t));
+        StateList(backpackMachine, backpackIdle, backpackIdle);
+
+        level = new GameObject("Level").GetComponent<Transform>().gameObject.AddComponent<StateMachine>();
+        GameObject go = level.gameObject;
+        go.transform.SetParent(root.transform);
+        data = Add<InitLevelSharedData>(go);
+        foreach (Type t in new[] { typeof(StatsManager), typeof(OutOfBounds), typeof(CinematicController), typeof(LootManager), typeof(LootDropper), typeof(RelicRoomSharedData) })
+            Fill(go.AddComponent(t));
+        InitLevel init = Add<InitLevel>(go, "Finished", "IdleLevel");
+        State idle = Add<IdleLevel>(go, "LevelCompleted", "TransitionRoom", "BuildRelicRoom", "BuildRelicRoom", "MissionFailed", "EndOfMission");
+        State transition = Add<TransitionRoom>(go, "RebuildLevel", "RebuildLevel", "HiveCompleted", "EndOfMission");
+        State rebuild = Add<RebuildLevel>(go, "Finished", "IdleLevel");
+        State buildRelic = Add<BuildRelicRoom>(go, "Finished", "IdleRelicRoom");
+        State idleRelic = Add<IdleRelicRoom>(go, "ExitRelicRoom", "ExitRelicRoom", "MissionFailed", "EndOfMission");
+        State exitRelic = Add<ExitRelicRoom>(go, "Finished", "IdleLevel");
+        State end = Add<EndOfMission>(go);
+        StateList(level, init, init, idle, transition, rebuild, buildRelic, idleRelic, exitRelic, end);
+        Set(data, "playerPrefab", player);
+        Set(data, "backpackPrefab", backpack);
+        Set(data, "weaponSupplier", weapons);
+        Set(data, "utilitySupplier", utilities);
+        Set(data, "relicSupplier", relics);
+        Set(data, "skinSupplier", skins);
+        Set(data, "nameGenerator", names);
+        Set(data, "gameUI", ui.GetComponent<GameUIController>());
+        Set(data, "aiManager", ai.GetComponent<AIManager>());
+        Set(data, "levelPalettes", new[] { Palette(LevelPalette.PALETTE_TYPE.crystal) });
+        foreach (GameObject part in new[] { root, player, backpack })
+            foreach (Component menu in part.GetComponentsInChildren<PauseUIController>(true).Concat<Component>(part.GetComponentsInChildren<LeaderboardsUploadUIController>(true)))
+                menu.gameObject.SetActive(false);
+        root.SetActive(true);
     }
 
     [Fact]
@@ -74,5 +304,33 @@ public class LevelTests : EngineTest
         Assert.False(refused.ParseTextAssets(List("ModuleLists/None"), List("ObstacleLists/CrystalCaverns/Rocks")));
         Assert.False(refused.ParseModuleList(new TextAsset("")));
         Assert.False(refused.ParseObstacleList(new TextAsset("3\n2")));
+    }
+
+    /// <summary>Boots, builds the Hive scene and runs InitLevel until the level machine leaves it.</summary>
+    void StartHive(int players)
+    {
+        Boot(players);
+        BuildHive();
+        Assert.True(EngineHost.RunUntil(() => level.CurrentStateName != "InitLevel", 30), string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void StartingAHiveSpawnsThePlayersBuildsTheFloorAndGoesIdle()
+    {
+        StartHive(2);
+        Assert.Equal("IdleLevel", level.CurrentStateName);
+        foreach (PlayerDescription pd in game.AllPlayerDescriptions)
+        {
+            Assert.Equal("Player " + (pd.playerNumber + 1), pd.Player.name);
+            Assert.IsType<PulseRifle>(pd.PlayerSharedData.WeaponManager.CurrentWeapon);
+            Assert.Equal("StandardBomb", pd.PlayerSharedData.WeaponManager.CurrentThrownWeapon.AmmoType.name);
+            Assert.IsType<BombBandolier>(pd.PlayerSharedData.UtilityManager.CurrentUtility);
+        }
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<PlayerSharedData>().Length);
+        Assert.Same(data.startPoint, data.EntranceDoors.Single());
+        Assert.Equal(6, data.numOfModulesWide * data.numOfModulesHigh);
+        Assert.True(data.TransitionRoom.Container.transform.position.x == -500 && data.TransitionRoom.PlayerMarkers.Count == 2);
+        Assert.Same(data, HiveManager.Instance.LevelSharedData);
+        Assert.Empty(errors);
     }
 }
