@@ -797,4 +797,48 @@ public class CombatTests : EngineTest
         Assert.Equal(new[] { "TailShot", "Vomit", "Ingest", "TailShot" }, fired);
         Assert.Empty(errors);
     }
+
+    [Fact]
+    public void WalkingOverGooHealingAndBombPickupsAddsGooHealthAndAmmo()
+    {
+        Boot();
+        Block("Floor", 0, -0.5f, 40, 1);
+        PlayerDescription pd = FullPlayer(new Vector3(0, 1, 0));
+        Arm(pd, Supplier(out _));
+        LootManager loot = level.gameObject.AddComponent<LootManager>();
+        StringHashTable table = new StringHashTable();
+        System.Collections.Generic.List<GameObject> prefabs = new System.Collections.Generic.List<GameObject>();
+        foreach (Type kind in new[] { typeof(Goo), typeof(HealingPickup), typeof(BombPickup) })
+        {
+            GameObject prefab = EngineHost.NewPrefab(kind.Name);
+            prefab.layer = LayerMask.NameToLayer("Pickup");
+            prefab.AddComponent<BoxCollider2D>().size = new Vector2(0.5f, 0.5f);
+            prefab.AddComponent<Rigidbody2DExtended>();
+            PooledTimedDestroy pooled = prefab.AddComponent<PooledTimedDestroy>();
+            pooled.poolSize = 1;
+            Set(pooled, "timeToDestroy", 100f);
+            Set(prefab.AddComponent(kind), "poolableComponent", pooled);
+            table.keyList.Add(kind.Name); table.valueList.Add(prefab);
+            prefabs.Add(prefab);
+        }
+        Set(prefabs[0].GetComponent<Goo>(), "amount", 5);
+        Set(Set(prefabs[1].GetComponent<HealingPickup>(), "gooAmount", 2), "healthAmount", 30);
+        Set(loot, "lootTable", table);
+        loot.Initialize();
+        for (int i = 0; i < 3; i++)
+            HiveManager.Instance.GetPool(prefabs[i]).SpawnObject().transform.position = new Vector3(2 + 2 * i, 0.3f, 0);
+        Health health = pd.PlayerSharedData.Health;
+        health.DoDamage(50, null);
+        pd.PlayerSharedData.WeaponManager.SetBombAmmo(1);
+        EngineHost.RunFrame();
+
+        Pad.SetAxis("Move Horizontal", 1);
+        Assert.True(EngineHost.RunUntil(() => pd.Player.transform.position.x > 7f, 300));
+        Assert.Equal(7, pd.PlayerSharedData.GooManager.goo);
+        Assert.Equal(5, pd.Profile.Stats.Goo);
+        Assert.Equal(80, health.health);
+        Assert.Equal(2, pd.PlayerSharedData.WeaponManager.GetBombAmmo());
+        Assert.All(prefabs, p => Assert.Single(HiveManager.Instance.GetPool(p).GetPooledObjects()));
+        Assert.Empty(errors);
+    }
 }
