@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Rewired;
 using UnityEngine.UI;
 using UnityEngine;
@@ -10,7 +11,7 @@ public class CombatTests : EngineTest
     GameInfoManager game;
     InitLevelSharedData level;
     GameUIController gameUI;
-    readonly System.Collections.Generic.List<string> errors = new System.Collections.Generic.List<string>();
+    readonly List<string> errors = new List<string>();
 
     /// <summary>The boot object (GameInfoManager, its NetControllerImpl child, camera prefab) and the level objects HiveManager hands out.</summary>
     void Boot()
@@ -416,7 +417,7 @@ public class CombatTests : EngineTest
     }
 
     /// <summary>A floor of tagged tiles, the AI manager with the soldier enemy, then InitLevel's SetupAI: the path environment from the tiles and AIManager.Setup.</summary>
-    AIManager Hive(System.Collections.Generic.List<GameObject> nodes, System.Collections.Generic.List<GameObject> stationary)
+    AIManager Hive(List<GameObject> nodes, List<GameObject> stationary)
     {
         GameObject tiles = new GameObject("Tiles");
         for (int x = 0; x < 24; x++)
@@ -430,7 +431,7 @@ public class CombatTests : EngineTest
         level.numOfTilesWide = 24;
         level.numOfTilesHigh = 6;
         level.numOfModulesWide = level.numOfModulesHigh = 1;
-        level.DestructibleTiles = new System.Collections.Generic.List<GameObject>();
+        level.DestructibleTiles = new List<GameObject>();
         level.NodeTiles = nodes;
         level.StationaryEnemies = stationary;
         GameObject go = new GameObject("AIManager");
@@ -537,7 +538,7 @@ public class CombatTests : EngineTest
 
     class Alive : State
     {
-        public override System.Collections.Generic.List<string> SetupTransitionKeys() { return new System.Collections.Generic.List<string> { "Died" }; }
+        public override List<string> SetupTransitionKeys() { return new List<string> { "Died" }; }
     }
 
     class Failed : Alive { }
@@ -683,7 +684,7 @@ public class CombatTests : EngineTest
         BugSpawner spawner = node.AddComponent<BugSpawner>();
         spawner.EnemyType = ENEMY_TYPE.Soldier;
         Set(spawner, "baseTime", 0.5f);
-        AIManager ai = Hive(new System.Collections.Generic.List<GameObject> { node }, null);
+        AIManager ai = Hive(new List<GameObject> { node }, null);
         ai.EnableSpawningAggressiveAI(true);
 
         Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<SoldierLeaderData>() != null, 120));
@@ -731,7 +732,7 @@ public class CombatTests : EngineTest
         Transitions(attack, "OutOfRange", "StationaryEnemyIdle");
         StateList(machine, init, init, idle, attack);
         go.SetActive(true);
-        Hive(new System.Collections.Generic.List<GameObject>(), new System.Collections.Generic.List<GameObject> { go });
+        Hive(new List<GameObject>(), new List<GameObject> { go });
         Assert.Equal(50, go.GetComponent<Health>().maxHealth);
 
         EngineHost.RunFrames(60);
@@ -774,10 +775,10 @@ public class CombatTests : EngineTest
         GameObject tile = new GameObject("BossSpawner");
         tile.transform.position = new Vector3(10, -3, 0);
         Set(tile.AddComponent<BossSpawner>(), "prefab", boss);
-        level.BossSpawnerTiles = new System.Collections.Generic.List<GameObject> { tile };
+        level.BossSpawnerTiles = new List<GameObject> { tile };
         level.CurrentLevelType = LEVEL_TYPE.Boss;
 
-        GameObject spawned = Hive(new System.Collections.Generic.List<GameObject>(), null).AllBosses[0];
+        GameObject spawned = Hive(new List<GameObject>(), null).AllBosses[0];
         Health health = spawned.GetComponent<Health>();
         Assert.Equal(new Vector3(10, -3, 0), spawned.transform.position);
         Assert.Equal(200, health.maxHealth);
@@ -787,7 +788,7 @@ public class CombatTests : EngineTest
         Assert.Equal(0.75f, gameUI.bossUI.GetComponent<HealthUIController>().HealthSlider.value);
 
         HarvesterSharedData data = spawned.GetComponent<HarvesterSharedData>();
-        System.Collections.Generic.List<string> fired = new System.Collections.Generic.List<string>();
+        List<string> fired = new List<string>();
         for (int i = 0; i < 300 && fired.Count < 4; i++)
         {
             BossAction last = data.CurrentAction;
@@ -807,7 +808,7 @@ public class CombatTests : EngineTest
         Arm(pd, Supplier(out _));
         LootManager loot = level.gameObject.AddComponent<LootManager>();
         StringHashTable table = new StringHashTable();
-        System.Collections.Generic.List<GameObject> prefabs = new System.Collections.Generic.List<GameObject>();
+        List<GameObject> prefabs = new List<GameObject>();
         foreach (Type kind in new[] { typeof(Goo), typeof(HealingPickup), typeof(BombPickup) })
         {
             GameObject prefab = EngineHost.NewPrefab(kind.Name);
