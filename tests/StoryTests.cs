@@ -16,6 +16,12 @@ namespace Story.Tests
             HiveManager.Instance.Clear();
         }
 
+        public override void Dispose()
+        {
+            HiveManager.Instance.Clear();
+            base.Dispose();
+        }
+
         /// <summary>The boot object (camera prefab with its state machine, dialogue panel, universal fade) and a host profile.</summary>
         void Boot()
         {
@@ -177,24 +183,24 @@ namespace Story.Tests
 
             try
             {
-            for (int leg = 0; leg < 2; leg++)
-            {
-                // The second hint is met online; the talking player was engaged as EngageNPC records it.
-                draterex.net.NetCore.isOnline = leg == 1;
-                game.DialogueUI.EngagedPlayerDescription = host;
-                Trigger<InstructionalDialogue>(new Vector3(0, 1, 0), "ValueA:" + (3 + leg)).gameObject.SetActive(true);
-                Assert.True(EngineHost.RunUntil(() => machine.CurrentState == talk, 10));
-                Assert.Equal(3 + leg, Dialoguer.currentDialogue);
-                Assert.IsType<PlayerDialogue>(player.StateMachine.CurrentState);
-                Assert.False(host.CanInput || laser.activeSelf || player.WeaponManager.WeaponEnabled);
-                EngineHost.RunFrames(30);
-                Assert.Same(talk, machine.CurrentState);
+                for (int leg = 0; leg < 2; leg++)
+                {
+                    // The second hint is met online, where the talking player is the one EngageNPC recorded.
+                    draterex.net.NetCore.isOnline = leg == 1;
+                    game.DialogueUI.EngagedPlayerDescription = leg == 1 ? host : null;
+                    Trigger<InstructionalDialogue>(new Vector3(0, 1, 0), "ValueA:" + (3 + leg)).gameObject.SetActive(true);
+                    Assert.True(EngineHost.RunUntil(() => machine.CurrentState == talk, 10));
+                    Assert.Equal(3 + leg, Dialoguer.currentDialogue);
+                    Assert.IsType<PlayerDialogue>(player.StateMachine.CurrentState);
+                    Assert.False(host.CanInput || laser.activeSelf || player.WeaponManager.WeaponEnabled);
+                    EngineHost.RunFrames(30);
+                    Assert.Same(talk, machine.CurrentState);
 
-                if (leg == 0) Dialoguer.ContinueDialogue(); else Dialoguer.EndDialogue();
-                Assert.Same(idle, machine.CurrentState);
-                Assert.True(EngineHost.RunUntil(() => host.CanInput && player.StateMachine.CurrentState is InputPhys2dMovement, 60));
-                Assert.True(laser.activeSelf && player.WeaponManager.WeaponEnabled);
-            }
+                    if (leg == 0) Dialoguer.ContinueDialogue(); else Dialoguer.EndDialogue();
+                    Assert.Same(idle, machine.CurrentState);
+                    Assert.True(EngineHost.RunUntil(() => host.CanInput && player.StateMachine.CurrentState is InputPhys2dMovement, 60));
+                    Assert.True(laser.activeSelf && player.WeaponManager.WeaponEnabled);
+                }
             }
             finally { draterex.net.NetCore.isOnline = false; }
         }
@@ -337,6 +343,7 @@ namespace Story.Tests
             end.alertWinText = "Won";
             end.alertLoseText = "Lost";
             end.alertDisplayTime = 0.1f;
+            // The map's player turn is left out: each "Finished" hands the next turn to the enemy again.
             Transitions(init, "Finished", "CampaignEnemyTurn");
             Transitions(enemy, "Finished", "CampaignEnemyTurn", "Lose", "CampaignEnd");
             Transitions(end);
