@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Threading;
+using draterex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -32,6 +36,26 @@ public class LoadoutTests : EngineTest
         return go.AddComponent<Button>();
     }
 
+    /// <summary>Gives the empty object references of a serialized object new child objects, as the prefab's wiring would.</summary>
+    static T Wire<T>(T target, GameObject parent, params string[] only)
+    {
+        for (Type t = target.GetType(); t != typeof(object) && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                Type type = f.FieldType;
+                if ((only.Length > 0 && !only.Contains(f.Name)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || type.IsArray || type.IsValueType || type == typeof(string)) continue;
+                bool own = type.Assembly == typeof(LoadoutSharedData).Assembly;
+                object value = f.GetValue(target);
+                if (value == null && type == typeof(GameObject)) value = Go(f.Name, parent);
+                else if (value == null && type == typeof(Button)) value = Btn(f.Name, parent);
+                else if (value == null && typeof(Component).IsAssignableFrom(type)) value = Go(f.Name, parent).AddComponent(type);
+                else if (own && !typeof(UnityEngine.Object).IsAssignableFrom(type)) value = Wire(value ?? Activator.CreateInstance(type), parent);
+                if (own && value is Component c && f.GetValue(target) == null) Wire(c, c.gameObject);
+                f.SetValue(target, value);
+            }
+        return target;
+    }
+
     static Challenge NewChallenge(string key, string path, Challenge.DURATION duration, Challenge.TYPE type)
     {
         Challenge c = new Challenge();
@@ -50,7 +74,7 @@ public class LoadoutTests : EngineTest
     }
 
     /// <summary>The boot object: GameInfoManager with its camera, fade and a child NetControllerImpl.</summary>
-    protected GameInfoManager Boot(params Challenge[] challenges)
+    public static GameInfoManager Boot(params Challenge[] challenges)
     {
         GameObject camera = EngineHost.NewPrefab("Main Camera");
         camera.AddComponent<Camera>();
@@ -74,6 +98,7 @@ public class LoadoutTests : EngineTest
         AddContainer(SceneManager.GetActiveScene(), LoadSceneMode.Single);
         info.Initialize();
         Singleton<SteamGameManager>.Instance.Initialize();
+        SaveLoadUtilities.LoadData(DATA_TYPE.profile);
         EngineHost.RunFrame();
         return info;
     }
@@ -281,6 +306,16 @@ public class LoadoutTests : EngineTest
         return insignia;
     }
 
+    static ChatController Chat(GameObject parent)
+    {
+        ChatController chat = Add<ChatController>("Chat", parent);
+        ScrollRect messages = Add<ScrollRect>("Messages", chat.gameObject);
+        messages.content = Add<RectTransform>("Content", messages.gameObject);
+        foreach (var f in new (string, object)[] { ("messagesContainer", messages), ("chatInputField", Add<InputField>("Input", chat.gameObject)), ("messagePrefab", Prefab("Message", typeof(Text))), ("maxMessageCount", 20) })
+            Set(chat, f.Item1, f.Item2);
+        return chat;
+    }
+
     static Menu NewMenu(string name, GameObject parent)
     {
         Menu menu = Add<Menu>(name, parent);
@@ -290,18 +325,28 @@ public class LoadoutTests : EngineTest
     }
 
     /// <summary>The Loadout scene as its scene data holds it: the lobby state machine, suppliers, scene UI and four stations.</summary>
-    protected LoadoutSharedData Lobby()
+    public static LoadoutSharedData Lobby()
     {
         SceneManager.LoadScene("Loadout", LoadSceneMode.Additive);
         EngineHost.RunFrame();
         SceneManager.SetActiveScene(SceneManager.GetSceneByName("Loadout"));
-        GameObject lobby = Go("Lobby", null, false);
+        LoadoutSharedData shared = BuildLobby(null);
+        EngineHost.RunFrames(20);
+        return shared;
+    }
+
+    static LoadoutSharedData BuildLobby(GameObject parent)
+    {
+        GameObject lobby = Go("Lobby", parent, false);
         StateMachine machine = lobby.AddComponent<StateMachine>();
         LoadoutSharedData shared = lobby.AddComponent<LoadoutSharedData>();
         LoadoutInitialize init = lobby.AddComponent<LoadoutInitialize>();
         LoadoutLocal local = lobby.AddComponent<LoadoutLocal>();
-        Transitions(init, "Local", "LoadoutLocal");
-        StateList(machine, init, init, local);
+        LoadoutOnline online = lobby.AddComponent<LoadoutOnline>();
+        Transitions(init, "Local", "LoadoutLocal", "Online", "LoadoutOnline");
+        Transitions(local, "Online", "LoadoutOnline");
+        Transitions(online, "Local", "LoadoutLocal");
+        StateList(machine, init, init, local, online);
 
         WeaponSupplier weapons = Add<WeaponSupplier>("Weapons", lobby);
         weapons.equipmentData = new System.Collections.Generic.List<EquipmentData> {
@@ -327,11 +372,24 @@ public class LoadoutTests : EngineTest
         Set(countdown, "startingCountdown", 3);
         countdown.gameObject.SetActive(false);
         Set(sceneUI, "countdownTimerUI", countdown);
-        ChatController chat = Add<ChatController>("Chat", sceneUI.gameObject);
-        Set(chat, "chatInputField", Add<InputField>("Input", chat.gameObject));
-        Set(sceneUI, "chatUI", chat);
         Set(sceneUI, "leaveMenu", NewMenu("Leave", sceneUI.gameObject));
         Set(sceneUI, "modeSwitchMenu", NewMenu("Mode Switch", sceneUI.gameObject));
+        Set(sceneUI, "kickMenu", NewMenu("Kick", sceneUI.gameObject));
+        Wire(sceneUI, sceneUI.gameObject, "cover", "fadeUI", "onlineVisibilityButton", "modeSwitchButton", "matchmakerButton", "leaderboardsToggleButton");
+        // The chat sits in the online contents, which stay hidden until the lobby goes online.
+        LoadoutSceneOnlineUI onlineUI = Add<LoadoutSceneOnlineUI>("Online UI", sceneUI.gameObject);
+        GameObject contents = Go("Contents", onlineUI.gameObject, false);
+        Set(onlineUI, "contents", contents.AddComponent<FadeUI>());
+        Wire(onlineUI, onlineUI.gameObject);
+        Set(onlineUI, "playerStatusUI", Enumerable.Range(0, 4).Select(i =>
+        {
+            var status = Wire(new LoadoutSceneOnlineUI.PlayerStatusUI(), Go("Slot " + i, onlineUI.gameObject));
+            Add<ConnectionQualityUI>("Quality", status.ContainerButton.gameObject).gameObject.AddComponent<Image>();
+            return status;
+        }).ToArray());
+        Set(sceneUI, "onlineUI", onlineUI);
+        Set(sceneUI, "chatUI", Chat(contents));
+        Add<UnityEngine.EventSystems.EventSystem>("Event System", lobby);
 
         GameObject tile = Prefab("Tile", typeof(SpriteRenderer), typeof(BoxCollider2D));
         tile.GetComponent<SpriteRenderer>().sprite = NewSprite("Tile");
@@ -343,7 +401,8 @@ public class LoadoutTests : EngineTest
             Set(init, f.Item1, f.Item2);
 
         foreach (var f in new (string, object)[] { ("weaponSupplier", weapons), ("utilitySupplier", utilities), ("skinSupplier", skins), ("nameGenerator", names),
-            ("mainCanvas", Add<Canvas>("Canvas", lobby)), ("loadoutUI", sceneUI) })
+            ("mainCanvas", Add<Canvas>("Canvas", lobby)), ("loadoutUI", sceneUI),
+            ("hostInputPrompts", new[] { Wire(Add<PromptContainer>("Lobby Prompt", lobby), lobby) }) })
             Set(shared, f.Item1, f.Item2);
         GameObject station = StationPrefab(shared);
         Set(shared, "playerUI", Enumerable.Range(0, 4).Select(i => UnityEngine.Object.Instantiate(station).GetComponent<LoadoutUIController>()).ToArray());
@@ -353,15 +412,15 @@ public class LoadoutTests : EngineTest
     }
 
     /// <summary>Presses and releases one menu action on the given devices.</summary>
-    static void Press(string action, params int[] devices)
+    public static void Press(string action, params int[] devices)
     {
-        foreach (int d in devices) NetPlayer.Players[d].source.SetButton(action, true);
+        foreach (int d in devices) Rewired.ReInput.players.GetPlayer(d).SetButton(action, true);
         EngineHost.RunFrame();
-        foreach (int d in devices) NetPlayer.Players[d].source.SetButton(action, false);
+        foreach (int d in devices) Rewired.ReInput.players.GetPlayer(d).SetButton(action, false);
         EngineHost.RunFrames(2);
     }
 
-    static void Choose(int button, params int[] devices)
+    public static void Choose(int button, params int[] devices)
     {
         for (int i = 0; i < button; i++) Press("mDown", devices);
         Press("mAccept", devices);
@@ -380,9 +439,9 @@ public class LoadoutTests : EngineTest
     }
 
     /// <summary>The host comes from the main menu with a saved profile, as player 0 on device 0.</summary>
-    static PlayerDescription Host(GameInfoManager info)
+    static PlayerDescription Host(GameInfoManager info, string name = "Host")
     {
-        PlayerDescription host = Join(info, 0, "Host");
+        PlayerDescription host = Join(info, 0, name);
         SaveLoadUtilities.SaveProfile(host.Profile);
         return host;
     }
@@ -512,6 +571,106 @@ public class LoadoutTests : EngineTest
         Assert.Equal("Skull", player.icon.name);
     }
 
+    // ---- online lobby ----
+    /// <summary>
+    /// The second peer. The network core's state is static, so it is this assembly loaded again
+    /// into its own load context (its own engine and statics), driven a frame at a time in turn.
+    /// </summary>
+    public static class Peer
+    {
+        public static LoadoutSharedData Lobby;
+
+        /// <summary>Boots with a saved profile in the main menu; the Loadout it is sent to is built as it loads.</summary>
+        public static void Start(string alias, string saveDir, string dataPath)
+        {
+            EngineHost.Reset();
+            Directory.CreateDirectory(saveDir);
+            Application.persistentDataPath = saveDir;
+            Application.dataPath = dataPath;
+            Host(Boot(), alias);
+            draterex.Player.localAlias = alias;
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name != "Loadout") return;
+                GameObject objects = Singleton<GameInfoManager>.Instance.FindSceneContainer("Loadout").ObjectsContainer;
+                objects.SetActive(false);
+                Lobby = BuildLobby(objects);
+            };
+        }
+
+        /// <summary>Joins from the main menu, whose chat box shows the connection messages.</summary>
+        public static bool Join(int port) { Chat(null); return MP.join("127.0.0.1", port); }
+        public static void Run(int frames) { EngineHost.RunFrames(frames); }
+        public static void Ready() { EngineHost.RunFrames(5); Choose(3, 0); Choose(3, 0); }
+        /// <summary>The local player's station step, once its menu takes input.</summary>
+        public static string Station()
+        {
+            LoadoutUIController ui = Lobby == null ? null : Lobby.PlayerUI[0];
+            return ui == null || ui.StateMachine == null || !ui.PlayerDescription.CanInput ? null : ui.StateMachine.CurrentStateName;
+        }
+        public static void Shutdown() { MP.reset(); EngineHost.Reset(); }
+    }
+
+    sealed class PeerContext : AssemblyLoadContext
+    {
+        public PeerContext() : base("peer", true) { }
+        protected override Assembly Load(AssemblyName name)
+        {
+            string own = typeof(LoadoutTests).Assembly.GetName().Name;
+            return name.Name == "Game" || name.Name == "Stubs" || name.Name == own
+                ? LoadFromAssemblyPath(Path.Combine(Path.GetDirectoryName(typeof(LoadoutTests).Assembly.Location), name.Name + ".dll")) : null;
+        }
+    }
+
+    Type remote;
+    object Call(string name, params object[] args) { return remote.GetMethod(name).Invoke(null, args); }
+
+    /// <summary>Runs both peers a frame at a time until done holds or the frames run out.</summary>
+    bool RunBoth(Func<bool> done, int frames)
+    {
+        for (int i = 0; i < frames && !done(); i++)
+        {
+            EngineHost.RunFrame();
+            Call("Run", 1);
+            Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    [Fact]
+    public void OnlineLobbyShowsTheRemotePlayerAsAGuestSlotWithItsReadyState()
+    {
+        GameInfoManager info = Boot();
+        Host(info, "Alice");
+        draterex.Player.localAlias = "Alice";
+        LoadoutSharedData lobby = Lobby();
+        Press("mOption", 0);
+        EngineHost.RunFrames(5);
+        Assert.IsType<LoadoutOnline>(lobby.GetComponent<StateMachine>().CurrentState);
+        Assert.True(Status.isServer && draterex.Lobby.isActive);
+
+        remote = new PeerContext().LoadFromAssemblyPath(typeof(LoadoutTests).Assembly.Location).GetType(typeof(Peer).FullName);
+        try
+        {
+            Call("Start", "Bob", Path.Combine(SaveDir, "Bob"), Application.dataPath);
+            Assert.True((bool)Call("Join", 5394));
+            LoadoutSceneOnlineUI.PlayerStatusUI status = lobby.LoadoutUI.OnlineUI.StatusUI[1];
+            Assert.True(RunBoth(() => (string)Call("Station") == "LoadoutJumperSelect" && status.FilledSlot.Container.activeSelf, 600));
+            Assert.Equal("Bob", status.FilledSlot.NameTextField.text);
+            Assert.Equal(PROFILE_TYPE.guest, info.GetPlayerDescriptionByPlayerNumber(1).Profile.Type);
+            Assert.False(status.Readied);
+
+            Call("Ready");
+            Assert.True(RunBoth(() => status.Readied, 600));
+            Assert.Equal("Bob", info.GetPlayerDescriptionByPlayerNumber(1).Profile.name);
+            Assert.True(PlayerVotingManager.Instance.PlayerVoted(1));
+            // The client stays ready.
+            Assert.False(RunBoth(() => !status.Readied, 60));
+            Assert.Equal("LoadoutReady", (string)Call("Station"));
+        }
+        finally { Call("Shutdown"); MP.reset(); }
+    }
+
     // ---- names ----
     [Fact]
     public void NamesAreUnusedUntilAListRunsOutThenRepeat()
@@ -533,26 +692,18 @@ public class LoadoutTests : EngineTest
         GameObject go = Go("Main Menu", null, false);
         menu = go.AddComponent<MainMenuSharedData>();
         menu.CanInput = true;
-        LoadChallengeMode load = go.AddComponent<LoadChallengeMode>();
-        Set(load, "detailsTextField", Add<Text>("Details", go));
-        Set(load, "cancelButton", Go("Cancel", go));
-        Set(load, "fadeOverlay", Go("Overlay", go));
-        Menu challengeMenu = Add<Menu>("Challenge Menu", go);
-        Set(challengeMenu, "container", Go("Container", challengeMenu.gameObject));
-        Set(challengeMenu, "buttons", new[] { Btn("Back", challengeMenu.gameObject) });
+        LoadChallengeMode load = Wire(go.AddComponent<LoadChallengeMode>(), go, "detailsTextField", "cancelButton", "fadeOverlay");
+        Menu challengeMenu = NewMenu("Challenge Menu", go);
         Set(load, "associatedMenu", challengeMenu);
         menu.CurrentMenu = challengeMenu;
 
         GameObject ui = Go("Leaderboards", go, false);
-        board = ui.AddComponent<LeaderboardsUIController>();
-        foreach (string f in new[] { "rowsContainer", "loadingContainer", "errorContainer" }) Set(board, f, Go(f, ui));
-        Set(board, "arrowUp", Btn("Up", ui)); Set(board, "arrowDown", Btn("Down", ui));
-        Set(board, "challengeCountdown", Add<Text>("Countdown", ui)); Set(board, "boardTitle", Add<Text>("Title", ui));
+        board = Wire(ui.AddComponent<LeaderboardsUIController>(), ui, "rowsContainer", "loadingContainer", "errorContainer", "arrowUp", "arrowDown", "challengeCountdown", "boardTitle");
         Set(board, "typeTabs", Enumerable.Range(0, 3).Select(i => Btn("Type", ui)).ToArray());
         Set(board, "categoryTabs", Enumerable.Range(0, 3).Select(i => { Button b = Btn("Category", ui); b.gameObject.AddComponent<ButtonHighlight>(); return b; }).ToArray());
-        Type column = typeof(LeaderboardsUIController).GetNestedType("LeaderborardColumn", System.Reflection.BindingFlags.NonPublic);
+        Type column = typeof(LeaderboardsUIController).GetNestedType("LeaderborardColumn", BindingFlags.NonPublic);
         Array columns = Array.CreateInstance(column, 5);
-        for (int i = 0; i < 5; i++) columns.SetValue(Set(Activator.CreateInstance(column), "highlight", Go("Highlight", ui)), i);
+        for (int i = 0; i < 5; i++) columns.SetValue(Wire(Activator.CreateInstance(column), ui, "highlight"), i);
         Set(board, "columns", columns);
         Set(menu, "leaderboardsUI", board);
         go.SetActive(true);
