@@ -85,13 +85,14 @@ public class GameUIController : MonoBehaviour
 
 	/// <summary>
 	/// Needs the players in place: the pause menu lists them and the markers follow them. The menu is
-	/// briefly shown while it readies its buttons, whose labels only active objects give up.
+	/// briefly shown while it readies its buttons, whose labels only active objects give up; hiding it
+	/// selects its first button, which the menu's own end-of-frame highlight no longer gets to do.
 	/// </summary>
 	public void Initialize()
 	{
 		pauseUI.gameObject.SetActive(true);
 		pauseUI.Initialize();
-		pauseUI.gameObject.SetActive(false);
+		pauseUI.DisplayUI = false;
 		offscreenMarkerController.Initialize();
 	}
 

@@ -8,6 +8,7 @@ using UnityEngine;
 public static class NetTime
 {
     private static int lastFrame;
+    private static float lastTime;
     private static Fixed32 now;
     private static Fixed32 step = Fixed32.Fraction(1, 60);
 
@@ -18,8 +19,15 @@ public static class NetTime
             return;
         int rate = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
         step = Time.timeScale > 0f ? Fixed32.Fraction(1, rate) : (Fixed32)0;
-        now += step * (frame - lastFrame);
-        lastFrame = frame;
+        // Frames since the last read count as far as the scaled clock ran, so paused ones add
+        // nothing. In a fixed step that clock may lag a frame; a later read makes it up.
+        int frames = Mathf.RoundToInt((Time.time - lastTime) * rate);
+        if (Time.inFixedTimeStep && frames <= 0)
+            return;
+        now += Fixed32.Fraction(1, rate) * frames;
+        lastTime += (float)frames / rate;
+        if (!Time.inFixedTimeStep)
+            lastFrame = frame;
     }
 
     public static Fixed32 time32 { get { Advance(); return now; } }
