@@ -97,7 +97,7 @@ public class LevelTests : EngineTest
     }
 
     /// <summary>Fills a component's unset serialized references as the scene's objects would: a blank child
-    /// carrying the field's type (arrays of four), a few levels down.</summary>
+    /// carrying the field's type (arrays of three), a few levels down.</summary>
     static T Fill<T>(T c, int depth = 2) where T : Component { FillFields(c, c.transform, depth); return c; }
 
     static void FillFields(object target, Transform owner, int depth)
@@ -110,16 +110,16 @@ public class LevelTests : EngineTest
                 Type e = f.FieldType.GetElementType();
                 if (e != null && (v == null || ((Array)v).Length == 0) && (Part(e) || Plain(e)))
                 {
-                    Array a = Array.CreateInstance(e, 4);
-                    for (int i = 0; i < 4; i++) a.SetValue(Make(owner, e, f.Name + i, depth), i);
+                    Array a = Array.CreateInstance(e, 3);
+                    for (int i = 0; i < 3; i++) a.SetValue(Make(owner, e, f.Name + i, depth), i);
                     f.SetValue(target, a);
                 }
                 else if (Part(f.FieldType) && !(v is UnityEngine.Object o && o != null)) f.SetValue(target, Make(owner, f.FieldType, f.Name, depth));
-                else if (v != null && Plain(f.FieldType) && depth > 0) FillFields(v, owner, depth - 1);
+                else if (v != null && Plain(f.FieldType) && f.FieldType.IsClass && depth > 0) FillFields(v, owner, depth - 1);
             }
     }
 
-    static bool Plain(Type t) { return t.IsClass && t.Assembly == typeof(InitLevel).Assembly && t.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(t); }
+    static bool Plain(Type t) { return (t.IsClass || (t.IsValueType && !t.IsEnum)) && t.Assembly == typeof(InitLevel).Assembly && t.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(t); }
 
     static TTable Table<TTable, TKey, TValue>(TKey key, TValue value) where TTable : SerializableHashTable<TKey, TValue>, new()
     {
@@ -151,7 +151,7 @@ public class LevelTests : EngineTest
         go.transform.SetParent(owner, false);
         if (t == typeof(GameObject)) return go;
         if (t == typeof(Transform)) return go.transform;
-        if (t.Assembly == typeof(InitLevel).Assembly) go.AddComponent<Animator>();
+        if (t != typeof(Animator)) go.AddComponent<Animator>();
         Component c = go.GetComponent(t) ?? go.AddComponent(t);
         if (c is Renderer r) r.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
         if (c is UnityEngine.UI.Selectable button)
@@ -173,6 +173,33 @@ public class LevelTests : EngineTest
         if (c is State s) Transitions(s, messageThenState);
         Fill(c);
         return c;
+    }
+
+    static EquipmentData Equipment(string name, EQUIPMENT_TYPE type)
+    {
+        return new EquipmentData { equipmentName = name, displayName = name, equipmentType = type, icons = new EquipmentIcon(), equipmentLevelData = new[] { new EquipmentLevelData { level = 1, purchased = true } } };
+    }
+
+    /// <summary>A player's store dialog: its main menu of three buttons, the mode-select and locked states.</summary>
+    static GameObject StoreDialog(OmniUIController store)
+    {
+        GameObject dialog = new GameObject("Store");
+        dialog.SetActive(false);
+        dialog.transform.SetParent(store.transform);
+        dialog.AddComponent<Animator>();
+        dialog.AddComponent<CanvasGroup>();
+        StateMachine machine = dialog.AddComponent<StateMachine>();
+        GameObject main = new GameObject("MainMenu");
+        main.transform.SetParent(dialog.transform);
+        main.AddComponent<CanvasGroup>();
+        for (int i = 0; i < 3; i++) new GameObject("Button" + i).AddComponent<UnityEngine.UI.Image>().transform.SetParent(main.transform);
+        StoreModeSelect mode = Set(Set(dialog.AddComponent<StoreModeSelect>(), "omniUI", store), "menuDialog", main);
+        BaseModeLocked locked = Set(dialog.AddComponent<BaseModeLocked>(), "omniUI", store);
+        Transitions(mode, "Lock", "BaseModeLocked");
+        Transitions(locked, "Unlock", "StoreModeSelect");
+        Set(Fill(mode), "menuButtons", ((StoreModeSelect.MenuButton[])Get(mode, "menuButtons")).Take(3).ToArray());
+        StateList(machine, mode, mode, locked);
+        return dialog;
     }
 
     /// <summary>The boot object as the Logos scene leaves it, with the given players signed in.</summary>
@@ -214,12 +241,17 @@ public class LevelTests : EngineTest
         Set(Add<AIManager>(ai), "depthDifficultyDivisors", new float[] { 2, 2, 2, 2, 2 });
         Set(ai.GetComponent<AIManager>(), "enemies", new Enemy[0]);
         Add<HiveThreat>(ai);
+        StateMachine waves = ai.AddComponent<StateMachine>();
+        ai.AddComponent<WavesSharedData>();
+        string[] starts = { "StartWait", "WaitingWave", "StartPressure", "PressuredWave", "StartSwarm", "SwarmingWave", "StartPause", "PausedWave" };
+        State waiting = Add<WaitingWave>(ai, starts), pressured = Add<PressuredWave>(ai, starts), swarming = Add<SwarmingWave>(ai, starts), pausedWave = Add<PausedWave>(ai, starts);
+        StateList(waves, waiting, waiting, pressured, swarming, pausedWave);
         GameObject ui = new GameObject("GameUI");
         ui.transform.SetParent(root.transform);
         ui.AddComponent<Canvas>();
         GameUIController gameUI = Add<GameUIController>(ui);
         Fill(gameUI.PauseUI.gameObject.AddComponent<SettingsController>());
-        foreach (OmniUIController store in gameUI.storeUIComponents) Set(store, "dialogs", new GameObject[0]);
+        foreach (OmniUIController store in gameUI.storeUIComponents) store.dialogs = new[] { StoreDialog(store) };
         gameUI.PauseUI.gameObject.SetActive(false);
         gameUI.UploadUI.gameObject.SetActive(false);
         GameObject suppliers = new GameObject("Suppliers");
@@ -235,7 +267,9 @@ public class LevelTests : EngineTest
         Set(weapons, "allPatterns", patterns);
         Set(weapons, "allBulletTypes", Table<WeaponTypeHashTable, WeaponSupplier.eWeaponTypes, GameObject>(WeaponSupplier.eWeaponTypes.PulseRifleLevel1, bullet.gameObject));
         Set(weapons, "allBombTypes", Table<BombTypeHashTable, WeaponSupplier.eBombTypes, LaunchThrownWeaponProjectile>(WeaponSupplier.eBombTypes.Standard, bomb));
+        weapons.equipmentData = new List<EquipmentData> { Equipment("PulseRifle", EQUIPMENT_TYPE.weapon), Equipment("Standard", EQUIPMENT_TYPE.bomb) };
         UtilitySupplier utilities = suppliers.AddComponent<UtilitySupplier>();
+        utilities.equipmentData = new List<EquipmentData> { Equipment("BombBandolier", EQUIPMENT_TYPE.utility) };
         Set(utilities, "allUtilityTypes", Table<UtilityTypeHashTable, UtilitySupplier.eUtilityTypes, Utility>(UtilitySupplier.eUtilityTypes.BombBandolier, Prefab<BombBandolier>("BombBandolier")));
         NameGenerator names = suppliers.AddComponent<NameGenerator>();
         foreach (string sex in new[] { "female", "male", "unisex", "robot" }) Set(names, sex + "NamesPath", "Names/" + sex);
@@ -266,6 +300,7 @@ public class LevelTests : EngineTest
         InitLevel init = Add<InitLevel>(go, "Finished", "IdleLevel");
         State idle = Add<IdleLevel>(go, "LevelCompleted", "TransitionRoom", "BuildRelicRoom", "BuildRelicRoom", "MissionFailed", "EndOfMission");
         State transition = Add<TransitionRoom>(go, "RebuildLevel", "RebuildLevel", "HiveCompleted", "EndOfMission");
+        Set(Get(transition, "countdownUI"), "startingCountdown", 1);
         State rebuild = Add<RebuildLevel>(go, "Finished", "IdleLevel");
         State buildRelic = Add<BuildRelicRoom>(go, "Finished", "IdleRelicRoom");
         State idleRelic = Add<IdleRelicRoom>(go, "ExitRelicRoom", "ExitRelicRoom", "MissionFailed", "EndOfMission");
@@ -281,6 +316,8 @@ public class LevelTests : EngineTest
         Set(data, "nameGenerator", names);
         Set(data, "gameUI", ui.GetComponent<GameUIController>());
         Set(data, "aiManager", ai.GetComponent<AIManager>());
+        Set(data, "bossEveryLevel", 3);
+        Set(data, "borderDepth", 1);
         Set(data, "levelPalettes", new[] { Palette(LevelPalette.PALETTE_TYPE.crystal) });
         foreach (GameObject part in new[] { root, player, backpack })
             foreach (Component menu in part.GetComponentsInChildren<PauseUIController>(true).Concat<Component>(part.GetComponentsInChildren<LeaderboardsUploadUIController>(true)))
@@ -306,12 +343,14 @@ public class LevelTests : EngineTest
         Assert.False(refused.ParseObstacleList(new TextAsset("3\n2")));
     }
 
-    /// <summary>Boots, builds the Hive scene and runs InitLevel until the level machine leaves it.</summary>
+    /// <summary>Boots, builds the Hive scene, runs InitLevel until the level machine leaves it and lets the pod out.</summary>
     void StartHive(int players)
     {
         Boot(players);
         BuildHive();
         Assert.True(EngineHost.RunUntil(() => level.CurrentStateName != "InitLevel", 30), string.Join("\n", errors));
+        Assert.All(game.AllPlayerDescriptions, pd => Assert.NotNull(pd.Player.transform.parent));
+        data.startPoint.GetComponentInChildren<EnterDoor>().ReleasePlayers(); // the pod-crash clip's event
     }
 
     [Fact]
@@ -332,5 +371,38 @@ public class LevelTests : EngineTest
         Assert.True(data.TransitionRoom.Container.transform.position.x == -500 && data.TransitionRoom.PlayerMarkers.Count == 2);
         Assert.Same(data, HiveManager.Instance.LevelSharedData);
         Assert.Empty(errors);
+    }
+
+    /// <summary>Plays the floor until its music is on (the transition room turns it down), completes it, votes in the transition room and waits for the next floor's idle state.</summary>
+    void NextFloor()
+    {
+        Assert.True(EngineHost.RunUntil(() => AudioController.MusicEvent != null, 600));
+        level.ReceiveMessage("LevelCompleted");
+        Assert.True(EngineHost.RunUntil(() => (bool)Get(level.CurrentState, "canInput"), 600), string.Join("\n", errors));
+        foreach (PlayerDescription pd in game.AllPlayerDescriptions) PlayerVotingManager.Instance.Vote(pd.playerNumber, true);
+        Assert.True(EngineHost.RunUntil(() => level.CurrentStateName == "IdleLevel", 900), string.Join("\n", errors));
+    }
+
+    [Fact]
+    public void VotingBuildsTheNextFloorsAndTheLastFloorCompletesTheHive()
+    {
+        StartHive(2);
+        GameObject firstFloor = data.thisLevel;
+        NextFloor();
+        Assert.Equal(2, data.CurrentLevel);
+        Assert.Equal(LEVEL_TYPE.Hive, data.CurrentLevelType);
+        Assert.True(firstFloor == null && data.thisLevel != null);
+        foreach (PlayerDescription pd in game.AllPlayerDescriptions)
+            Assert.Equal((Vector2)data.startPoint.transform.position, (Vector2)pd.Player.transform.position);
+
+        NextFloor();
+        Assert.Equal(LEVEL_TYPE.Boss, data.CurrentLevelType);
+        foreach (PlayerDescription pd in game.AllPlayerDescriptions)
+            Assert.Equal((Vector2)data.PlayerMarkers[pd.playerNumber].transform.position, (Vector2)pd.Player.transform.position);
+
+        level.ReceiveMessage("LevelCompleted");
+        EngineHost.RunFrames(2);
+        Assert.Equal("EndOfMission", level.CurrentStateName);
+        Assert.True(data.StatsManager.won);
     }
 }
