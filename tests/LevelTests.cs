@@ -344,13 +344,15 @@ public class LevelTests : EngineTest
     }
 
     /// <summary>Boots, builds the Hive scene, runs InitLevel until the level machine leaves it and lets the pod out.</summary>
-    void StartHive(int players)
+    void StartHive(int players, int seed = 7)
     {
+        NetRandom.seed = seed;
         Boot(players);
         BuildHive();
         Assert.True(EngineHost.RunUntil(() => level.CurrentStateName != "InitLevel", 30), string.Join("\n", errors));
         Assert.All(game.AllPlayerDescriptions, pd => Assert.NotNull(pd.Player.transform.parent));
         data.startPoint.GetComponentInChildren<EnterDoor>().ReleasePlayers(); // the pod-crash clip's event
+        Assert.True(EngineHost.RunUntil(() => AudioController.MusicEvent != null, 600)); // the hive music starts 3 s in
     }
 
     [Fact]
@@ -373,10 +375,9 @@ public class LevelTests : EngineTest
         Assert.Empty(errors);
     }
 
-    /// <summary>Plays the floor until its music is on (the transition room turns it down), completes it, votes in the transition room and waits for the next floor's idle state.</summary>
+    /// <summary>Completes the floor, votes in the transition room and waits for the next floor's idle state.</summary>
     void NextFloor()
     {
-        Assert.True(EngineHost.RunUntil(() => AudioController.MusicEvent != null, 600));
         level.ReceiveMessage("LevelCompleted");
         Assert.True(EngineHost.RunUntil(() => (bool)Get(level.CurrentState, "canInput"), 600), string.Join("\n", errors));
         foreach (PlayerDescription pd in game.AllPlayerDescriptions) PlayerVotingManager.Instance.Vote(pd.playerNumber, true);
@@ -404,5 +405,29 @@ public class LevelTests : EngineTest
         EngineHost.RunFrames(2);
         Assert.Equal("EndOfMission", level.CurrentStateName);
         Assert.True(data.StatsManager.won);
+    }
+
+    [Fact]
+    public void RelicDoorBuildsTheRelicRoomWithItsModifierAndLeavingRestoresTheHive()
+    {
+        StartHive(2, 3);
+        GameObject hive = data.thisLevel;
+        RelicRoomDoor door = data.RelicRoomDoors.Single().GetComponent<RelicRoomDoor>();
+        data.OpenRelicRoom(door); // what a player's input at the door does offline (CheckForInput)
+        Assert.True(EngineHost.RunUntil(() => level.CurrentStateName == "IdleRelicRoom", 600), string.Join("\n", errors));
+        Assert.Equal(LEVEL_TYPE.Relic, data.CurrentLevelType);
+        Assert.True(data.thisLevel != hive && hive != null);
+        Assert.Equal(-150, data.thisLevel.transform.position.y);
+        Assert.Equal(LightingPalette.LightType.Dark, data.currentLightType);
+        Assert.True(door.isLocked);
+
+        level.ReceiveMessage("ExitRelicRoom");
+        Assert.True(EngineHost.RunUntil(() => level.CurrentStateName == "IdleLevel", 600), string.Join("\n", errors));
+        Assert.Same(hive, data.thisLevel);
+        Assert.Equal(LEVEL_TYPE.Hive, data.CurrentLevelType);
+        Assert.Equal(LightingPalette.LightType.Normal, data.currentLightType);
+        foreach (PlayerDescription pd in game.AllPlayerDescriptions)
+            Assert.Equal((Vector2)door.transform.position, (Vector2)pd.Player.transform.position);
+        Assert.Empty(errors);
     }
 }
