@@ -18,6 +18,14 @@ public class LevelTests : EngineTest
         GameObject net = new GameObject("NetController");
         net.transform.SetParent(boot.transform);
         Set(game, "netController", NetControllerImpl.Instance = net.AddComponent<NetControllerImpl>());
+        // The input library and net core start once per process, as the boot object's controller does in a run.
+        NetControllerImpl.Instance.started = draterex.input.Button.count > 0;
+    }
+
+    public override void Dispose()
+    {
+        if (draterex.Player.list != null) draterex.MP.reset();
+        base.Dispose();
     }
 
     /// <summary>A placeholder prefab: a blank sprite of the given size in world units.</summary>
