@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class LevelTests : EngineTest
@@ -225,6 +226,19 @@ public class LevelTests : EngineTest
         Set(game, "dialogueUI", game.gameObject.AddComponent<DialogueUI>());
         game.gameObject.AddComponent<SteamAchievements>();
         game.gameObject.AddComponent<MenuHighlight>();
+        GameObject fade = new GameObject("Fade");
+        fade.transform.SetParent(game.transform);
+        Set(game, "universalFadeUI", fade.AddComponent<FadeUI>());
+        SceneManager.sceneLoaded += (scene, mode) =>
+        {
+            GameObject root = new GameObject(scene.name);
+            root.SetActive(false);
+            SceneContainer container = root.AddComponent<SceneContainer>();
+            Set(container, "sceneName", scene.name);
+            Set(container, "objectsContainer", new GameObject("Objects"));
+            ((GameObject)Get(container, "objectsContainer")).transform.SetParent(root.transform);
+            root.SetActive(true);
+        };
         for (int i = 0; i < players; i++)
         {
             PlayerDescription pd = new PlayerDescription(i, new NetPlayer(i, Rewired.ReInput.players.GetPlayer(i)));
@@ -259,6 +273,8 @@ public class LevelTests : EngineTest
         ui.AddComponent<Canvas>();
         GameUIController gameUI = Add<GameUIController>(ui);
         Fill(gameUI.PauseUI.gameObject.AddComponent<SettingsController>());
+        EvaluationHeaderUIController header = (EvaluationHeaderUIController)Get(gameUI.evaluationUI, "headerUI");
+        Set(header, "stats", Enumerable.Range(0, 11).Select(i => (EvaluationHeaderUIController.StatRow)Make(header.transform, typeof(EvaluationHeaderUIController.StatRow), "Row" + i, 1)).ToArray());
         foreach (OmniUIController store in gameUI.storeUIComponents) store.dialogs = new[] { StoreDialog(store) };
         gameUI.PauseUI.gameObject.SetActive(false);
         gameUI.UploadUI.gameObject.SetActive(false);
@@ -288,7 +304,7 @@ public class LevelTests : EngineTest
         GameObject player = EngineHost.NewPrefab("Player");
         StateMachine playerMachine = player.AddComponent<StateMachine>();
         PlayerPausedGame paused = Add<PlayerPausedGame>(player);
-        foreach (Type t in new[] { typeof(PlayerSharedData), typeof(BoxCollider2D), typeof(Phys2dCollision), typeof(Health), typeof(ReturnToBackpack), typeof(Phys2dSharedData), typeof(UtilityManager), typeof(InputWeaponManager), typeof(MasterAnimator), typeof(JetpackSharedData), typeof(PlayerBackpack), typeof(CheckForModification), typeof(GooManager), typeof(PlayerPaletteController), typeof(PlayerDeathState), typeof(CheckForInput), typeof(PlayerBonusController) })
+        foreach (Type t in new[] { typeof(PlayerSharedData), typeof(BoxCollider2D), typeof(Phys2dCollision), typeof(Health), typeof(ReturnToBackpack), typeof(Phys2dSharedData), typeof(UtilityManager), typeof(InputWeaponManager), typeof(MasterAnimator), typeof(JetpackSharedData), typeof(PlayerBackpack), typeof(CheckForModification), typeof(GooManager), typeof(PlayerPaletteController), typeof(PlayerDeathState), typeof(CheckForInput), typeof(PlayerBonusController), typeof(PlayerStats) })
             Fill(player.AddComponent(t));
         StateList(playerMachine, paused, paused);
 
@@ -303,7 +319,10 @@ public class LevelTests : EngineTest
         GameObject go = level.gameObject;
         go.transform.SetParent(root.transform);
         data = Add<InitLevelSharedData>(go);
-        foreach (Type t in new[] { typeof(StatsManager), typeof(OutOfBounds), typeof(CinematicController), typeof(LootManager), typeof(LootDropper), typeof(RelicRoomSharedData) })
+        StatsManager stats = go.AddComponent<StatsManager>();
+        Set(stats, "gooScoreValue", 1);
+        for (int i = 0; i < 8; i++) { Set(stats, "fedcbasp"[i] + "ScorePerLevel", i * 10); Set(stats, "fedcbasp"[i] + "BonusGooAmt", i * 5); }
+        foreach (Type t in new[] { typeof(OutOfBounds), typeof(CinematicController), typeof(LootManager), typeof(LootDropper), typeof(RelicRoomSharedData) })
             Fill(go.AddComponent(t));
         InitLevel init = Add<InitLevel>(go, "Finished", "IdleLevel");
         State idle = Add<IdleLevel>(go, "LevelCompleted", "TransitionRoom", "BuildRelicRoom", "BuildRelicRoom", "MissionFailed", "EndOfMission");
@@ -437,5 +456,36 @@ public class LevelTests : EngineTest
         foreach (PlayerDescription pd in game.AllPlayerDescriptions)
             Assert.Equal((Vector2)door.transform.position, (Vector2)pd.Player.transform.position);
         Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void EndOfMissionScoresTheTeamSavesTheProfilesAndAcceptLoadsTheMainMenu()
+    {
+        HiveManager.Instance.HiveDepth = 1; // as the menus set a one-floor hive
+        StartHive(2);
+        foreach (PlayerDescription pd in game.AllPlayerDescriptions)
+        {
+            pd.PlayerSharedData.GooManager.goo = 20; // goo picked up on the floor
+            Set(pd.PlayerSharedData.GooManager, "totalAccumulatedGoo", 20);
+        }
+        level.ReceiveMessage("LevelCompleted");
+        Assert.True(EngineHost.RunUntil(() => level.CurrentStateName == "EndOfMission" && data.GameUI.evaluationUI.Displayed, 600), string.Join("\n", errors));
+        Assert.Equal("40", data.StatsManager.Score);
+        Assert.Equal('B', data.StatsManager.Rank);
+        Assert.Equal("20", data.StatsManager.BonusGoo);
+        Assert.True(HiveManager.Instance.JumpSuccess);
+
+        data.GameUI.evaluationUI.DisplayTeam(); // the evaluation clip's events
+        data.GameUI.evaluationUI.DisplayPlayers();
+        data.GameUI.evaluationUI.DisplayMemorialWall();
+        Assert.All(game.AllPlayerDescriptions, pd => Assert.Equal(20, pd.Profile.Goo));
+        Assert.All(game.AllPlayerDescriptions, pd => Assert.Equal(1, pd.Profile.Stats.MissionsWon));
+
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Accept", true);
+        EngineHost.RunFrames(2);
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Accept", false);
+        Assert.True(EngineHost.RunUntil(() => SceneManager.GetSceneByName("MainMenu").isLoaded, 600), string.Join("\n", errors));
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(SaveDir, "Profiles", "P1.json")));
+        Assert.Null(HiveManager.Instance.LevelSharedData);
     }
 }
