@@ -341,6 +341,15 @@ public class BootTests : EngineTest
     }
 
     [Fact]
+    public void ReleaseBuildQuitsWhenSteamDoesNotConfirmOwnership()
+    {
+        GameInfoManager info = Boot.Build(1);
+        Set(info, "buildType", BUILD_TYPE.Release);
+        EngineHost.RunFrame();
+        Assert.True(EngineHost.QuitRequested);
+    }
+
+    [Fact]
     public void CreditsReturnToMainMenuOnBack()
     {
         Boot.Open(0);
