@@ -624,6 +624,7 @@ public class CinematicController : MonoBehaviour
     
     private void QueenActivated()
     {
+        this.Reset();
         HiveManager.Instance.LevelStateMachine.ReceiveMessage("Resume");
 
         if (HiveManager.Instance.HasDelphi)

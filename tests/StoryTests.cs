@@ -267,8 +267,29 @@ namespace Story.Tests
             LevelCinematic cinematic = level.AddComponent<LevelCinematic>();
             Transitions(rebuild, "Finished", "IdleLevel", "Cinematic", "LevelCinematic");
             Transitions(cinematic, "Resume", "IdleLevel");
+            GameUIController ui = Child(level, "GameUI").AddComponent<GameUIController>();
+            ui.bossUI = new GameObject("BossUI").AddComponent<BossUIController>();
+            Set(ui.bossUI.gameObject.AddComponent<HealthUIController>(), "healthSlider", Child(ui.bossUI.gameObject, "Slider").AddComponent<Slider>());
+            Set(ui.bossUI, "nameTextField", ui.bossUI.gameObject.AddComponent<Text>());
+            Set(data, "gameUI", ui);
+            Set(ai.GetComponent<AIManager>(), "enemyHealthPercentages", new float[] { 100 });
             StateMachine machine = Open(idle, rebuild, cinematic);
-            data.CameraMarkers = new List<LocationMarker> { Marker(0, 0, "markerIndex:0/eventID:Camera_Move,Queen_0/floatValue:10"), Marker(0, 6, "markerIndex:1/eventID:") };
+            // The queen floor as the level build leaves it: its music, the nuke tile and the queen raised by her spawner.
+            AudioController.PlayTrack(AudioController.MusicTrackList.QueenFight);
+            NukeController nuke = new GameObject("Nuke", typeof(Health), typeof(Animator)).AddComponent<NukeController>();
+            nuke.Initialize();
+            GameObject prefab = EngineHost.NewPrefab("Queen");
+            prefab.AddComponent<Health>();
+            prefab.AddComponent<MasterAnimator>().animators = new[] { prefab.AddComponent<Animator>() };
+            System.Type kind = typeof(QueenController).GetNestedType("SpawningAttributes", System.Reflection.BindingFlags.NonPublic);
+            System.Array spawning = System.Array.CreateInstance(kind, 1);
+            spawning.SetValue(Set(System.Activator.CreateInstance(kind, true), "spawningCurve", new AnimationCurve(new Keyframe(0, 100))), 0);
+            Set(prefab.AddComponent<QueenController>(), "spawningAttributes", spawning);
+            prefab.AddComponent<QueenSharedData>();
+            BossSpawner spawner = Set(new GameObject("QueenSpawner").AddComponent<BossSpawner>(), "prefab", prefab);
+            QueenController queen = spawner.Spawn().GetComponent<QueenController>();
+            ui.bossUI.DisplayUI = false; // shown once she activates
+            data.CameraMarkers = new List<LocationMarker> { Marker(0, 0, "markerIndex:0/eventID:Camera_Move,Queen_0/floatValue:4"), Marker(0, 6, "markerIndex:1/eventID:Queen_1"), Marker(0, 6, "markerIndex:2/eventID:Queen_2"), Marker(0, 6, "markerIndex:3/eventID:Queen_3") };
             data.PlayerMarkers = new List<LocationMarker> { Marker(0, 0, "markerIndex:0/eventID:Player_Movement_Run/floatValue:3"), Marker(0, 4, "markerIndex:1/eventID:Player_Movement_Idle") };
             Transform camera = game.MainCamera.transform;
             Assert.True(EngineHost.RunUntil(() => player.StateMachine.CurrentState is InputPhys2dMovement, 60));
@@ -286,11 +307,21 @@ namespace Story.Tests
             Assert.Equal(0f, player.transform.position.x);
 
             Dialoguer.ContinueDialogue();
-            // Both move on along their markers and stop on arrival (within 0.1).
+            // Both move on along their markers and stop on arrival (within 0.1); the camera's arrival drops the nuke in.
             Assert.True(EngineHost.RunUntil(() => camera.position.x > 5.8f && player.transform.position.x > 3.8f, 180));
             EngineHost.RunFrames(30);
             Assert.InRange(camera.position.x, 5.9f, 6f);
             Assert.InRange(player.transform.position.x, 3.9f, 4f);
+            Assert.True(nuke.CanBeActivated && nuke.Health.isInvincible);
+
+            // The drop-in clip's end passes Queen_2 (no Delphi) to Queen_3, whose intro clip's end activates the queen and resumes play.
+            nuke.FinishDroppingIn();
+            Assert.Same(cinematic, machine.CurrentState);
+            queen.FinishActivation();
+            Assert.Same(idle, machine.CurrentState);
+            Assert.True(ui.bossUI.Displayed);
+            Assert.False(HiveManager.Instance.CinematicInProgress || data.PlayersPaused || player.Health.isInvincible);
+            Assert.True(EngineHost.RunUntil(() => host.CanInput && player.StateMachine.CurrentState is InputPhys2dMovement, 60));
         }
 
         static CampaignTerritoryNode Territory(string key, CampaignTerritoryNode.FACTION faction, int level)
