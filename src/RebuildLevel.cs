@@ -232,6 +232,7 @@ public class RebuildLevel : InitLevel
 	public void LoadStaticRoom()
 	{
 		// Load Static Room
+		sharedData.GetPaletteToUse();
 		BuildAssetArrays();
 
 		ExitDoorOpened(true, false, true);

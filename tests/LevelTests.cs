@@ -328,12 +328,13 @@ public class LevelTests : EngineTest
         State idle = Add<IdleLevel>(go, "LevelCompleted", "TransitionRoom", "BuildRelicRoom", "BuildRelicRoom", "MissionFailed", "EndOfMission");
         State transition = Add<TransitionRoom>(go, "RebuildLevel", "RebuildLevel", "HiveCompleted", "EndOfMission");
         Set(Get(transition, "countdownUI"), "startingCountdown", 1);
-        State rebuild = Add<RebuildLevel>(go, "Finished", "IdleLevel");
+        State rebuild = Add<RebuildLevel>(go, "Finished", "IdleLevel", "Cinematic", "LevelCinematic");
+        State cinematic = Add<LevelCinematic>(go, "Resume", "IdleLevel");
         State buildRelic = Add<BuildRelicRoom>(go, "Finished", "IdleRelicRoom");
         State idleRelic = Add<IdleRelicRoom>(go, "ExitRelicRoom", "ExitRelicRoom", "MissionFailed", "EndOfMission");
         State exitRelic = Add<ExitRelicRoom>(go, "Finished", "IdleLevel");
         State end = Add<EndOfMission>(go);
-        StateList(level, init, init, idle, transition, rebuild, buildRelic, idleRelic, exitRelic, end);
+        StateList(level, init, init, idle, transition, rebuild, cinematic, buildRelic, idleRelic, exitRelic, end);
         Set(data, "playerPrefab", player);
         Set(data, "backpackPrefab", backpack);
         Set(data, "weaponSupplier", weapons);
@@ -402,36 +403,80 @@ public class LevelTests : EngineTest
         Assert.Empty(errors);
     }
 
-    /// <summary>Completes the floor, votes in the transition room and waits for the next floor's idle state.</summary>
-    void NextFloor()
+    /// <summary>Completes the floor, votes in the transition room and waits for the next floor's first state.</summary>
+    void NextFloor(string state = "IdleLevel")
     {
         level.ReceiveMessage("LevelCompleted");
         Assert.True(EngineHost.RunUntil(() => (bool)Get(level.CurrentState, "canInput"), 600), string.Join("\n", errors));
         foreach (PlayerDescription pd in game.AllPlayerDescriptions) PlayerVotingManager.Instance.Vote(pd.playerNumber, true);
-        Assert.True(EngineHost.RunUntil(() => level.CurrentStateName == "IdleLevel", 900), string.Join("\n", errors));
+        Assert.True(EngineHost.RunUntil(() => level.CurrentStateName == state, 900), string.Join("\n", errors));
+    }
+
+    void AssertPlayersAt(Func<PlayerDescription, GameObject> place)
+    {
+        foreach (PlayerDescription pd in game.AllPlayerDescriptions)
+            Assert.Equal((Vector2)place(pd).transform.position, (Vector2)pd.Player.transform.position);
+    }
+
+    /// <summary>The evaluation clip's events, then the host's Accept.</summary>
+    void Accept()
+    {
+        data.GameUI.evaluationUI.DisplayTeam();
+        data.GameUI.evaluationUI.DisplayPlayers();
+        data.GameUI.evaluationUI.DisplayMemorialWall();
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Accept", true);
+        EngineHost.RunFrames(2);
+        Rewired.ReInput.players.GetPlayer(0).SetButton("Accept", false);
     }
 
     [Fact]
-    public void VotingBuildsTheNextFloorsAndTheLastFloorCompletesTheHive()
+    public void VotingBuildsTheFloorsTheRulesPickAndTheCampaignHiveEndsOnItsMap()
     {
+        HiveManager.Instance.HiveDepth = 5; // a campaign queen hive, as the map's jump sets it
+        HiveManager.Instance.HasQueen = true;
+        game.GameType = GAME_TYPE.Campaign;
         StartHive(2);
+        game.HostDescription.Profile.campaignData = new HiveJump.Campaign.CampaignData { validData = true, campaignLevel = 2 }; // the saved campaign the map jumped from
+        Set(data, "bossEveryLevel", 2);
+        Set(data, "ambushWarningTime", 0.5f);
+        Set(data, "ambushTime", 1);
+        data.BossLevelChance = 0; // floor 2 rolls an ambush
         GameObject firstFloor = data.thisLevel;
         NextFloor();
-        Assert.Equal(2, data.CurrentLevel);
-        Assert.Equal(LEVEL_TYPE.Hive, data.CurrentLevelType);
+        Assert.Equal(LEVEL_TYPE.Ambush, data.CurrentLevelType);
         Assert.True(firstFloor == null && data.thisLevel != null);
-        foreach (PlayerDescription pd in game.AllPlayerDescriptions)
-            Assert.Equal((Vector2)data.startPoint.transform.position, (Vector2)pd.Player.transform.position);
+        AssertPlayersAt(pd => data.startPoint);
+        ExitDoor exit = data.ExitDoors.Single().GetComponentInChildren<ExitDoor>(true);
+        Assert.True(EngineHost.RunUntil(() => HiveManager.Instance.AmbushActive, 60));
+        Assert.Equal("SwarmingWave", data.AIManager.GetComponent<StateMachine>().CurrentStateName);
+        Assert.False(exit.Open);
+        Assert.True(EngineHost.RunUntil(() => !HiveManager.Instance.AmbushActive, 90));
+        Assert.True(exit.Open);
 
         NextFloor();
-        Assert.Equal(LEVEL_TYPE.Boss, data.CurrentLevelType);
-        foreach (PlayerDescription pd in game.AllPlayerDescriptions)
-            Assert.Equal((Vector2)data.PlayerMarkers[pd.playerNumber].transform.position, (Vector2)pd.Player.transform.position);
+        Assert.Equal(3, data.CurrentLevel);
+        Assert.Equal(LEVEL_TYPE.Hive, data.CurrentLevelType);
+        Assert.All(game.AllPlayerDescriptions, pd => Assert.Equal(1, pd.Profile.Stats.AmbushesSurvived));
+        AssertPlayersAt(pd => data.startPoint);
 
+        data.BossLevelChance = 100;
+        NextFloor();
+        Assert.Equal(LEVEL_TYPE.Boss, data.CurrentLevelType);
+        AssertPlayersAt(pd => data.PlayerMarkers[pd.playerNumber].gameObject);
+
+        NextFloor("LevelCinematic");
+        Assert.Equal(LEVEL_TYPE.Queen, data.CurrentLevelType);
+        Assert.Equal(LightingPalette.LightType.Queen, data.currentLightType);
+        Assert.True(HiveManager.Instance.CinematicInProgress);
+        AssertPlayersAt(pd => data.PlayerMarkers[pd.playerNumber].gameObject);
+
+        level.ReceiveMessage("Resume"); // the queen cinematic's end; the capture completes the floor
         level.ReceiveMessage("LevelCompleted");
-        EngineHost.RunFrames(2);
-        Assert.Equal("EndOfMission", level.CurrentStateName);
+        Assert.True(EngineHost.RunUntil(() => level.CurrentStateName == "EndOfMission" && data.GameUI.evaluationUI.Displayed, 600), string.Join("\n", errors));
         Assert.True(data.StatsManager.won);
+        Accept();
+        Assert.True(EngineHost.RunUntil(() => SceneManager.GetSceneByName("Campaign 2").isLoaded, 600), string.Join("\n", errors));
+        Assert.True(errors.Count == 0, string.Join("\n", errors));
     }
 
     [Fact]
