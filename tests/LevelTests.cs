@@ -225,6 +225,9 @@ public class LevelTests : EngineTest
         Set(game, "mainCameraPrefab", camera);
         Set(game, "dialogueUI", game.gameObject.AddComponent<DialogueUI>());
         game.gameObject.AddComponent<SteamAchievements>();
+        game.gameObject.AddComponent<SteamLeaderboards>();
+        game.gameObject.AddComponent<SteamGameManager>();
+        Singleton<SteamGameManager>.Instance.Initialize();
         game.gameObject.AddComponent<MenuHighlight>();
         GameObject fade = new GameObject("Fade");
         fade.transform.SetParent(game.transform);
@@ -504,9 +507,16 @@ public class LevelTests : EngineTest
     }
 
     [Fact]
-    public void EndOfMissionScoresTheTeamSavesTheProfilesAndAcceptLoadsTheMainMenu()
+    public void EndOfMissionScoresTheTeamUploadsTheChallengeScoreSavesTheProfilesAndAcceptLoadsTheMainMenu()
     {
         HiveManager.Instance.HiveDepth = 1; // as the menus set a one-floor hive
+        string file = System.IO.Path.Combine(SaveDir, "daily.txt");
+        System.IO.File.WriteAllText(file, "7\n2024-05-01"); // the challenge server's seed and start date
+        Challenge daily = Set(Set(Set(Set(new Challenge(), "key", "Daily"), "serverPath", "file://" + file), "type", Challenge.TYPE.Starter), "duration", Challenge.DURATION.Daily);
+        daily.Update(7, new DateTime(2024, 5, 1)); // as the challenge menu does before the loadout
+        Set(game, "challenges", new[] { daily });
+        game.CurrentChallenge = daily;
+        game.GameType = GAME_TYPE.Challenge;
         StartHive(2);
         foreach (PlayerDescription pd in game.AllPlayerDescriptions)
         {
@@ -520,16 +530,19 @@ public class LevelTests : EngineTest
         Assert.Equal("20", data.StatsManager.BonusGoo);
         Assert.True(HiveManager.Instance.JumpSuccess);
 
-        data.GameUI.evaluationUI.DisplayTeam(); // the evaluation clip's events
-        data.GameUI.evaluationUI.DisplayPlayers();
-        data.GameUI.evaluationUI.DisplayMemorialWall();
+        Assert.True(data.GameUI.UploadUI.IsUploading);
+        Assert.True(EngineHost.RunUntil(() => !data.GameUI.UploadUI.IsUploading, 600), string.Join("\n", errors));
+        Steamworks.LeaderboardEntry_t entry = default;
+        int[] details = new int[2];
+        Singleton<SteamLeaderboards>.Instance.CheckIfUserIsInLeaderboard(daily, r => Steamworks.SteamUserStats.GetDownloadedLeaderboardEntry(r.m_hSteamLeaderboardEntries, 0, out entry, details, 2));
+        EngineHost.RunFrames(2);
+        Assert.Equal(40, entry.m_nScore);
+        Assert.Equal(1, details[1]); // the depth reached; details[0] is the mission time in ms
+
+        Accept();
+        Assert.True(EngineHost.RunUntil(() => SceneManager.GetSceneByName("MainMenu").isLoaded, 600), string.Join("\n", errors));
         Assert.All(game.AllPlayerDescriptions, pd => Assert.Equal(20, pd.Profile.Goo));
         Assert.All(game.AllPlayerDescriptions, pd => Assert.Equal(1, pd.Profile.Stats.MissionsWon));
-
-        Rewired.ReInput.players.GetPlayer(0).SetButton("Accept", true);
-        EngineHost.RunFrames(2);
-        Rewired.ReInput.players.GetPlayer(0).SetButton("Accept", false);
-        Assert.True(EngineHost.RunUntil(() => SceneManager.GetSceneByName("MainMenu").isLoaded, 600), string.Join("\n", errors));
         Assert.True(System.IO.File.Exists(System.IO.Path.Combine(SaveDir, "Profiles", "P1.json")));
         Assert.Null(HiveManager.Instance.LevelSharedData);
     }
