@@ -61,22 +61,6 @@ public class CombatTests : EngineTest
         return bar;
     }
 
-    static GameObject Block(string name, float x, float y, float w, float h, string layer = "Ground")
-    {
-        GameObject go = new GameObject(name);
-        go.layer = LayerMask.NameToLayer(layer);
-        go.transform.position = new Vector3(x, y, 0);
-        go.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
-        return go;
-    }
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     /// <summary>The player prefab's movement part: collider, physics data, jetpack, animators and the movement states.</summary>
     PlayerDescription Player(Vector3 at)
     {

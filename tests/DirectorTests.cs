@@ -14,22 +14,6 @@ public class DirectorTests : EngineTest
     readonly List<string> errors = new List<string>();
     static readonly LayerMask ground = LayerMask.GetMask("Ground");
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    static GameObject Block(string name, float x, float y, float w, float h, string layer = "Ground")
-    {
-        GameObject go = new GameObject(name);
-        go.layer = LayerMask.NameToLayer(layer);
-        go.transform.position = new Vector3(x, y, 0);
-        go.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
-        return go;
-    }
-
     /// <summary>The boot object with its camera (shake), the level object with its alert and vignette UI, and one player.</summary>
     void Boot()
     {

@@ -10,13 +10,6 @@ public class PauseTests : EngineTest
 {
     readonly List<string> errors = new List<string>();
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     static Button Btn(GameObject parent, string name, UnityEngine.Events.UnityAction click)
     {
         GameObject go = Child(parent, name);

@@ -49,13 +49,6 @@ namespace Story.Tests
             game.SetPlayerDescription(host);
         }
 
-        static GameObject Child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
         static GameObject Block(string name, Vector3 at, Vector2 size, string layer)
         {
             GameObject go = new GameObject(name);
