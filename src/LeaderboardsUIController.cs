@@ -338,13 +338,13 @@ public class LeaderboardsUIController : BaseUIController {
             // direction.
             if (arrowUp.gameObject.activeSelf) {
                 needsToPullScores = true;
-                leaderboardEntryOffset -= !inFriendsCategory ? rows.Length + 1 : rows.Length;
+                leaderboardEntryOffset -= rows.Length;
             }
         }
         else {
             if (arrowDown.gameObject.activeSelf) {
                 needsToPullScores = true;
-                leaderboardEntryOffset += !inFriendsCategory ? rows.Length + 1 : rows.Length;
+                leaderboardEntryOffset += rows.Length;
             }
         }
 		// Stops paging up from going below zero.
@@ -356,7 +356,7 @@ public class LeaderboardsUIController : BaseUIController {
                 StartCoroutine(DelayUpdatingCachedRows());
             }
             else {
-                LoadScores(leaderboardEntryOffset, leaderboardEntryOffset + rows.Length);
+                LoadScores(leaderboardEntryOffset + 1, leaderboardEntryOffset + rows.Length);
             }
         }
     }
@@ -479,7 +479,7 @@ public class LeaderboardsUIController : BaseUIController {
                 // Snaps the player's rank to a page boundary, so with 10 rows a rank of 37 is
                 // loaded from a multiple of 10 near it.
                 leaderboardEntryOffset = Mathf.Clamp(MathUtilities.RoundToNearestMultiple(steamLeaderboardEntry.m_nGlobalRank, rows.Length), 0, int.MaxValue);
-                LoadScores(leaderboardEntryOffset, leaderboardEntryOffset + rows.Length);
+                LoadScores(leaderboardEntryOffset + 1, leaderboardEntryOffset + rows.Length);
             }
         }
         else {

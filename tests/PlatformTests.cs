@@ -157,6 +157,11 @@ public class PlatformTests : EngineTest
         SteamFriends.AddUser(bob, "Bob", true);
         SteamUserStats.UploadLeaderboardScoreFor(bob, board, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 99000, 300, 2);
         SteamUserStats.UploadLeaderboardScoreFor(ann, board, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 61000, 900, 4);
+        for (ulong i = 4; i <= 9; i++) {
+            // Non-friends ranked 4 to 9: the global board holds one entry more than two pages of four rows.
+            SteamFriends.AddUser(new CSteamID(76561197960265800ul + i), "Rank" + i, false);
+            SteamUserStats.UploadLeaderboardScoreFor(new CSteamID(76561197960265800ul + i), board, ELeaderboardUploadScoreMethod.k_ELeaderboardUploadScoreMethodKeepBest, 100000 + (int)i * 1000, 100, 1);
+        }
 
         GameObject uploaderObject = new GameObject("Upload");
         LeaderboardsUploadUIController uploader = uploaderObject.AddComponent<LeaderboardsUploadUIController>();
@@ -213,5 +218,28 @@ public class PlatformTests : EngineTest
         Func<int, Sprite> rowSprite = i => cells[i, 0].transform.parent.GetComponentInChildren<Button>().image.overrideSprite;
         Assert.Same(highlight, rowSprite(1));
         Assert.Null(rowSprite(0));
+
+        // Global pages: consecutive ranks, none skipped or repeated; the arrows follow the pages.
+        GameObject up = ((Button)Get(ui, "arrowUp")).gameObject, down = ((Button)Get(ui, "arrowDown")).gameObject;
+        Func<string> page = () => {
+            var ranks = new List<string>();
+            for (int i = 0; i < 4; i++) if (cells[i, 0].transform.parent.gameObject.activeSelf) ranks.Add(cells[i, 0].text);
+            return string.Join(",", ranks) + (up.activeSelf ? " up" : "") + (down.activeSelf ? " down" : "");
+        };
+        ui.CycleCategory(1);
+        EngineHost.RunFrames(3);
+        Assert.Equal("1,2,3,4 down", page());
+        ui.CycleRow(1);
+        EngineHost.RunFrames(3);
+        Assert.Equal("5,6,7,8 up down", page());
+        ui.CycleRow(1);
+        EngineHost.RunFrames(3);
+        Assert.Equal("9 up", page());
+        ui.CycleRow(-1);
+        EngineHost.RunFrames(3);
+        Assert.Equal("5,6,7,8 up down", page());
+        ui.CycleRow(-1);
+        EngineHost.RunFrames(3);
+        Assert.Equal("1,2,3,4 down", page());
     }
 }
