@@ -359,6 +359,7 @@ public class ProfileEditorSelect : State
 	private void DeleteProfile(Text aProfileName)
 	{
 		SaveLoadUtilities.DeleteProfile(aProfileName.text);
+		UpdateProfileList();
 	}
 
 	private void RefreshProfile(ProfileData aProfileData)

@@ -259,11 +259,14 @@ public class BootTests : EngineTest
         Press(2, "mInteract", 80);
         Assert.False(SaveLoadUtilities.DoesFileExist("ANN", DATA_TYPE.profile));
         Assert.False(SaveLoadUtilities.profiles.ContainsKey("ANN"));
+        // The list drops "ANN" and the cursor is on the entry left, which Accept opens: no blank "ANN".
+        Assert.Equal("New Profile", listings[0].text);
+        Assert.False(listings[1].gameObject.activeInHierarchy);
 
-        Press(2, "mDown");
         Press(2, "mAccept");
         StateMachine machine = editor.GetComponent<StateMachine>();
         Assert.Equal("ProfileEditorCreate", machine.CurrentStateName);
+        Assert.False(SaveLoadUtilities.profiles.ContainsKey("ANN"));
         EngineHost.RunFrame();
         Press(2, "mAccept");
         Press(2, "mDown");
