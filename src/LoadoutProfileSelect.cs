@@ -86,9 +86,10 @@ public class LoadoutProfileSelect : State
         // Have to set its gamedata here instead of in profileselect menu due to timing issues in event propagation
         loadoutUI.SharedData.SkinSupplier.GetProfileCustomizations(loadoutUI.PlayerDescription.Profile, out jumper, out palette);
 
-        // The skin is stored by name on the profile, so it must match a name the skin supplier can
-        // resolve later.
+        // The skin and insignia are stored by name on the profile, so they must match names the
+        // skin supplier can resolve later; a locked saved look is stored as the default one.
         loadoutUI.PlayerDescription.Profile.skin = skinSupplier.GetSkin(palette).name;
+        loadoutUI.PlayerDescription.Profile.icon = jumper.name;
         loadoutUI.PlayerDescription.palette = palette;
 
         loadoutUI.ReturningToMenu = false;

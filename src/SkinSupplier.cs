@@ -40,7 +40,8 @@ public class SkinSupplier : MonoBehaviour
 
 	/// <summary>
 	/// The palette and player icon stored in the profile; a null profile or missing values give
-	/// the defaults.
+	/// the defaults, and so does a stored skin or insignia that is locked for the profile, by the
+	/// rule the customization picker uses.
 	/// </summary>
 	public void GetProfileCustomizations(ProfileData aProfile, out Sprite aIcon, out PlayerPalette aPalette)
 	{
@@ -49,16 +50,16 @@ public class SkinSupplier : MonoBehaviour
 		if (aProfile == null)
 			return;
 
-		if (!string.IsNullOrEmpty(aProfile.icon))
-		{
-			Insignia insignia = Array.Find(insignias, i => i.PlayerIcon != null && i.PlayerIcon.name == aProfile.icon);
-			if (insignia != null)
-				aIcon = insignia.PlayerIcon;
-		}
+		Insignia insignia = string.IsNullOrEmpty(aProfile.icon) ? null : Array.Find(insignias, i => i.PlayerIcon != null && i.PlayerIcon.name == aProfile.icon);
+		Skin skin = GetSkin(aProfile.skin);
+		if ((insignia != null && IsLocked(insignia.LockData, aProfile)) || IsLocked(skin.LockData, aProfile))
+			return;
+
+		if (insignia != null)
+			aIcon = insignia.PlayerIcon;
 
 		if (!string.IsNullOrEmpty(aProfile.skin) || !string.IsNullOrEmpty(aProfile.color))
 		{
-			Skin skin = GetSkin(aProfile.skin);
 			PlayerPalette palette = null;
 			if (!string.IsNullOrEmpty(aProfile.color))
 			{
@@ -74,6 +75,11 @@ public class SkinSupplier : MonoBehaviour
 			if (palette != null)
 				aPalette = palette;
 		}
+	}
+
+	static bool IsLocked(LockEquipmentData aLockData, ProfileData aProfile)
+	{
+		return aLockData != null && aLockData.Locked && !aLockData.AreRequirementsMet(aProfile.Stats);
 	}
 
 	public Skin GetSkin(int aIndex)

@@ -534,29 +534,40 @@ public class LoadoutTests : EngineTest
     [Fact]
     public void CustomizationWritesColourAndInsigniaKeepsDlcSkinsLockedAndBackRestores()
     {
+        // Profile files as saved earlier: the host's names the DLC skin (saved while it was installed), the other an unlocked look.
+        SaveLoadUtilities.SaveProfile(new ProfileData("Host") { skin = "Robot", color = "1/0.8/0/1", icon = "Skull" });
+        SaveLoadUtilities.SaveProfile(new ProfileData("Saved") { skin = "Classic", color = "0/0/1/1", icon = "Skull" });
         GameInfoManager info = Boot();
-        Host(info);
+        PlayerDescription host = Join(info, 0, "Host");
+        host.Profile = SaveLoadUtilities.LoadProfile("Host");
         LoadoutSharedData lobby = Lobby();
+        PlayerPalette[] classic = lobby.SkinSupplier.skins[0].palettes;
+        Assert.IsType<LoadoutJumperSelect>(lobby.PlayerUI[0].StateMachine.CurrentState);
+        Assert.Same(classic[0], host.palette);
+        Assert.Equal("Star", host.icon.name);
+
         Press("mAccept", 1);
         EngineHost.RunFrames(20);
         Press("mAccept", 1);
         EngineHost.RunFrames(20);
         PlayerDescription player = info.GetPlayerDescription(NetPlayer.Players[1]);
-        PlayerPalette[] classic = lobby.SkinSupplier.skins[0].palettes;
+        Assert.Equal("Saved", player.Profile.name);
+        Assert.Same(classic[1], player.palette);
+        Assert.Equal("Skull", player.icon.name);
         StateMachine dialog = lobby.PlayerUI[1].omniUI.dialogs[0].GetComponent<StateMachine>();
 
         Choose(0, 1);
         Press("mRight", 1);
         Press("mAccept", 1);
-        Assert.Equal("0/0/1/1", player.Profile.color);
-        Assert.Same(classic[1], player.palette);
+        Assert.Equal("1/0/0/1", player.Profile.color);
+        Assert.Same(classic[0], player.palette);
 
         EngineHost.RunFrames(20);
         Choose(1, 1);
         Press("mRight", 1);
         Press("mAccept", 1);
-        Assert.Equal("Skull", player.Profile.icon);
-        Assert.Equal("Skull", player.icon.name);
+        Assert.Equal("Star", player.Profile.icon);
+        Assert.Equal("Star", player.icon.name);
 
         EngineHost.RunFrames(20);
         Choose(1, 1);
@@ -567,8 +578,8 @@ public class LoadoutTests : EngineTest
         Assert.IsType<JumperModeSelect>(dialog.CurrentState);
         EngineHost.RunFrames(40);
         Assert.Equal("Classic", player.Profile.skin);
-        Assert.Same(classic[1], player.palette);
-        Assert.Equal("Skull", player.icon.name);
+        Assert.Same(classic[0], player.palette);
+        Assert.Equal("Star", player.icon.name);
     }
 
     // ---- online lobby ----
