@@ -119,6 +119,8 @@ public class GameUIController : MonoBehaviour
 			if (!draterex.Status.isOnline)
 				Time.timeScale = 0;
 
+			// Active first: with two or more players DisplayUI recolours the kick entry, whose label an inactive menu hides.
+			pauseUI.gameObject.SetActive(true);
 			pauseUI.DisplayUI = true;
 		}
 		else if (aPlayerDescription == pauseUI.PausedPlayerDescription)
