@@ -133,7 +133,7 @@ public class NetTests : EngineTest
 		public void Dispose() { Call(nameof(Peer.Shutdown)); }
 	}
 
-	Remote other;
+	Remote other, third;
 	int port;
 
 	Remote Other(string alias) { return other = new Remote(alias, Path.Combine(SaveDir, alias)); }
@@ -141,6 +141,7 @@ public class NetTests : EngineTest
 	public override void Dispose()
 	{
 		other?.Dispose();
+		third?.Dispose();
 		Peer.Shutdown();
 		base.Dispose();
 	}
@@ -163,6 +164,7 @@ public class NetTests : EngineTest
 			Assert.True(watch.Elapsed.TotalSeconds < seconds, "timed out");
 			Peer.Run(1);
 			other?.Call(nameof(Peer.Run), 1);
+			third?.Call(nameof(Peer.Run), 1);
 			Thread.Sleep(1);
 		}
 	}
@@ -197,13 +199,29 @@ public class NetTests : EngineTest
 		Assert.Equal(0, Link.list.length);
 	}
 
+	/// <summary>Every peer's slots, host first.</summary>
+	string AllSlots() { return Peer.Slots() + " " + other.Get<string>(nameof(Peer.Slots)) + " " + third.Get<string>(nameof(Peer.Slots)); }
+
 	[Fact]
 	public void HostAndJoinShareSlotsAndChat()
 	{
 		HostAndJoin();
+		third = new Remote("Carol", Path.Combine(SaveDir, "Carol"));
+		Assert.True(third.Get<bool>(nameof(Peer.Join), port));
+		Until(() => AllSlots() == "Alice,Bob,Carol,- Alice,Bob,Carol,- Alice,Bob,Carol,-");
 		Peer.Say("hello");
-		Until(() => other.Get<string>(nameof(Peer.ChatText)).Contains(">Alice</color>: hello"));
+		third.Call(nameof(Peer.Say), "hi all");
+		Until(() => other.Get<string>(nameof(Peer.ChatText)).Contains(">Alice</color>: hello") && third.Get<string>(nameof(Peer.ChatText)).Contains(">Alice</color>: hello")
+			&& Peer.ChatText().Contains(">Carol</color>: hi all") && other.Get<string>(nameof(Peer.ChatText)).Contains(">Carol</color>: hi all"));
 		Assert.Contains("Bob joined the game.", Peer.ChatText());
+		Assert.Contains("Carol joined the game.", Peer.ChatText());
+
+		other.Call(nameof(Peer.Leave));
+		Until(() => Peer.Slots() == "Alice,-,Carol,-" && third.Get<string>(nameof(Peer.Slots)) == "Alice,-,Carol,-");
+		Assert.Contains(">Bob left the game.", Peer.ChatText());
+		Assert.True(Peer.Kick(2));
+		Until(() => Peer.Slots() == "Alice,-,-,-" && !third.Get<string>(nameof(Peer.Slots)).Contains("Alice"));
+		Assert.Contains(">Carol left the game.", Peer.ChatText());
 	}
 
 	[Fact]

@@ -251,7 +251,7 @@ namespace draterex.net
 						error = NetError_Impl_.WrongPassword;
 					else if (Flow.isActive || Lobby.isLocked)
 						error = NetError_Impl_.Started;
-					else if (!Lobby.isActive || (onJoinRequested != null && !onJoinRequested()))
+					else if (!Lobby.isActive || (code == -1 && onJoinRequested != null && !onJoinRequested()))
 						error = NetError_Impl_.Refused;
 					else if (Server.findEmpty() < 0 && !Lobby.allowViewers)
 						error = NetError_Impl_.Full;

@@ -118,12 +118,12 @@ namespace draterex.net
 		public static void drop(NetLink link)
 		{
 			int uid = link.uid;
-			Link.remove(link);
-			if (!link.isDestroyed)
-				link.destroy(false);
 			Action<int> onDeparture = Lobby.onDeparture;
 			if (onDeparture != null)
 				onDeparture(uid);
+			Link.remove(link);
+			if (!link.isDestroyed)
+				link.destroy(false);
 			if (!Flow.isActive)
 				for (int i = 0; i < Player.list.length; i++)
 				{
