@@ -219,6 +219,7 @@ public class NetTests : EngineTest
 		other.Call(nameof(Peer.Leave));
 		Until(() => Peer.Slots() == "Alice,-,Carol,-" && third.Get<string>(nameof(Peer.Slots)) == "Alice,-,Carol,-");
 		Assert.Contains(">Bob left the game.", Peer.ChatText());
+		Assert.Contains(">Bob left the game.", third.Get<string>(nameof(Peer.ChatText)));
 		Assert.True(Peer.Kick(2));
 		Until(() => Peer.Slots() == "Alice,-,-,-" && !third.Get<string>(nameof(Peer.Slots)).Contains("Alice"));
 		Assert.Contains(">Carol left the game.", Peer.ChatText());

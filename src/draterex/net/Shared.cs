@@ -109,6 +109,8 @@ namespace draterex.net
 						Client.handleError(link, _NetError.NetError_Impl_.HostLeft, buf);
 					else
 					{
+						if (Lobby.onDeparture != null)
+							Lobby.onDeparture(link.uid);
 						Link.remove(link);
 						link.destroy(false);
 					}
