@@ -67,7 +67,7 @@ public class LevelTests : EngineTest
         palette.relicEnter.AddComponent<BoxCollider2D>();
         palette.relicExit.AddComponent<BoxCollider2D>();
         List<GameObject> meshes = new List<GameObject>();
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < 4; i++)
         {
             GameObject marker = Blank("PlayerMarker" + i);
             marker.tag = "PlayerMarker";
@@ -75,11 +75,11 @@ public class LevelTests : EngineTest
             meshes.Add(marker);
         }
         meshes.Add(Blank("CameraMarker"));
-        meshes[2].tag = "CameraMarker";
-        meshes[2].AddComponent<LocationMarker>();
+        meshes[4].tag = "CameraMarker";
+        meshes[4].AddComponent<LocationMarker>();
         meshes.Add(Blank("DarkModifier"));
-        meshes[3].tag = "LevelModifier";
-        meshes[3].AddComponent<DarkLevelModifier>();
+        meshes[5].tag = "LevelModifier";
+        meshes[5].AddComponent<DarkLevelModifier>();
         palette.staticMeshesValues = meshes.ToArray();
         palette.meshCategories = new string[0];
         List<LightingPalette> lights = new List<LightingPalette>();
@@ -106,7 +106,7 @@ public class LevelTests : EngineTest
     }
 
     /// <summary>Fills a component's unset serialized references as the scene's objects would: a blank child
-    /// carrying the field's type (arrays of three), a few levels down.</summary>
+    /// carrying the field's type (arrays of four, one per player slot), a few levels down.</summary>
     static T Fill<T>(T c, int depth = 2) where T : Component { FillFields(c, c.transform, depth); return c; }
 
     static void FillFields(object target, Transform owner, int depth)
@@ -119,8 +119,8 @@ public class LevelTests : EngineTest
                 Type e = f.FieldType.GetElementType();
                 if (e != null && (v == null || ((Array)v).Length == 0) && (Part(e) || Plain(e)))
                 {
-                    Array a = Array.CreateInstance(e, 3);
-                    for (int i = 0; i < 3; i++) a.SetValue(Make(owner, e, f.Name + i, depth), i);
+                    Array a = Array.CreateInstance(e, 4);
+                    for (int i = 0; i < 4; i++) a.SetValue(Make(owner, e, f.Name + i, depth), i);
                     f.SetValue(target, a);
                 }
                 else if (Part(f.FieldType) && !(v is UnityEngine.Object o && o != null)) f.SetValue(target, Make(owner, f.FieldType, f.Name, depth));
@@ -401,16 +401,17 @@ public class LevelTests : EngineTest
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<PlayerSharedData>().Length);
         Assert.Same(data.startPoint, data.EntranceDoors.Single());
         Assert.Equal(6, data.numOfModulesWide * data.numOfModulesHigh);
-        Assert.True(data.TransitionRoom.Container.transform.position.x == -500 && data.TransitionRoom.PlayerMarkers.Count == 2);
+        Assert.True(data.TransitionRoom.Container.transform.position.x == -500 && data.TransitionRoom.PlayerMarkers.Count == 4);
         Assert.Same(data, HiveManager.Instance.LevelSharedData);
         Assert.Empty(errors);
     }
 
-    /// <summary>Completes the floor, votes in the transition room and waits for the next floor's first state.</summary>
+    /// <summary>Completes the floor, votes in the transition room (each player at its own marker) and waits for the next floor's first state.</summary>
     void NextFloor(string state = "IdleLevel")
     {
         level.ReceiveMessage("LevelCompleted");
         Assert.True(EngineHost.RunUntil(() => (bool)Get(level.CurrentState, "canInput"), 600), string.Join("\n", errors));
+        AssertPlayersAt(pd => data.TransitionRoom.PlayerMarkers.Single(m => m.Identifier == pd.playerNumber).gameObject);
         foreach (PlayerDescription pd in game.AllPlayerDescriptions) PlayerVotingManager.Instance.Vote(pd.playerNumber, true);
         Assert.True(EngineHost.RunUntil(() => level.CurrentStateName == state, 900), string.Join("\n", errors));
     }
@@ -438,7 +439,7 @@ public class LevelTests : EngineTest
         HiveManager.Instance.HiveDepth = 5; // a campaign queen hive, as the map's jump sets it
         HiveManager.Instance.HasQueen = true;
         game.GameType = GAME_TYPE.Campaign;
-        StartHive(2);
+        StartHive(4);
         game.HostDescription.Profile.campaignData = new HiveJump.Campaign.CampaignData { validData = true, campaignLevel = 2 }; // the saved campaign the map jumped from
         Set(data, "bossEveryLevel", 2);
         Set(data, "ambushWarningTime", 0.5f);
