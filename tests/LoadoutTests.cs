@@ -599,7 +599,7 @@ public class LoadoutTests : EngineTest
         }
 
         /// <summary>Joins from the main menu, whose chat box shows the connection messages.</summary>
-        public static bool Join(int port) { Chat(null); return MP.join("127.0.0.1", port); }
+        public static bool Join(int port) { Chat(null); draterex.steam.Steam.setActive(false); return MP.join("127.0.0.1", port); }
         public static void Run(int frames) { EngineHost.RunFrames(frames); }
         public static void Ready() { EngineHost.RunFrames(5); Choose(3, 0); Choose(3, 0); }
         /// <summary>The local player's station step, once its menu takes input.</summary>
@@ -644,6 +644,7 @@ public class LoadoutTests : EngineTest
         Host(info, "Alice");
         draterex.Player.localAlias = "Alice";
         LoadoutSharedData lobby = Lobby();
+        draterex.steam.Steam.setActive(false); // LAN mode: the host is joined by its address
         Press("mOption", 0);
         EngineHost.RunFrames(5);
         Assert.IsType<LoadoutOnline>(lobby.GetComponent<StateMachine>().CurrentState);

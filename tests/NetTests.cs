@@ -11,7 +11,9 @@ using System.Threading;
 using draterex;
 using HubStandIn;
 using Rewired;
+using Steamworks;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -105,7 +107,42 @@ public class NetTests : EngineTest
 			return string.Join("\n", Enumerable.Range(0, content.childCount).Select(i => content.GetChild(i).GetComponent<Text>().text));
 		}
 
-		public static void Shutdown() { MP.reset(); Chat = null; }
+		/// <summary>Steam started as the boot object does (SteamManager) for the user STEAM_ID names, then the LAN/Steam switch.</summary>
+		public static bool SteamOn(string id)
+		{
+			Environment.SetEnvironmentVariable("STEAM_ID", id);
+			new GameObject("SteamManager").AddComponent<SteamManager>();
+			draterex.steam.Steam.setActive(true);
+			return MP.hasSteam;
+		}
+		/// <summary>As the Loadout's LAN/Steam switch: the lobby is closed, then Steam is switched off.</summary>
+		public static void SteamOff() { if (Lobby.isActive) Lobby.close(); draterex.steam.Steam.setActive(false); }
+		public static void Refresh() { Hub.refreshEntries(); }
+		/// <summary>The listed games as "title taken/total"; null while the list loads.</summary>
+		public static string Entries()
+		{
+			return Hub.isLoadingEntries() ? null : string.Join(";", Enumerable.Range(0, Hub.getEntryCount()).Select(i => Hub.getEntryTitle(i) + " " + Hub.getEntrySlotsTaken(i) + "/" + Hub.getEntrySlotsTotal(i)));
+		}
+
+		/// <summary>The online Loadout's lobby type button: cycles the type and answers its label.</summary>
+		public static string CycleLobbyType()
+		{
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+			Button button = new GameObject("Visibility").AddComponent<Button>();
+			new GameObject("Label").AddComponent<Text>().transform.SetParent(button.transform);
+			GameObject loadout = new GameObject("Loadout");
+			loadout.SetActive(false);
+			LoadoutSharedData data = loadout.AddComponent<LoadoutSharedData>();
+			Set(data, "loadoutUI", Set(loadout.AddComponent<LoadoutSceneUI>(), "onlineVisibilityButton", button));
+			data.OpenOnlineLobby();
+			return button.GetComponentInChildren<Text>().text;
+		}
+
+		/// <summary>The overlay requests once an invite was opened; null when it could not be.</summary>
+		public static string Invite() { return Lobby.showInviteOverlay() ? string.Join(",", SteamFriends.OverlayRequests) : null; }
+		public static string SteamLobby() { return draterex.steam.SteamLobbyImpl.current.ToString(); }
+
+		public static void Shutdown() { MP.reset(); draterex.steam.Steam.setActive(false); SteamAPI.Shutdown(); Chat = null; }
 	}
 
 	sealed class PeerContext : AssemblyLoadContext
@@ -239,6 +276,51 @@ public class NetTests : EngineTest
 			Peer.HostPublic();
 			Assert.True(other.Get<bool>(nameof(Peer.FindMatch)));
 			Until(() => Peer.Slots() == "Alice,Bob,-,-" && other.Get<string>(nameof(Peer.Slots)) == "Alice,Bob,-,-");
+		}
+	}
+
+	[Fact]
+	public void SteamModeFindsTheHostsLobbyJoinsItCyclesItsTypeInvitesAndSwitchesToUdp()
+	{
+		Environment.SetEnvironmentVariable("STEAM_DIR", SaveDir);
+		try
+		{
+			Peer.Boot("Alice", null);
+			Assert.True(Peer.SteamOn("76561197960265730"));
+			Other("Bob");
+			Assert.True(other.Get<bool>(nameof(Peer.SteamOn), "76561197960265731"));
+			Assert.True(Peer.JoinHub(0));
+			Peer.HostPublic();
+			// As LoadMatchFind: the hub (Steam's lobby list) is joined, then a match is looked for.
+			Assert.True(other.Get<bool>(nameof(Peer.JoinHub), 0));
+			Assert.True(other.Get<bool>(nameof(Peer.FindMatch)));
+			Until(() => Peer.Slots() == "Alice,Bob,-,-" && other.Get<string>(nameof(Peer.Slots)) == "Alice,Bob,-,-");
+			Assert.Equal("Alice's game 2/4", other.Get<string>(nameof(Peer.Entries)));
+			Peer.Say("hello");
+			other.Call(nameof(Peer.Say), "hi");
+			Until(() => other.Get<string>(nameof(Peer.ChatText)).Contains(">Alice</color>: hello") && Peer.ChatText().Contains(">Bob</color>: hi"));
+
+			// Friends-only lobbies are not listed; public again, it is.
+			Assert.Equal("Friends", Peer.CycleLobbyType());
+			other.Call(nameof(Peer.Refresh));
+			Until(() => other.Get<string>(nameof(Peer.Entries)) == "");
+			Assert.Equal("Public", Peer.CycleLobbyType());
+			Assert.Equal("invite:" + Peer.SteamLobby(), Peer.Invite());
+
+			// Steam off closes the lobby; the UDP path runs as before.
+			Peer.SteamOff();
+			other.Call(nameof(Peer.Refresh));
+			Until(() => other.Get<string>(nameof(Peer.Entries)) == "");
+			other.Call(nameof(Peer.SteamOff));
+			port = FreePort();
+			Assert.True(Peer.Host(port));
+			Assert.True(other.Get<bool>(nameof(Peer.Join), port));
+			Until(() => Peer.Slots() == "Alice,Bob,-,-" && other.Get<string>(nameof(Peer.Slots)) == "Alice,Bob,-,-");
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("STEAM_DIR", null);
+			Environment.SetEnvironmentVariable("STEAM_ID", null);
 		}
 	}
 

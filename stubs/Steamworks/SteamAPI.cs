@@ -1,4 +1,5 @@
 // Stand-in for Steamworks.NET, not the library.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -10,11 +11,12 @@ namespace Steamworks
         internal static bool initialized;
         internal static AppId_t appId;
 
-        // A fresh client state for each host/test Reset.
+        // A fresh client state for each host/test Reset; the user leaves the others of this machine when the process ends.
         static SteamAPI()
         {
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => Shutdown();
             EngineHost.Resetting += () => {
-                initialized = false;
+                Shutdown();
                 Dispatcher.Clear();
                 SteamUserStats.Clear();
                 SteamApps.Clear();
@@ -22,29 +24,44 @@ namespace Steamworks
             };
         }
 
-        // One local user and no Steam client: Init succeeds; the app id comes from steam_appid.txt when present.
+        // One local user and no Steam client: Init succeeds; the app id comes from steam_appid.txt when present,
+        // the user's id from the setting STEAM_ID (each peer on this machine its own), and the user can be reached
+        // by the other users of this machine (SteamMatchmaking, SteamNetworking).
         public static bool Init()
         {
             if (!initialized) {
                 uint id = 0;
                 if (File.Exists("steam_appid.txt")) uint.TryParse(File.ReadAllText("steam_appid.txt").Trim(), out id);
                 appId = new AppId_t(id);
+                ulong user;
+                SteamUser.local = new CSteamID(ulong.TryParse(Environment.GetEnvironmentVariable("STEAM_ID"), out user) ? user : 76561197960265729ul);
+                SteamNetworking.Open();
                 initialized = true;
             }
             return true;
         }
 
-        public static void Shutdown() { initialized = false; }
+        public static void Shutdown()
+        {
+            SteamMatchmaking.Clear();
+            SteamNetworking.Close();
+            initialized = false;
+        }
 
         // Ownership cannot be confirmed without the client, so a relaunch through Steam is always asked for.
         public static bool RestartAppIfNecessary(AppId_t unOwnAppID) { return true; }
 
-        public static void RunCallbacks() { Dispatcher.Run(); }
+        public static void RunCallbacks()
+        {
+            SteamNetworking.Pump();
+            SteamMatchmaking.Poll();
+            Dispatcher.Run();
+        }
     }
 
     public static class SteamUser
     {
-        internal static readonly CSteamID local = new CSteamID(76561197960265729ul);
+        internal static CSteamID local = new CSteamID(76561197960265729ul);
         public static CSteamID GetSteamID() { return local; }
         public static bool BLoggedOn() { return SteamAPI.initialized; }
     }

@@ -9,6 +9,10 @@ namespace Steamworks
     public enum ELeaderboardDisplayType { k_ELeaderboardDisplayTypeNone = 0, k_ELeaderboardDisplayTypeNumeric = 1, k_ELeaderboardDisplayTypeTimeSeconds = 2, k_ELeaderboardDisplayTypeTimeMilliSeconds = 3 }
     public enum ELeaderboardUploadScoreMethod { k_ELeaderboardUploadScoreMethodNone = 0, k_ELeaderboardUploadScoreMethodKeepBest = 1, k_ELeaderboardUploadScoreMethodForceUpdate = 2 }
     public enum ELobbyType { k_ELobbyTypePrivate = 0, k_ELobbyTypeFriendsOnly = 1, k_ELobbyTypePublic = 2, k_ELobbyTypeInvisible = 3 }
+    public enum ELobbyDistanceFilter { k_ELobbyDistanceFilterClose = 0, k_ELobbyDistanceFilterDefault = 1, k_ELobbyDistanceFilterFar = 2, k_ELobbyDistanceFilterWorldwide = 3 }
+    public enum EChatRoomEnterResponse { k_EChatRoomEnterResponseSuccess = 1, k_EChatRoomEnterResponseDoesntExist = 2, k_EChatRoomEnterResponseFull = 4 }
+    [Flags] public enum EChatMemberStateChange { k_EChatMemberStateChangeEntered = 1, k_EChatMemberStateChangeLeft = 2 }
+    public enum EP2PSend { k_EP2PSendUnreliable = 0 }
     [Flags] public enum EFriendFlags { k_EFriendFlagNone = 0, k_EFriendFlagBlocked = 1, k_EFriendFlagFriendshipRequested = 2, k_EFriendFlagImmediate = 4, k_EFriendFlagAll = 0xFFFF }
 
     [Serializable]
@@ -129,5 +133,35 @@ namespace Steamworks
         public string m_rgchAchievementName;
         public uint m_nCurProgress;
         public uint m_nMaxProgress;
+    }
+
+    public struct LobbyCreated_t
+    {
+        public EResult m_eResult;
+        public ulong m_ulSteamIDLobby;
+    }
+
+    public struct LobbyEnter_t
+    {
+        public ulong m_ulSteamIDLobby;
+        public uint m_EChatRoomEnterResponse;
+    }
+
+    public struct LobbyMatchList_t
+    {
+        public uint m_nLobbiesMatching;
+    }
+
+    public struct LobbyChatUpdate_t
+    {
+        public ulong m_ulSteamIDLobby;
+        public ulong m_ulSteamIDUserChanged;
+        public ulong m_ulSteamIDMakingChange;
+        public uint m_rgfChatMemberStateChange;
+    }
+
+    public struct P2PSessionRequest_t
+    {
+        public CSteamID m_steamIDRemote;
     }
 }

@@ -4,12 +4,15 @@ namespace draterex.steam
 {
 	/// <summary>
 	/// Switch between Steam matchmaking and the UDP path. MP.hasSteam follows isActive. Lobbies
-	/// and P2P links need the Steam client's matchmaking and networking services; this build has
-	/// no binding for them, so Steam is never available and the UDP path runs.
+	/// and P2P links go through the Steam client's matchmaking and networking services, so Steam
+	/// is available once the Steam API has started for a logged-on user.
 	/// </summary>
 	public static class Steam
 	{
-		public static readonly bool isAvailable = false;
+		public static bool isAvailable
+		{
+			get { return SteamUser.BLoggedOn(); }
+		}
 
 		private static bool active;
 
@@ -52,6 +55,7 @@ namespace draterex.steam
 		{
 			MP.hasSteam = active;
 			SteamLobbyList.clear();
+			SteamLobbyImpl.init();
 		}
 
 		public static void cleanup()

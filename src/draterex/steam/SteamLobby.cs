@@ -11,16 +11,32 @@ namespace draterex.steam
 		public static int lobbyType = (int)ELobbyType.k_ELobbyTypeFriendsOnly;
 
 		/// <summary>
-		/// Without Steam matchmaking no lobby can be made, so this answers false and the lobby
-		/// stays unset.
+		/// Asks Steam for the lobby; it is current, with its data, once Steam has made it. Any
+		/// lobby this process was in is left first.
 		/// </summary>
 		public static bool create(int aType, int aMaxMembers, string aTitle)
 		{
-			return false;
+			leave();
+			if (!Steam.isActive)
+			{
+				return false;
+			}
+			SteamAPICall_t call = SteamMatchmaking.CreateLobby((ELobbyType)aType, aMaxMembers);
+			if (call == SteamAPICall_t.Invalid)
+			{
+				return false;
+			}
+			lobbyType = aType;
+			SteamLobbyImpl.created.Set(call, (result, ioFailure) => SteamLobbyImpl.onCreated(result, aTitle));
+			return true;
 		}
 
 		public static void leave()
 		{
+			if (SteamLobbyImpl.current != CSteamID.Nil)
+			{
+				SteamMatchmaking.LeaveLobby(SteamLobbyImpl.current);
+			}
 			SteamLobbyImpl.current = CSteamID.Nil;
 			SteamLobbyImpl.owner = CSteamID.Nil;
 		}
@@ -49,11 +65,12 @@ namespace draterex.steam
 		}
 
 		/// <summary>
-		/// Changing the type needs a lobby to change; the caller stores the new type on success.
+		/// Only the owner of the current lobby changes its type; the caller stores the new type on
+		/// success.
 		/// </summary>
 		public static bool setType(int aType)
 		{
-			return Steam.isActive && SteamLobbyImpl.current != CSteamID.Nil;
+			return Steam.isActive && SteamMatchmaking.SetLobbyType(SteamLobbyImpl.current, (ELobbyType)aType);
 		}
 	}
 }
