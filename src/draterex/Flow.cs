@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using draterex.core;
 using draterex.input;
 using draterex.net;
@@ -36,7 +37,7 @@ namespace draterex
 		public static Action onStart;
 		public static Action onEnd;
 		public static Action onFrame;
-		/// <summary>Called each frame spent waiting, with the time waited now and the time before (ms).</summary>
+		/// <summary>Called at each poll while waiting for missing input, with the time waited now and at the poll before (ms).</summary>
 		public static Action<double, double> onSyncWait;
 		public static Action<Buffer> onStateHash;
 		public static Action<int> onDesync;
@@ -127,21 +128,15 @@ namespace draterex
 				a();
 		}
 
-		/// <summary>One lockstep frame, or a frame of waiting when some player's input is missing.</summary>
+		/// <summary>One lockstep frame; while some player's input is missing it first waits for it, polling the network, until the timeout drops that player.</summary>
 		public static void update()
 		{
 			if (!isActive)
 				return;
 			if (Replay.isPlaying)
 				Replay.readNext();
-			int missing = 0;
-			for (int i = 0; i < Player.list.length; i++)
-			{
-				var p = (Player) Player.list[i];
-				if (p != null && p.uid != MP.uid && p.states.length == 0)
-					missing |= 1 << (i & 31);
-			}
-			if (missing != 0)
+			int missing;
+			while ((missing = missingSlots()) != 0)
 			{
 				double now = MpTools.getTimer();
 				if (waitStart < 0)
@@ -155,7 +150,13 @@ namespace draterex
 					w(waited, waitLast);
 				waitLast = waited;
 				if (waited <= timeout)
-					return;
+				{
+					Thread.Sleep(1);
+					NetCore.update();
+					if (!isActive)
+						return;
+					continue;
+				}
 				for (int i = 0; i < Player.list.length; i++)
 				{
 					var p = (Player) Player.list[i];
@@ -238,6 +239,18 @@ namespace draterex
 			MP.currentTime += MP.currentTimeAcc / 1000;
 			MP.currentTimeAcc %= 1000;
 			Meta.next();
+		}
+
+		static int missingSlots()
+		{
+			int missing = 0;
+			for (int i = 0; i < Player.list.length; i++)
+			{
+				var p = (Player) Player.list[i];
+				if (p != null && p.uid != MP.uid && p.states.length == 0)
+					missing |= 1 << (i & 31);
+			}
+			return missing;
 		}
 
 		static State leavingState()
