@@ -211,18 +211,34 @@ public class LevelTests : EngineTest
         return dialog;
     }
 
-    /// <summary>The boot object as the Logos scene leaves it, with the given players signed in.</summary>
-    void Boot(int players)
+    /// <summary>The main camera's parts the hive uses: effects, shared data, shake and its follow states.</summary>
+    internal static GameObject CameraParts(GameObject camera)
     {
-        GameObject camera = EngineHost.NewPrefab("Main Camera");
-        camera.AddComponent<Camera>().orthographicSize = 4.5f;
         foreach (Type t in new[] { typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration), typeof(UnityStandardAssets.ImageEffects.MotionBlur), typeof(UnityStandardAssets.ImageEffects.Fisheye), typeof(CameraSharedData), typeof(Shake) })
             camera.AddComponent(t);
         StateMachine cameraMachine = camera.AddComponent<StateMachine>();
         FollowAveragingTargets average = Add<FollowAveragingTargets>(camera, "Store", "FollowTargetBoundless");
         FollowTargetBoundless store = Add<FollowTargetBoundless>(camera, "FollowAveragingTargets", "FollowAveragingTargets");
         StateList(cameraMachine, average, average, store);
-        Set(game, "mainCameraPrefab", camera);
+        return camera;
+    }
+
+    /// <summary>A profile owning the hive's default weapon, bomb and utility.</summary>
+    internal static ProfileData Equip(ProfileData profile)
+    {
+        List<ProfileEquipmentData> owned = (List<ProfileEquipmentData>)Get(profile, "equipment");
+        owned.Add(new ProfileEquipmentData("PulseRifle", "Pulse Rifle", EQUIPMENT_TYPE.weapon, 1, 1, 0, true));
+        owned.Add(new ProfileEquipmentData("Standard", "Standard", EQUIPMENT_TYPE.bomb, 1, 1, 0, true));
+        owned.Add(new ProfileEquipmentData("BombBandolier", "Bomb Bandolier", EQUIPMENT_TYPE.utility, 1, 1, 0, true));
+        return profile;
+    }
+
+    /// <summary>The boot object as the Logos scene leaves it, with the given players signed in.</summary>
+    void Boot(int players)
+    {
+        GameObject camera = EngineHost.NewPrefab("Main Camera");
+        camera.AddComponent<Camera>().orthographicSize = 4.5f;
+        Set(game, "mainCameraPrefab", CameraParts(camera));
         Set(game, "dialogueUI", game.gameObject.AddComponent<DialogueUI>());
         game.gameObject.AddComponent<SteamAchievements>();
         game.gameObject.AddComponent<SteamLeaderboards>();
@@ -245,11 +261,7 @@ public class LevelTests : EngineTest
         for (int i = 0; i < players; i++)
         {
             PlayerDescription pd = new PlayerDescription(i, new NetPlayer(i, Rewired.ReInput.players.GetPlayer(i)));
-            pd.Profile = new ProfileData("P" + i);
-            List<ProfileEquipmentData> owned = (List<ProfileEquipmentData>)Get(pd.Profile, "equipment");
-            owned.Add(new ProfileEquipmentData("PulseRifle", "Pulse Rifle", EQUIPMENT_TYPE.weapon, 1, 1, 0, true));
-            owned.Add(new ProfileEquipmentData("Standard", "Standard", EQUIPMENT_TYPE.bomb, 1, 1, 0, true));
-            owned.Add(new ProfileEquipmentData("BombBandolier", "Bomb Bandolier", EQUIPMENT_TYPE.utility, 1, 1, 0, true));
+            pd.Profile = Equip(new ProfileData("P" + i));
             pd.palette = new GameObject("Palette" + i).AddComponent<PlayerPalette>();
             game.SetPlayerDescription(pd);
         }
@@ -257,10 +269,11 @@ public class LevelTests : EngineTest
     }
 
     /// <summary>The Hive scene: the level state machine and shared data, AI, UI, suppliers, player and backpack prefabs.</summary>
-    void BuildHive()
+    internal static StateMachine BuildHive(Transform parent = null)
     {
         GameObject root = new GameObject("Hive");
         root.SetActive(false);
+        root.transform.SetParent(parent, false);
         GameObject ai = new GameObject("AIManager");
         ai.transform.SetParent(root.transform);
         Set(Add<AIManager>(ai), "depthDifficultyDivisors", new float[] { 2, 2, 2, 2, 2 });
@@ -318,10 +331,10 @@ public class LevelTests : EngineTest
             Fill(backpack.AddComponent(t));
         StateList(backpackMachine, backpackIdle, backpackIdle);
 
-        level = new GameObject("Level").GetComponent<Transform>().gameObject.AddComponent<StateMachine>();
+        StateMachine level = new GameObject("Level").GetComponent<Transform>().gameObject.AddComponent<StateMachine>();
         GameObject go = level.gameObject;
         go.transform.SetParent(root.transform);
-        data = Add<InitLevelSharedData>(go);
+        InitLevelSharedData data = Add<InitLevelSharedData>(go);
         StatsManager stats = go.AddComponent<StatsManager>();
         Set(stats, "gooScoreValue", 1);
         for (int i = 0; i < 8; i++) { Set(stats, "fedcbasp"[i] + "ScorePerLevel", i * 10); Set(stats, "fedcbasp"[i] + "BonusGooAmt", i * 5); }
@@ -354,6 +367,7 @@ public class LevelTests : EngineTest
             foreach (Component menu in part.GetComponentsInChildren<PauseUIController>(true).Concat<Component>(part.GetComponentsInChildren<LeaderboardsUploadUIController>(true)))
                 menu.gameObject.SetActive(false);
         root.SetActive(true);
+        return level;
     }
 
     [Fact]
@@ -379,7 +393,7 @@ public class LevelTests : EngineTest
     {
         NetRandom.seed = seed;
         Boot(players);
-        BuildHive();
+        data = (level = BuildHive()).GetComponent<InitLevelSharedData>();
         Assert.True(EngineHost.RunUntil(() => level.CurrentStateName != "InitLevel", 30), string.Join("\n", errors));
         Assert.All(game.AllPlayerDescriptions, pd => Assert.NotNull(pd.Player.transform.parent));
         data.startPoint.GetComponentInChildren<EnterDoor>().ReleasePlayers(); // the pod-crash clip's event

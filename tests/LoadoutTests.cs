@@ -611,7 +611,7 @@ public class LoadoutTests : EngineTest
         public static void Shutdown() { MP.reset(); EngineHost.Reset(); }
     }
 
-    sealed class PeerContext : AssemblyLoadContext
+    internal sealed class PeerContext : AssemblyLoadContext
     {
         public PeerContext() : base("peer", true) { }
         protected override Assembly Load(AssemblyName name)
@@ -625,13 +625,15 @@ public class LoadoutTests : EngineTest
     Type remote;
     object Call(string name, params object[] args) { return remote.GetMethod(name).Invoke(null, args); }
 
-    /// <summary>Runs both peers a frame at a time until done holds or the frames run out.</summary>
-    bool RunBoth(Func<bool> done, int frames)
+    bool RunBoth(Func<bool> done, int frames) { return RunBoth(remote, done, frames); }
+
+    /// <summary>Runs this peer and the remote one a frame at a time until done holds or the frames run out.</summary>
+    internal static bool RunBoth(Type remote, Func<bool> done, int frames)
     {
         for (int i = 0; i < frames && !done(); i++)
         {
             EngineHost.RunFrame();
-            Call("Run", 1);
+            remote.GetMethod("Run").Invoke(null, new object[] { 1 });
             Thread.Sleep(1);
         }
         return done();
