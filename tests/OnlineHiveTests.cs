@@ -72,6 +72,7 @@ public class OnlineHiveTests : EngineTest
         {
             Singleton<GameInfoManager>.Instance.LoadScene("Loadout", false);
             Assert.True(EngineHost.RunUntil(() => LoadoutTests.Peer.Station() != null, 600));
+            draterex.steam.Steam.setActive(false); // LAN mode: the host is joined by its address
             Assert.True(MP.host(port));
             LoadoutTests.Press("mOption", 0);
         }
