@@ -181,6 +181,7 @@ namespace UnityEngine
             object copy = t.IsValueType ? v : NewInstance(t);
             if (t.IsValueType) copy = CloneMemberwise(v);
             foreach (var f in fields) f.SetValue(copy, CloneValue(f.GetValue(v), map, depth + 1));
+            if (v is Events.UnityEventBase ev) ((Events.UnityEventBase)copy).CopyPersistent(ev, x => x is Object xo && map.TryGetValue(xo, out var xm) ? xm : x);
             return copy;
         }
 

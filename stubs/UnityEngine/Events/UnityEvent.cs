@@ -22,6 +22,11 @@ namespace UnityEngine.Events
         public int GetPersistentEventCount() => persistent.Count;
         public string GetPersistentMethodName(int index) => persistent[index].Method.Name;
         public Object GetPersistentTarget(int index) => persistent[index].Target as Object;
+        // Instantiate's copy keeps the persistent calls, pointed at the clone's own objects where they point inside it.
+        internal void CopyPersistent(UnityEventBase from, Func<object, object> remap)
+        {
+            foreach (Delegate d in from.persistent) persistent.Add(d.Target == null ? d : Delegate.CreateDelegate(d.GetType(), remap(d.Target), d.Method));
+        }
     }
 
     [Serializable]
