@@ -201,6 +201,8 @@ public class CinematicController : MonoBehaviour
 
     public void StartCinematic()
     {
+        this.enabled = true;
+
         // All managers are unpaused before any events fire, so the skip below only catches
         // managers that a fired event (Pause_Manager, or a Queen event calling PauseManagers)
         // paused during this same pass.
