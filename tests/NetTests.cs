@@ -79,10 +79,12 @@ public class NetTests : EngineTest
 
 		public static void Run(int frames) { EngineHost.RunFrames(frames); }
 		public static bool Host(int port) { if (Chat == null) AddChat(); bool ok = MP.host(port); Lobby.set_slotCount(4); return ok; }
+		public static void SlotCount(int count) { Lobby.set_slotCount(count); }
 		public static bool Join(int port) { if (Chat == null) AddChat(); return MP.join("127.0.0.1", port); }
 		public static bool JoinHub(int port) { MP.hubURL = "127.0.0.1"; MP.hubPort = port; AddChat(); return MP.joinHub(); }
 		public static void HostPublic() { Hub.hostPublic(draterex.Player.localAlias + "'s game"); }
-		public static bool FindMatch() { return Hub.findMatch(); }
+		/// <summary>As LoadMatchFind: the hub is joined when it is not active, then a match is looked for.</summary>
+		public static bool FindMatch() { if (!Hub.isActive) MP.joinHub(); return Hub.findMatch(); }
 		public static string Motd() { return Hub.motd; }
 		public static bool Start() { return MP.start(); }
 		public static void Say(string text) { Lobby.sendMessage(text); }
@@ -311,9 +313,18 @@ public class NetTests : EngineTest
 			Assert.True(Peer.JoinHub(0));
 			Peer.HostPublic();
 			// As LoadMatchFind: the hub (Steam's lobby list) is joined, then a match is looked for.
+			// The full lobby refuses him; with a slot free again, his next search joins and stays.
+			List<string> log = new List<string>();
+			Application.logMessageReceived += (text, stack, type) => log.Add(text);
+			Until(() => Peer.SteamLobby() != CSteamID.Nil.ToString());
+			Peer.SlotCount(1);
 			Assert.True(other.Get<bool>(nameof(Peer.JoinHub), 0));
 			Assert.True(other.Get<bool>(nameof(Peer.FindMatch)));
+			Until(() => log.Any(line => line.Contains("Lobby is full")));
+			Peer.SlotCount(4);
+			Assert.True(other.Get<bool>(nameof(Peer.FindMatch)));
 			Until(() => Peer.Slots() == "Alice,Bob,-,-" && other.Get<string>(nameof(Peer.Slots)) == "Alice,Bob,-,-");
+			Assert.DoesNotContain(log, line => line.Contains(" left."));
 			Assert.Equal("Alice's game 2/4", other.Get<string>(nameof(Peer.Entries)));
 			Peer.Say("hello");
 			other.Call(nameof(Peer.Say), "hi");
@@ -333,6 +344,10 @@ public class NetTests : EngineTest
 			other.Call(nameof(Peer.SteamOff));
 			port = FreePort();
 			Assert.True(Peer.Host(port));
+			Peer.SlotCount(1);
+			Assert.True(other.Get<bool>(nameof(Peer.Join), port));
+			Until(() => log.Count(line => line.Contains("Lobby is full")) == 2);
+			Peer.SlotCount(4);
 			Assert.True(other.Get<bool>(nameof(Peer.Join), port));
 			Until(() => Peer.Slots() == "Alice,Bob,-,-" && other.Get<string>(nameof(Peer.Slots)) == "Alice,Bob,-,-");
 		}

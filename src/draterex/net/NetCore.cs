@@ -176,7 +176,8 @@ namespace draterex.net
 
 		/// <summary>
 		/// Finds the link a datagram belongs to: a known peer, the hub, or one still authorising.
-		/// A reliable packet from an unknown address opens a new authorising link.
+		/// The first reliable packet (number 0, as a join's auth) from an unknown address opens a new
+		/// authorising link; a later one (a leave sent after a refusal) is ignored.
 		/// </summary>
 		public static void handle(int count, string url, int port, object socket, Buffer buf, int size)
 		{
@@ -195,7 +196,10 @@ namespace draterex.net
 						link = (NetLink) pending[i];
 				if (link == null)
 				{
-					if (size <= 0 || buf.b[buf.position] != 171)
+					int start = buf.position;
+					bool first = size >= 5 && buf.readByteUnsigned() == 171 && buf.readIntUnsigned() == 0;
+					buf.position = start;
+					if (!first)
 					{
 						if (Debug.rel)
 							Debug.log("Rel", "Ignored a packet from unknown " + url + ":" + port);
