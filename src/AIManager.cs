@@ -443,10 +443,10 @@ public class AIManager : MonoBehaviour
                 currentAmbushSpawnTime = 0;
                 List<BugSpawner> ambushSpawners = new List<BugSpawner>(allBugSpawners);
                 // Each portal is drawn without replacement from a copy of the spawner list. If
-                // AmbushPortalsCount exceeds the number of spawners, the list runs empty and
-                // Range(0,0) indexing throws. When the cap is reached, the loop keeps going but
+                // AmbushPortalsCount exceeds the number of spawners, the loop stops once the list
+                // runs empty. When the cap is reached, the loop keeps going but
                 // spawns nothing.
-                for(int ambushSpawners_i = 0; ambushSpawners_i < AmbushPortalsCount; ambushSpawners_i++) {
+                for(int ambushSpawners_i = 0; ambushSpawners_i < AmbushPortalsCount && ambushSpawners.Count > 0; ambushSpawners_i++) {
                     if(currentBugCount >= maxBugCount) continue;
                     int randomIndex = NetRandom.Range(0, ambushSpawners.Count);
                     ambushSpawners[randomIndex].SpawnLeader(GetEnemy(ambushSpawners[randomIndex].EnemyType, GetEnemyRank(ambushEliteProbablity)));
