@@ -65,6 +65,7 @@ public class AlertUI : BaseUIController
 
     private IEnumerator ProcessAlert(float aDisplayTime, bool aAutoHide, Action aCallback)
     {
+        animator.SetBool("Flash After Display", false);
         animator.SetTrigger("Display White");
         AudioController.PlayOneShot(alertSoundName, Vector3.zero);
 
@@ -206,6 +207,7 @@ public class AlertUI : BaseUIController
         time = aCountdownTime;
         timer.text = ConvertTime(time);
 
+        animator.SetBool("Flash After Display", false);
         animator.SetTrigger("Display White");
 
         // The loop runs until time goes below zero, so it ends one frame after the display reaches
