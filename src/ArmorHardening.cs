@@ -2,6 +2,7 @@ public class ArmorHardening : Utility
 {
     public int healthModifier;
     private Health health;
+    private bool bonusApplied;
 
     /// <summary>
     /// Raising max health also refills health to the new maximum.
@@ -13,7 +14,11 @@ public class ArmorHardening : Utility
         {
             health = player.GetComponent<Health>();
         }
-        health.ModifyMaxHealth(healthModifier);
+        if (!bonusApplied)
+        {
+            health.ModifyMaxHealth(healthModifier);
+            bonusApplied = true;
+        }
         health.health = health.maxHealth;
         health.UpdateHealthUI();
     }
@@ -24,6 +29,7 @@ public class ArmorHardening : Utility
         if (!aIsDeath)
         {
             health.ModifyMaxHealth(-healthModifier);
+            bonusApplied = false;
             health.health = health.maxHealth;
             health.UpdateHealthUI();
         }
