@@ -149,9 +149,9 @@ public class BackpackController : MonoBehaviour
 			AudioController.Start(alertSound, "state", 0f);
 		}
 		objectRigidbody = GetComponent<Rigidbody2DExtended>();
-		// Sets a z of -0.2 while keeping world x and y as local coordinates; Update resets the
+		// Sets a z of -0.2 while keeping local x and y; Update resets the
 		// light to (0, 0, -2) whenever z differs from -0.2.
-		backpackLight.transform.localPosition = new Vector3(backpackLight.transform.position.x, backpackLight.transform.position.y, -0.2f);
+		backpackLight.transform.localPosition = new Vector3(backpackLight.transform.localPosition.x, backpackLight.transform.localPosition.y, -0.2f);
 	}
 
 	private void Update()
@@ -258,8 +258,8 @@ public class BackpackController : MonoBehaviour
 
 	private IEnumerator RepeatingIndicator()
 	{
-		// Runs until pickup; the handle is only cleared in DisableBackpackAndUI, so a pickup
-		// without it keeps the handle and blocks a restart.
+		// Runs until pickup; the handle is cleared when the loop ends or in DisableBackpackAndUI,
+		// so a later drop can restart it.
 		while (!isHeld)
 		{
 			animator.ResetTrigger("Idle");
@@ -268,6 +268,7 @@ public class BackpackController : MonoBehaviour
 			// seconds by default.
 			yield return NetWaitFor.Seconds(this, indicatorRepeatRate);
 		}
+		repeatingIndicatorCoroutine = null;
 	}
 
 	public void DisableBackpackAndUI()
