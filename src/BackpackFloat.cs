@@ -100,12 +100,13 @@ public class BackpackFloat : State
 	private IEnumerator ProcessBobbing()
 	{
 		Vector3 position = transform.position;
+		float baseY = position.y;
 
 		while (true)
 		{
-			// Sine is added to the running y rather than a fixed base, so the offset accumulates
-			// over frames.
-			position.y = position.y + bobbingAmplitude * Mathf.Sin(bobbingSpeed * NetTime.time);
+			// Sine is added to a fixed base captured on surfacing, so the offset stays within
+			// the amplitude.
+			position.y = baseY + bobbingAmplitude * Mathf.Sin(bobbingSpeed * NetTime.time);
 			transform.position = position;
 			yield return null;
 		}
