@@ -16,8 +16,8 @@ public class BezierCurve : MonoBehaviour
   public Vector3 CalculatePositionOnCurve(float aInterpolation)
   {
     // Maps 0..1 across all segments, e.g. 5 points and 0.6 gives segment 2 at local 0.4. An input
-    // of exactly 1 indexes past the last point.
-    int pointIndex = Mathf.FloorToInt((allPoints.Length - 1) * aInterpolation);
+    // of exactly 1 maps to the end of the last segment.
+    int pointIndex = Mathf.Min(Mathf.FloorToInt((allPoints.Length - 1) * aInterpolation), allPoints.Length - 2);
     float curveInterpolation = aInterpolation * (allPoints.Length - 1) - pointIndex;
     // Lerp(0, 1, t) clamps t to 0..1 and otherwise leaves it unchanged.
     return CalculatePositionOnSegment(Mathf.Lerp(0, 1, curveInterpolation), allPoints[pointIndex], allPoints[pointIndex + 1]);
@@ -29,8 +29,8 @@ public class BezierCurve : MonoBehaviour
   public Vector3 CalculatePositionAlongLine(float aInterpolation, out int aIndex)
   {
     // Same segment mapping as CalculatePositionOnCurve, and aIndex reports the segment used; at 1
-    // the index + 1 lookup overruns.
-    aIndex = Mathf.FloorToInt((allPoints.Length - 1) * aInterpolation);
+    // it reports the last segment.
+    aIndex = Mathf.Min(Mathf.FloorToInt((allPoints.Length - 1) * aInterpolation), allPoints.Length - 2);
     float curveInterpolation = aInterpolation * (allPoints.Length - 1) - aIndex;
     return Vector3.Lerp(allPoints[aIndex].MainPoint.position, allPoints[aIndex + 1].MainPoint.position, curveInterpolation);
   }
