@@ -182,7 +182,8 @@ public class BugSpawner : BugNode
             spawningCoroutine = StartCoroutine(ProcessSpawningLeader(1f, aEnemy, aOverridingBugCount));
         }
         else {
-            spawningCoroutine = StartCoroutine(ProcessSpawningLeader(0f, aEnemy, aOverridingBugCount));     
+            // With no delay the coroutine completes inside StartCoroutine and clears the handle itself.
+            StartCoroutine(ProcessSpawningLeader(0f, aEnemy, aOverridingBugCount));
         }
     }
 
