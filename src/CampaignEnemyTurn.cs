@@ -140,11 +140,15 @@ public class CampaignEnemyTurn : State
         else
         {
             // With no bordering targets the turn sends only "Lose" when the player has lost, and
-            // nothing otherwise.
+            // "Finished" otherwise.
             if (CampaignManager.HasPlayerLostCampaign())
             {
                 CampaignManager.currentVictoryState = CampaignManager.VICTORY_STATE.playerLost;
                 parentStateMachine.ReceiveMessage("Lose");
+            }
+            else
+            {
+                parentStateMachine.ReceiveMessage("Finished");
             }
         }
     }
