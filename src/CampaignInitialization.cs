@@ -72,6 +72,10 @@ public class CampaignInitialization : State
 
     private void SetupCampaignData()
     {
+        if (campaignData.nodes == null)
+        {
+            campaignData.nodes = new List<CampaignNodeData>();
+        }
         foreach (CampaignTerritoryNode territoryNode in CampaignManager.territoryNodes.Values)
         {
             // Stores each node's data object itself, so later changes to a node's data appear in
