@@ -79,10 +79,9 @@ public class CampaignPlayerTurn : State
                 }
 
                 temporaryMousePosition = cursor.transform.position;
-                // Speed is divided by deltaTime, so movement per frame grows as the frame time
-                // shrinks.
-                temporaryMousePosition.x += horizontalInput * (cursorSpeed / NetTime.deltaTime);
-                temporaryMousePosition.y += verticalInput * (cursorSpeed / NetTime.deltaTime);
+                // Speed is multiplied by deltaTime, so movement per frame scales with the frame time.
+                temporaryMousePosition.x += horizontalInput * (cursorSpeed * NetTime.deltaTime);
+                temporaryMousePosition.y += verticalInput * (cursorSpeed * NetTime.deltaTime);
 
                 KeepCursorWithinBounds();
                 cursor.transform.position = temporaryMousePosition;
