@@ -57,8 +57,8 @@ public class CaretakerIdle : State
 
 	/// <summary>
 	/// Rolls a threshold from 0 to 100 and picks among actions whose weight reaches it, so higher
-	/// weights are eligible more often. If no action's weight reaches the roll, the array is empty
-	/// and indexing throws; the loop repeats until a pick passes the count and repeat limits.
+	/// weights are eligible more often. If no action's weight reaches the roll, the threshold is
+	/// rolled again; the loop repeats until a pick passes the count and repeat limits.
 	/// </summary>
 	private CaretakerAction GetNextAction()
 	{
@@ -67,8 +67,9 @@ public class CaretakerIdle : State
 		{
 			float acceptableActionWeight = NetRandom.Range(0, 100);
 			CaretakerAction[] acceptableActions = Array.FindAll(sharedData.Actions, a => a.Weight >= acceptableActionWeight);
+			if (acceptableActions.Length == 0) continue;
 			action = acceptableActions[NetRandom.Range(0, acceptableActions.Length)];
-		} while (IsNotAcceptableAction(action));
+		} while (action == null || IsNotAcceptableAction(action));
 
 		return action;
 	}
