@@ -29,6 +29,8 @@ public class CheckForModification : MonoBehaviour
 	/// its object, so its effects can be reversed later.
 	/// </summary>
 	private HashSet<string> currentModifications = new HashSet<string>();
+	// Component of each applied zone, kept so its effects can be reversed after the zone is destroyed.
+	private Dictionary<string, Modification> legacyModificationComponents = new Dictionary<string, Modification>();
 
 	public bool Listening
 	{
@@ -137,6 +139,7 @@ public class CheckForModification : MonoBehaviour
 			}
 			currentModifications.Add(modification.Key);
 			legacyModifications[modification.Key] = aObject;
+			legacyModificationComponents[modification.Key] = modification;
 		}
 	}
 
@@ -224,6 +227,42 @@ public class CheckForModification : MonoBehaviour
 			}
 			
 			legacyModifications.Remove(modification.Key);
+			legacyModificationComponents.Remove(modification.Key);
+		}
+		else
+		{
+			RemoveDestroyedModificationEffects(aObject);
+		}
+	}
+
+	private void RemoveDestroyedModificationEffects(GameObject aObject)
+	{
+		foreach (KeyValuePair<string, GameObject> pair in legacyModifications)
+		{
+			if (ReferenceEquals(pair.Value, aObject))
+			{
+				Modification modification;
+				if (legacyModificationComponents.TryGetValue(pair.Key, out modification))
+				{
+					foreach (Modification.STATUS status in modification.StatusEffects)
+					{
+						if (status == Modification.STATUS.slow && objectType != OBJECT_TYPE.Backpack)
+						{
+							phys2dData.horizontalSpeedModifier += (Fixed32)modification.slowedMoveSpeed;
+							phys2dData.verticalSpeedModifier += (Fixed32)modification.slowedMoveSpeed;
+						}
+						else if (status == Modification.STATUS.slick)
+						{
+							phys2dData.horizontalAccelerationModifier += modification.horizontalAccelerationModifier;
+							phys2dData.horizontalSpeedModifier += (Fixed32)modification.slowedMoveSpeed;
+							phys2dData.onSlickSurface = false;
+						}
+					}
+				}
+				legacyModifications.Remove(pair.Key);
+				legacyModificationComponents.Remove(pair.Key);
+				return;
+			}
 		}
 	}
 
