@@ -32,6 +32,8 @@ public class CinematicController : MonoBehaviour
 		private bool moving;
 
 		private bool autoTransition = true;
+
+		private bool triggered;
 		
 		public ObjectManager(List<LocationMarker> aLocationMarkers, GameObject aAssociatedObject)
 		{
@@ -122,6 +124,21 @@ public class CinematicController : MonoBehaviour
 			}
 		}
 
+		/// <summary>
+		/// True once the current marker's events have fired.
+		/// </summary>
+		public bool Triggered
+		{
+			get
+			{
+				return this.triggered;
+			}
+			set
+			{
+				this.triggered = value;
+			}
+		}
+
 		public bool IsMoving
 		{
 			get
@@ -154,6 +171,7 @@ public class CinematicController : MonoBehaviour
 			// subsets, so their indices count from 0 within each player.
 			int nextIndex = this.currentMarker.MarkerIndex + 1;
 			this.nextMarker = nextIndex >= this.locationMarkers.Count ? null : this.locationMarkers[nextIndex];
+			this.triggered = false;
 
 			// An Ignore_Transition event only holds for the marker it sits on; reaching any new
 			// marker restores chaining.
@@ -165,6 +183,7 @@ public class CinematicController : MonoBehaviour
 			// An index past the end leaves no current marker, so TriggerManagerEvents fires
 			// nothing.
 			this.currentMarker = aIndex >= this.locationMarkers.Count ? null : this.locationMarkers[aIndex];
+			this.triggered = false;
 		}
 
 		public void Moving(bool aMoving, float aSpeed = 0.0f)
@@ -262,9 +281,15 @@ public class CinematicController : MonoBehaviour
 
                 objectManager.AutoTransition = true;
 
-                if (objectManager.InAction == false)
+                // A manager paused before its current marker fired fires it now; one halted
+                // after firing it goes on to the next marker.
+                if (objectManager.InAction == false && objectManager.Triggered == false)
                 {
                     this.TriggerManagerEvents(objectManager);
+                }
+                else if (objectManager.InAction == false && objectManager.NextMarker != null)
+                {
+                    this.ToNextMarker(objectManager);
                 }
             }
         }
@@ -291,8 +316,8 @@ public class CinematicController : MonoBehaviour
 
                 if (aInstantTrigger || !objectManager.InAction)
                 {
-                    // Unlike Resume, this advances to the next marker before firing events, so the
-                    // current marker's events are not refired. aInstantTrigger advances even
+                    // Unlike Resume, this always advances to the next marker before firing events,
+                    // so the current marker's events are not fired. aInstantTrigger advances even
                     // mid-move, skipping the rest of the travel.
                     this.ToNextMarker(objectManager);
                 }
@@ -356,6 +381,8 @@ public class CinematicController : MonoBehaviour
     
     private void TriggerManagerEvents(CinematicController.ObjectManager aManager)
     {
+        aManager.Triggered = true;
+
         if (aManager.CurrentMarker != null)
         {
             foreach (CinematicEvent cinematicEvent in aManager.CurrentMarker.Events)
