@@ -21,8 +21,8 @@ public class CountdownTimerUI : BaseUIController
     private int currentCountdown;
 
     /// <summary>
-    /// The coroutine handle is never stored, so StopCountdown hides the UI but the count keeps
-    /// running and still calls the callback.
+    /// The coroutine handle is stored, so StopCountdown hides the UI and halts the count
+    /// before the callback runs.
     /// </summary>
     public void StartCountdown(Action aCallback)
     {
@@ -32,7 +32,7 @@ public class CountdownTimerUI : BaseUIController
         currentCountdown = startingCountdown;
         countdownTextField.text = LanguageManager.Instance.GetTextValue("CountdownDescription") + " " + currentCountdown.ToString();
 
-        StartCoroutine(ProcessCountdown(aCallback));
+        countdownCoroutine = StartCoroutine(ProcessCountdown(aCallback));
     }
 
     private IEnumerator ProcessCountdown(Action aCallback)
