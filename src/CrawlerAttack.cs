@@ -66,6 +66,7 @@ public class CrawlerAttack : State
     /// </summary>
     void OnDisable()
     {
+        attacking = false;
         damageOnCollision.gameObject.SetActive(false);
     }
 
