@@ -50,11 +50,13 @@ public class CrawlerLeaderData : LeaderSharedData
 			lengthOfHypotenuse = Mathf.Sqrt(lengthOfTile * lengthOfTile + lengthOfTile * lengthOfTile);
 		}
 
-		base.InitializeLeader(aManager, aInitLevel);
+		base.InitializeLeader(aManager, aInitLevel, overridingBugCount);
 
 		// Up must be known before GrowCurve, which starts tracing from this normal.
 		localUp = FindLocalUp(transform.position);
+		Vector3 surfaceUp = localUp;
 		GrowCurve();
+		localUp = surfaceUp;
 
 		// Wall orientation flips which way on screen counts as walking left, so the animation ids
 		// swap on ceilings.
@@ -71,7 +73,7 @@ public class CrawlerLeaderData : LeaderSharedData
 
 		// With no default count, two sides of radius tiles times bugsPerTile, e.g. radius 3 and 2
 		// per tile gives 12.
-		currentBugCount = defaultBugCount <= 0 ? radius * 2 * bugsPerTile : defaultBugCount;
+		currentBugCount = overridingBugCount > 0 ? overridingBugCount : (defaultBugCount <= 0 ? radius * 2 * bugsPerTile : defaultBugCount);
 		runnerTimes = new float[currentBugCount];
 		for (int i = 0; i < currentBugCount; i++)
 		{
