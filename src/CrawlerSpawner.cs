@@ -30,7 +30,7 @@ public class CrawlerSpawner : IndividualBugSpawner
     public override void SpawnBug()
     {
         // Half of calls spawn a bug, and only while level data exists.
-        if (NetRandom.Range(0, 2) == 1 && HiveManager.Instance.LevelSharedData != null) {
+        if (NetRandom.Range(0, 2) == 1 && HiveManager.Instance.LevelSharedData != null && crawlerLeaderData != null) {
             crawlerLeaderData.SpawnBug();
         }
     }
