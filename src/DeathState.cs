@@ -70,7 +70,7 @@ public class DeathState : State
         pool = GetComponent<PoolableObject>();
         MasterAnimator masterAnimator = GetComponent<MasterAnimator>();
         // Without a MasterAnimator only the bug's own animator gets the death trigger.
-        animators = masterAnimator == null ? new Animator[] { bug.Animator } : masterAnimator.animators;
+        animators = masterAnimator == null ? (bug == null ? null : new Animator[] { bug.Animator }) : masterAnimator.animators;
         // The original layer is cached so DoDisable can undo the Corpse layer.
         cachedLayer = gameObject.layer;
 
