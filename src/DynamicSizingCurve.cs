@@ -131,8 +131,8 @@ public class DynamicSizingCurve : BezierCurve
   }
 
   /// <summary>
-  /// Used to resize the collider. It cycles through the points to find the minimum and maximum values of x and y, whose absolute values are
-  /// added together and thn offset by the given margin.
+  /// Used to resize the collider. It cycles through the points to find the minimum and maximum values of x and y, whose difference
+  /// gives the span, which is then offset by the given margin.
   /// </summary>
   public void AdjustCollider(float aDefaultLength)
   {
@@ -166,9 +166,9 @@ public class DynamicSizingCurve : BezierCurve
     
     Vector2 newSize = col.size;
     // Size is the span of the points plus aDefaultLength, e.g. x from -2 to 3 with margin 1 gives
-    // 6; the absolute-value sum gives the span only while the points straddle zero.
-    newSize.x       = Mathf.Abs(maxX) + Mathf.Abs(minX);
-    newSize.y       = Mathf.Abs(maxY) + Mathf.Abs(minY);
+    // 6.
+    newSize.x       = minX - maxX;
+    newSize.y       = minY - maxY;
 
     newSize.x += aDefaultLength;
     newSize.y += aDefaultLength;
@@ -177,8 +177,8 @@ public class DynamicSizingCurve : BezierCurve
 
     Vector2 newOfsets = col.offset;
     // Offset centres the box on the span, e.g. -2 to 3 gives 0.5.
-    newOfsets.x     =  (Mathf.Abs(minX) - Mathf.Abs(maxX)) / 2;
-    newOfsets.y     = (Mathf.Abs(minY) - Mathf.Abs(maxY)) / 2;
+    newOfsets.x     =  (minX + maxX) / 2;
+    newOfsets.y     = (minY + maxY) / 2;
     col.offset      = newOfsets;
   }
 
@@ -189,8 +189,8 @@ public class DynamicSizingCurve : BezierCurve
     int iterations = allPoints.Length;
     for (int i = 0; i < iterations; ++i)
     {
-      // Destroys only the BezierPoint components, leaving their GameObjects in the scene.
-      Destroy(allPoints[i]);
+      // Destroys the point GameObjects along with their BezierPoint components.
+      Destroy(allPoints[i].gameObject);
     }
 
     allPoints = null;
