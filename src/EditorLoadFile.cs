@@ -48,7 +48,7 @@ public class EditorLoadFile : State
     {
         guiEnabled = true;
         FindAllFileNames();
-        directories = SetupDirectoryListings("/Resources/ModuleLists");
+        directories = SetupDirectoryListings(data.listType == EditorSharedData.ListType.ObstacleList ? "/Resources/ObstacleLists" : "/Resources/ModuleLists");
     }
 
     public override void DoAction()
