@@ -128,6 +128,7 @@ public class EditorNewFile : EditorLoadFile
 		{
 			// Setup file system.
 			filePath = "ObstacleLists/" + filePath;
+			Directory.CreateDirectory(Application.dataPath + "/Resources/" + filePath);
 			// Create it on the hard drive.
 			StreamWriter _newFile = new StreamWriter(Application.dataPath + "/Resources/"
 				+ filePath + fileName + ".txt");
@@ -141,6 +142,7 @@ public class EditorNewFile : EditorLoadFile
 		{
 			// Setup file system.
 			filePath = "ModuleLists/" + filePath;
+			Directory.CreateDirectory(Application.dataPath + "/Resources/" + filePath);
 			// Create it on the hard drive.
 			StreamWriter _newFile = new StreamWriter(Application.dataPath + "/Resources/"
 				+ filePath + fileName + ".txt");
