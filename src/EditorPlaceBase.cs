@@ -345,13 +345,13 @@ public class EditorPlaceBase : State {
 				int prevY = data.heightOfGrid;
 
 				int newX;
-				// Unparsable input keeps that dimension as before, so only the valid axis changes.
-				if(int.TryParse(xString, out newX))
+				// Unparsable or non-positive input keeps that dimension as before, so only the valid axis changes.
+				if(int.TryParse(xString, out newX) && newX > 0)
 				{
 					data.widthOfGrid = newX;
 				}
 				int newY;
-				if(int.TryParse(yString, out newY))
+				if(int.TryParse(yString, out newY) && newY > 0)
 				{
 					data.heightOfGrid = newY;
 				}
