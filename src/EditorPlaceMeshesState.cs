@@ -138,13 +138,14 @@ public class EditorPlaceMeshesState : EditorPlaceBase {
 				RaycastHit2D rayHit2D = Physics2D.Raycast(mouseRay.origin, mouseRay.direction, 100f);
 				if(rayHit2D.collider != null) 
 				{			
-					currentSelectedMesh = rayHit2D.collider.gameObject;
+					GameObject hitMesh = rayHit2D.collider.gameObject;
 					
-					data.meshes.Remove(currentSelectedMesh);
+					data.meshes.Remove(hitMesh);
 					
-					Destroy(currentSelectedMesh);
+					Destroy(hitMesh);
 					
-					currentSelectedMesh = null;
+					if(hitMesh == currentSelectedMesh)
+						currentSelectedMesh = null;
 				}
 			}
 		}
@@ -275,7 +276,7 @@ public class EditorPlaceMeshesState : EditorPlaceBase {
 			if(currentSelectedMesh != null)
 			{
 				// The copy loses the original's rotation, and it becomes the held object while the
-				// original stays held with its colliders off.
+				// original is released with its colliders enabled again.
 				GameObject newCopy = Instantiate(currentSelectedMesh, currentSelectedMesh.transform.position, Quaternion.identity) as GameObject;
 				
 				Collider2D newCollider = newCopy.GetComponent<Collider2D>();
@@ -289,6 +290,11 @@ public class EditorPlaceMeshesState : EditorPlaceBase {
 				// entry.
 				int cloneId = newCopy.name.IndexOf("(Clone)");
 				newCopy.name = newCopy.name.Substring(0, cloneId);
+				
+				foreach(Collider2D c in currentSelectedMesh.GetComponents<Collider2D>())
+				{
+					c.enabled = true;
+				}
 				
 				currentSelectedMesh = newCopy;
 				data.meshes.Add(currentSelectedMesh);
