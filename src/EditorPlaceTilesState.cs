@@ -62,9 +62,9 @@ public class EditorPlaceTilesState : EditorPlaceBase
 				float yPos = -(hitGameObject.transform.position.y / data.generator.GetPaletteInUse.tileSizeY);
 
 				//If created a blank value, ignore and return to an empty state
-				if ((int)xPos < 0 || (int)yPos < 0 || (int)xPos > data.generator.GetWidthOfModules || (int)yPos > data.generator.GetHeightOfModules) {
-					// The bound checks use > rather than >=, so an index equal to the width or
-					// height gets through this check.
+				if ((int)xPos < 0 || (int)yPos < 0 || (int)xPos >= data.generator.GetWidthOfModules || (int)yPos >= data.generator.GetHeightOfModules) {
+					// The bound checks use >= rather than >, so an index equal to the width or
+					// height is rejected by this check.
 					return;
 				}
 
@@ -105,7 +105,7 @@ public class EditorPlaceTilesState : EditorPlaceBase
 				float yPos = -(hitGameObject.transform.position.y / data.generator.GetPaletteInUse.tileSizeY);
 
 				//If created a blank value, ignore and return to an empty state
-				if ((int)xPos < 0 || (int)yPos < 0 || (int)xPos > data.generator.GetWidthOfModules || (int)yPos > data.generator.GetHeightOfModules) {
+				if ((int)xPos < 0 || (int)yPos < 0 || (int)xPos >= data.generator.GetWidthOfModules || (int)yPos >= data.generator.GetHeightOfModules) {
 					return;
 				}
 
