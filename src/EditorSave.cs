@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Editor state that writes the current module, obstacle or static level into its list text file
@@ -364,7 +365,7 @@ public class EditorSave : State {
             Vector3 rot = data.meshes[i].transform.eulerAngles;
             Vector3 scale = data.meshes[i].transform.localScale;
 
-            returnString += data.meshes[i].name + "," + pos.x.ToString() + "," + pos.y.ToString() + "," + pos.z.ToString() + "," + rot.x.ToString() + "," + rot.y.ToString() + "," + rot.z.ToString() + "," + scale.x.ToString() + "," + scale.y.ToString() + "," + scale.z.ToString();
+            returnString += data.meshes[i].name + "," + pos.x.ToString(CultureInfo.InvariantCulture) + "," + pos.y.ToString(CultureInfo.InvariantCulture) + "," + pos.z.ToString(CultureInfo.InvariantCulture) + "," + rot.x.ToString(CultureInfo.InvariantCulture) + "," + rot.y.ToString(CultureInfo.InvariantCulture) + "," + rot.z.ToString(CultureInfo.InvariantCulture) + "," + scale.x.ToString(CultureInfo.InvariantCulture) + "," + scale.y.ToString(CultureInfo.InvariantCulture) + "," + scale.z.ToString(CultureInfo.InvariantCulture);
             
             bool applySemiColon = true;
             CustomValues values = data.meshes[i].GetComponent<CustomValues>();
