@@ -155,6 +155,7 @@ public class EditorSetValues : EditorPlaceBase {
                 {
                     showCustomValueObjects = true;
                     showCustomValues = false;
+                    meshScrollbarValue = 0;
                 }
 
                 if (currentMeshValues != null)
@@ -229,11 +230,11 @@ public class EditorSetValues : EditorPlaceBase {
                                     string fieldTwo = fieldValues[i].Substring(pivot + 2, fieldValues[i].Length - pivot - 3);
 
                                     fieldOne = GUI.TextField(new Rect(startX, yHeight * (i + 1) - meshScrollbarValue, scrollBarWidth / 2.5f, yHeight), fieldOne);
-                                    // Vector fields keep no '-', unlike INT and FLOAT.
-                                    fieldOne = Regex.Replace(fieldOne, @"[^0-9.]", string.Empty);
+                                    // Vector fields keep '-', as INT and FLOAT do.
+                                    fieldOne = Regex.Replace(fieldOne, @"[^0-9.\-]", string.Empty);
 
                                     fieldTwo = GUI.TextField(new Rect(startX + (xWidth / 2.0f), yHeight * (i + 1) - meshScrollbarValue, xWidth / 2.0f - Screen.width / 64, yHeight), fieldTwo);
-                                    fieldTwo = Regex.Replace(fieldTwo, @"[^0-9.]", string.Empty);
+                                    fieldTwo = Regex.Replace(fieldTwo, @"[^0-9.\-]", string.Empty);
 
                                     // Rebuilt in the same shape so next frame's Substring parse
                                     // still lines up.
@@ -265,13 +266,13 @@ public class EditorSetValues : EditorPlaceBase {
                                     string fieldThree = fieldValues[i].Substring(pivotTwo + 2, fieldValues[i].Length - pivotTwo - 3);
 
                                     fieldOne = GUI.TextField(new Rect(startX, yHeight * (i + 1) - meshScrollbarValue, scrollBarWidth / 3.50f, yHeight), fieldOne);
-                                    fieldOne = Regex.Replace(fieldOne, @"[^0-9.]", string.Empty);
+                                    fieldOne = Regex.Replace(fieldOne, @"[^0-9.\-]", string.Empty);
 
                                     fieldTwo = GUI.TextField(new Rect(startX + (xWidth / 3.25f), yHeight * (i + 1) - meshScrollbarValue, xWidth / 4.150f, yHeight), fieldTwo);
-                                    fieldTwo = Regex.Replace(fieldTwo, @"[^0-9.]", string.Empty);
+                                    fieldTwo = Regex.Replace(fieldTwo, @"[^0-9.\-]", string.Empty);
 
                                     fieldThree = GUI.TextField(new Rect(startX + (xWidth / 1.6f), yHeight * (i + 1) - meshScrollbarValue, xWidth / 2.725f - Screen.width / 64, yHeight), fieldThree);
-                                    fieldThree = Regex.Replace(fieldThree, @"[^0-9.]", string.Empty);
+                                    fieldThree = Regex.Replace(fieldThree, @"[^0-9.\-]", string.Empty);
 
                                     fieldValues[i] = "(" + fieldOne + ", " + fieldTwo + ", " + fieldThree + ")";
 
