@@ -113,16 +113,17 @@ public class FadeUI : MonoBehaviour
             yield return NetWaitFor.Seconds(this, aDelay);
 
         float currentTime = 0;
-        while (canvasGroup.alpha != aEnd)
+        while (currentTime < defaultFadeTime)
         {
             currentTime += NetTime.deltaTime;
 
             // Alpha moves linearly over defaultFadeTime seconds; Mathf.Lerp clamps t to 1, so
-            // alpha lands exactly on aEnd and the loop ends. With a 1 second fade at 0.02 s per
+            // alpha lands exactly on aEnd once that time has passed. With a 1 second fade at 0.02 s per
             // frame it takes about 50 steps.
             canvasGroup.alpha = Mathf.Lerp(aStart, aEnd, currentTime / defaultFadeTime);
             yield return null;
         }
+        canvasGroup.alpha = aEnd;
 
         // One extra frame passes after the target alpha is reached before the callback runs and
         // the object is shown or hidden.
