@@ -336,15 +336,14 @@ public class GameInfoManager : Singleton<GameInfoManager>
 
     public void SetPlayerDescription(PlayerDescription aPlayerDescription)
     {
-        // Matches by playerNumber but replaces at list index playerNumber, so this relies on each
-        // entry sitting at the position equal to its player number.
+        // Matches by playerNumber and replaces the matching entry at its own list position.
         PlayerDescription playerDescription = playerDescriptions.Find(delegate(PlayerDescription p)
         {
             return (p.playerNumber == aPlayerDescription.playerNumber);
         });
 
         if (playerDescription != null)
-            playerDescriptions[aPlayerDescription.playerNumber] = aPlayerDescription;
+            playerDescriptions[playerDescriptions.IndexOf(playerDescription)] = aPlayerDescription;
         else
             playerDescriptions.Add(aPlayerDescription);
     }
@@ -574,6 +573,7 @@ public class GameInfoManager : Singleton<GameInfoManager>
             // target is loaded again below.
             SceneManager.UnloadScene(aSceneName);
             loadingOperations.Remove(aSceneName);
+            aAsyncOperation = null;
         }
 
         if (aAsyncOperation == null)
