@@ -30,7 +30,10 @@ public class GameSettingsData : SaveData
             resolutionHeight = Screen.currentResolution.height;
             resolutionWidth = Screen.currentResolution.width;
         }
-        language = (System.Array.Find(GameInfoManager.Instance.Languages, l => l == Application.systemLanguage.ToString()) == null) ? "English" : Application.systemLanguage.ToString();
+        if (string.IsNullOrEmpty(language) || System.Array.Find(GameInfoManager.Instance.Languages, l => l == language) == null)
+        {
+            language = (System.Array.Find(GameInfoManager.Instance.Languages, l => l == Application.systemLanguage.ToString()) == null) ? "English" : Application.systemLanguage.ToString();
+        }
 
         // Setup the screen and camera
         Screen.SetResolution(resolutionWidth, resolutionHeight, isFullscreen);
