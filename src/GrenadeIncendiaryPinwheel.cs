@@ -70,6 +70,7 @@ public class GrenadeIncendiaryPinwheel : LaunchThrownWeaponProjectile
         currentTime += NetTime.deltaTime;
         if (currentTime >= timeToDestroy + timeToDestroyModifier)
         {
+            currentTime = 0;
             Explode();
         }
     }
