@@ -52,6 +52,7 @@ public class Health : MonoBehaviour
 
     private bool isWeakened = false;
     private bool isWeakenedByDOT = false;
+    private bool isTimedInvincible = false;
 
     #endregion
 
@@ -617,6 +618,7 @@ public class Health : MonoBehaviour
     private IEnumerator ProcessTimedInvincibility(float aTime, bool aIndicateInvincibility = false)
     {
         isInvincible = true;
+        isTimedInvincible = true;
 
         if (aIndicateInvincibility)
         {
@@ -651,6 +653,7 @@ public class Health : MonoBehaviour
         }
 
         isInvincible = false;
+        isTimedInvincible = false;
     }
 
     public void ActivateTimedWeaken(float aTime, Action<float> aStepCallback = null, Action aFinishCallback = null)
@@ -849,6 +852,15 @@ public class Health : MonoBehaviour
         regenCoroutine = null;
         repeatFlashCoroutine = null;
         flashCoroutine = null;
+
+        if (isTimedInvincible)
+        {
+            isInvincible = false;
+            isTimedInvincible = false;
+        }
+
+        isWeakened = false;
+        weakenedAmount = 0;
 
         // ensure all sprites are set back to their normal state.
         for (int i = 0; i < spriteRenderers.Length; i++)
