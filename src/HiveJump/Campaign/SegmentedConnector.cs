@@ -165,7 +165,7 @@ namespace HiveJump.Campaign {
                         nodes[i - 2].transform.localScale = largeScale;
                     }
 
-                    if(i > 2 && i < nodes.Count + 2) {
+                    if(i > 2 && i < nodes.Count + 3) {
                         nodes[i - 3].image.sprite = enemyConnector;
                         nodes[i - 3].transform.localScale = mediumScale;
                     }
@@ -211,7 +211,7 @@ namespace HiveJump.Campaign {
                         nodes[i - 2].transform.localScale = largeScale;
                     }
 
-                    if(i > 2 && i < nodes.Count + 2) {
+                    if(i > 2 && i < nodes.Count + 3) {
                         nodes[i - 3].image.sprite = enemyConnector;
                         nodes[i - 3].transform.localScale = mediumScale;
                     }
