@@ -120,7 +120,9 @@ namespace HiveJump.Campaign.States
 					}
 
 					PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
-					pointerEventData.position = RectTransformUtility.WorldToScreenPoint(Camera.current, cursor.transform.position);
+					Canvas canvas = cursor.GetComponentInParent<Canvas>();
+					Camera uiCamera = canvas == null || canvas.rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.rootCanvas.worldCamera;
+					pointerEventData.position = RectTransformUtility.WorldToScreenPoint(uiCamera, cursor.transform.position);
 					List<RaycastResult> results = new List<RaycastResult>();
 					EventSystem.current.RaycastAll(pointerEventData, results);
 
