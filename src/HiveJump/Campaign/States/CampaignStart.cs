@@ -56,6 +56,12 @@ namespace HiveJump.Campaign.States
 				}
 			}
 
+			//A profile carried over from before 2.0 may have no CampaignResults object yet, so create it.
+			if (GameInfoManager.Instance.HostDescription != null && GameInfoManager.Instance.HostDescription.Profile.campaignResults == null)
+			{
+				GameInfoManager.Instance.HostDescription.Profile.campaignResults = new CampaignResults();
+			}
+
 			//If we are performing debug dialogue then always play.
 			if (GameInfoManager.Instance.HostDescription != null && GameInfoManager.Instance.HostDescription.Profile.campaignResults.debugDialogue != 0)
 			{
