@@ -82,6 +82,7 @@ public class LaserSight : Utility
 
         if (reactivate)
         {
+            reactivate = false;
             StartCoroutine(FinishEnable(delay));
         }
     }
@@ -143,6 +144,7 @@ public class LaserSight : Utility
     {
         if (reactivate)
         {
+            reactivate = false;
             ActivateAbility();
         }
     }
