@@ -40,8 +40,8 @@ public class LeaderIdle : State
 
     public override void DoAction()
     {
-        // Nothing happens unless the leader is both Active and Despawning.
-        if (sharedData.Active && sharedData.Despawning)
+        // Nothing happens unless the leader is Active, whether or not it is Despawning.
+        if (sharedData.Active)
         {
             // Idle animation is forced again when idling is false, because DoDisable clears the
             // flag.
