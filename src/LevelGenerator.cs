@@ -1096,6 +1096,7 @@ public class LevelGenerator
         // entranceDoors, exitDoors, crawlerTiles, destructibleTiles and the marker lists are not
         // cleared here, so they keep growing across regenerations.
         gravelList.Clear();
+        obstacleTiles.Clear();
         stationaryEnemies.Clear();
         nodeTiles.Clear();
         relicRoomDoors.Clear();
@@ -1160,12 +1161,12 @@ public class LevelGenerator
                     case ("RelicChest"):
                         if (relicRoomDoors != null && relicRoomDoors.Count > 0)
                         {
-                            float dist = 0;
+                            float dist = float.MaxValue;
                             GameObject closest = null;
                             for (int j = 0; j < relicRoomDoors.Count; ++j)
                             {
                                 float newDist = Vector3.Distance(relicRoomDoors[j].transform.position, currentMesh.transform.position);
-                                if (newDist > dist)
+                                if (newDist < dist)
                                 {
                                     closest = relicRoomDoors[j];
                                     dist = newDist;
