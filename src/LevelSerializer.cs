@@ -84,7 +84,7 @@ public class LevelSerializer : FiniteSingleton<LevelSerializer>
             return;
         }
 
-        if (updateExisting)
+        if (aUpdateExistingObjects)
         {
             LoadExistingLevel(save);
         }
@@ -177,7 +177,12 @@ public class LevelSerializer : FiniteSingleton<LevelSerializer>
 
     private GameObject UnpackGameObject(SceneObject aSceneObject)
     {
-        ObjectIdentifier identifier = identifiedObjects[aSceneObject.ID];
+        ObjectIdentifier identifier;
+        if (identifiedObjects.TryGetValue(aSceneObject.ID, out identifier) == false || identifier == null)
+        {
+            Debug.LogWarning("Serialized object not found: " + aSceneObject.ID);
+            return null;
+        }
         GameObject gameObject = identifier.gameObject;
 
         // Setup position and scale
@@ -200,7 +205,13 @@ public class LevelSerializer : FiniteSingleton<LevelSerializer>
         // Update the behavior of each script on the gameobject
         foreach (ObjectComponent component in aSceneObject.Components)
         {
-            object script = aObject.GetComponent(component.Name);
+            System.Type savedType = System.Type.GetType(component.Name);
+            Component script = savedType != null ? aObject.GetComponent(savedType) : aObject.GetComponent(component.Name);
+            if (script == null)
+            {
+                Debug.LogWarning("Serialized component not found: " + component.Name, aObject);
+                continue;
+            }
             System.Type scriptType = script.GetType();
             foreach (ObjectComponentField field in component.Fields)
             {
