@@ -42,8 +42,8 @@ public class LoadingController : MonoBehaviour
             //Never select the same message twice
             int index;
             // lastMessageIndex is static, so it is remembered across loading screens. Drawing
-            // repeats until the pick differs from the previous one.
-            do { index = NetRandom.Range(0, messageKeys.Length); } while (lastMessageIndex == index);
+            // repeats until the pick differs from the previous one, when more than one message exists.
+            do { index = NetRandom.Range(0, messageKeys.Length); } while (lastMessageIndex == index && messageKeys.Length > 1);
             lastMessageIndex = index;
 
             //Set message
