@@ -38,6 +38,8 @@ public class LoadoutInitialize : State {
   public override List<string> SetupTransitionKeys() {
     List<string> transitionKeys = new List<string>();
     transitionKeys.Add("Local");
+    transitionKeys.Add("Online");
+    transitionKeys.Add("Challenge");
     return transitionKeys;
   }
   
