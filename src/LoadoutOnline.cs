@@ -18,6 +18,7 @@ public class LoadoutOnline : State
 	private bool canInput;
 	private bool transitioning;
 	private int lastActiveCount;
+	private int lastLocalSlot = -1;
 
 	public override List<string> SetupTransitionKeys()
 	{
@@ -36,6 +37,7 @@ public class LoadoutOnline : State
 	{
 		base.DoEnable();
 		canInput = false;
+		lastLocalSlot = -1;
 		loadoutSharedData.CanSwitchLobbyMode = false;
 		PlayerVotingManager.Instance.ResetVoting();
 
@@ -124,9 +126,9 @@ public class LoadoutOnline : State
 				status.Selector.SetActive(false);
 			}
 		}
-		// A local player in a later slot has their vote withdrawn, so a client always starts
-		// unready after a resync.
-		if (aLocal > 0)
+		// A local player in a later slot has their vote withdrawn when the local slot changes, so a
+		// client starts unready after moving slots.
+		if (aLocal > 0 && aLocal != lastLocalSlot)
 		{
 			OmniUIController omniUIController = loadoutSharedData.PlayerUI[draterex.Slot.findLocal()].omniUI;
 			if (omniUIController.HasVoted)
@@ -134,6 +136,7 @@ public class LoadoutOnline : State
 				omniUIController.GetComponent<StateMachine>().ReceiveMessage("Back");
 			}
 		}
+		lastLocalSlot = aLocal;
 	}
 
 	public override void DoAction()
