@@ -122,6 +122,7 @@ public class Menu : MonoBehaviour
 	private void UpdateSelection(int aDirection)
 	{
 		int newSelection = inputAttributes.CurrentSelection;
+		int steps = 0;
 		do
 		{
 			newSelection += aDirection;
@@ -135,7 +136,7 @@ public class Menu : MonoBehaviour
 				}
 			if(buttons[newSelection].interactable)
 				break;
-		}while(newSelection != inputAttributes.CurrentSelection);
+		}while(newSelection != inputAttributes.CurrentSelection && ++steps < buttons.Length);
 
 		if(newSelection != inputAttributes.CurrentSelection)
 			HightlightMenuButton(newSelection);
