@@ -72,10 +72,12 @@ public class MissileLauncherProjectile : Projectile {
         base.Update();
         TimedProjectileThrust();
 
-        currentEffectTime += NetTime.deltaTime;
-        // The missile is repooled effectLength seconds after its timer starts, whether or not it
-        // hit anything.
-        if (currentEffectTime >= effectLength)
+        if (hitSomething)
+        {
+            currentEffectTime += NetTime.deltaTime;
+        }
+        // The missile is repooled effectLength seconds after it has hit something.
+        if (hitSomething && currentEffectTime >= effectLength)
         {
             RePool();
         }
