@@ -162,10 +162,11 @@ public class MorphingCurve : BezierCurve
                 OffsetBezierTangents(allPoints[i]);
             }
             //Main curve move back to normal
-            isColliding = false;
+            isColliding = true;
         }
         else //Curve morph no longer needed
         {
+            isColliding = false;
             for (int i = 0; i < allPoints.Length; i++)
             {
                 var distance = allPointsLocalOriginal[i] - allPoints[i].transform.localPosition;
