@@ -70,6 +70,9 @@ public class NPC : MonoBehaviour {
     //This is to prevent interaction when we start dropping stuff
     private bool isInteractive = true;
 
+    // Set once the rescue has been counted in the stats and achievements.
+    private bool rescueCounted = false;
+
     void Start()
     {
         if (!string.IsNullOrEmpty(npcSoundPath))
@@ -101,6 +104,9 @@ public class NPC : MonoBehaviour {
 
             // The stats and achievements are counted when the talk starts, not when it finishes,
             // so a cancelled talk still counts.
+            if (!rescueCounted)
+            {
+            rescueCounted = true;
             HiveManager.Instance.StatsManager.IncrementNPCsSaved();
             foreach (PlayerDescription players in Singleton<GameInfoManager>.Instance.AllPlayerDescriptions)
             {
@@ -116,6 +122,7 @@ public class NPC : MonoBehaviour {
             string statName = SteamStats.GetStatName(SteamStats.STAT_TYPE.npc, character.ToString());
             SteamAchievements.Instance.globalStats.ListCheck(statName, SteamAchievements.Instance.globalStats.collectibleNpcsAll);
             SteamAchievements.Instance.globalStats.ListCheck(statName, SteamAchievements.Instance.globalStats.collectibleNpcsDev);
+            }
         }
     }
 
