@@ -141,7 +141,7 @@ public class NetMenu : MonoBehaviour {
 		// Non-interactable buttons are skipped in the direction of travel.
 		while (!currentMenu.Buttons[newSelection].interactable) {
 			newSelection = (int)Mathf.Repeat (newSelection + aDirection, currentMenu.Buttons.Length);
-			if (newSelection + aDirection > currentMenu.Buttons.Length) {
+			if (newSelection == currentSelection) {
 				newSelection = currentSelection;
 				break;
 			}
