@@ -334,7 +334,6 @@ public class NetMsg
                 WritePlayerId(buffer, i);
                 buffer.writeBool(PlayerVotingManager.Instance.PlayerVoted(i));
                 Send(buffer);
-                break;
             }
         }
     }
