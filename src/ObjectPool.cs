@@ -114,6 +114,11 @@ public class ObjectPool : MonoBehaviour {
 			Debug.LogError(string.Format("Prefab '{0}' does not contain component '{1}'", prefab, typeof(PoolableObject)));
 		}
 
+		if(componentMap == null)
+		{
+			componentMap = new Dictionary<GameObject, Component>();
+		}
+
 		// When T is PoolableObject the already fetched component is reused, so a prefab lacking it
 		// maps to null rather than logging twice.
 		if(typeof(PoolableObject) == typeof(T))
