@@ -121,9 +121,11 @@ public class OffscreenMarkerController : MonoBehaviour {
     private void Update() {
         if (initialized) {
             foreach (PlayerDescription description in GameInfoManager.Instance.AllPlayerDescriptions) {
-                // description is dereferenced for playerNumber inside this branch, so a null entry
-                // would throw rather than hide a marker.
-                if (description == null || description.PlayerSharedData.Health.isDead) {
+                // A null entry has no playerNumber to look up its slot, so it is skipped.
+                if (description == null) {
+                    continue;
+                }
+                if (description.PlayerSharedData.Health.isDead) {
                     playerMarkers[description.playerNumber].MarkerObject.SetActive(false);
                 }
                 else {
@@ -161,6 +163,7 @@ public class OffscreenMarkerController : MonoBehaviour {
             if (hiveManager != null && hiveManager.Backpack != null && !hiveManager.Backpack.IsDead &&
             !hiveManager.Backpack.IsHeld && hiveManager.LevelSharedData != null && !hiveManager.LevelSharedData.InRelicRoom) {
                 OffscreenMarker relicMarker = playerMarkers[playerMarkers.Length - 1];
+                relicMarker.Target = hiveManager.Backpack.gameObject;
                 relicMarker.MarkerObject.SetActive(!HiveManager.Instance.Backpack.IsVisible);
                 if (relicMarker.MarkerObject.activeSelf) {
                     DisplayMarker(relicMarker, sonarMarkersOffset, 0);
@@ -196,6 +199,7 @@ public class OffscreenMarkerController : MonoBehaviour {
             StopCoroutine(sonarCoroutine);
             sonarCoroutine = null;
             sonarActive = false;
+            ActivateSonarMarkers(false);
         }
     }
 
@@ -230,8 +234,8 @@ public class OffscreenMarkerController : MonoBehaviour {
         ActivateSonarMarkers();
         sonarActive = true;
 
-        // Marker state stays on for the full wait; DeactivateSonar clears sonarActive but leaves
-        // the markers in their current active state.
+        // Marker state stays on for the full wait; DeactivateSonar clears sonarActive and hides
+        // the markers.
         yield return NetWaitFor.Seconds(this, aSonarTime);
 
         sonarActive = false;
