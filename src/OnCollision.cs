@@ -319,10 +319,10 @@ public class OnCollision : MonoBehaviour
 
         Phys2dSharedData physics = playerSharedData.PhysSharedData;
 
-        // With overrideResistance set the knockback goes ahead even if the target resists or
-        // physics is null.
-        if (physics != null && (physics.CanBeKnockedBack && !physics.ImmuneToKnockback) ||
-            (this.knockbackAttributes.overrideResistance))
+        // With overrideResistance set the knockback goes ahead even if the target resists; a
+        // null physics is skipped.
+        if (physics != null && ((physics.CanBeKnockedBack && !physics.ImmuneToKnockback) ||
+            (this.knockbackAttributes.overrideResistance)))
         {
             // A player already knocked back skips the direction and speed checks and is knocked
             // back again.
