@@ -177,6 +177,7 @@ public class PathRunner : MonoBehaviour
 		}
 		
 		// If it is empty start iterating
+		startingNode.BaseCost = 0;
 		pathEnvironment.AddOpenNode(startingNode);
 
 		// The number of nodes expanded is capped; hitting the cap returns Failure, while an empty
@@ -269,15 +270,15 @@ public class PathRunner : MonoBehaviour
         // This node has been visited before - a node's heap index would be set if some node had opened it on its iteration
         if (aNodeToCheck.HeapIndex != -1)
         {
-            // BaseCost is always adjacentCost once a node is opened, so this check passes only if
-            // adjacentCost was changed during the search.
-            if (adjacentCost < aNodeToCheck.BaseCost)
+            // BaseCost is the accumulated cost from the start, so this check passes when the
+            // route through the connecting node is cheaper than the one stored.
+            if (aConnectingNode.BaseCost + adjacentCost < aNodeToCheck.BaseCost)
             {
                 // This is a better route to this node than another, so update the node so we choose the one with the
-                // lower cost later - value is adjacent cost because in grid terms movement is square even if the 
+                // lower cost later - value adds the adjacent cost because in grid terms movement is square even if the 
                 // content seems diagonal, so the actual value doesn't matter aside from testing against if this is better
                 // than the existing path
-                aNodeToCheck.BaseCost = adjacentCost;
+                aNodeToCheck.BaseCost = aConnectingNode.BaseCost + adjacentCost;
                 aNodeToCheck.Heuristic = Vector2.SqrMagnitude(aGoalNode.Location - aNodeToCheck.Location);
 
                 // This node will have beed added ot its components
@@ -290,7 +291,7 @@ public class PathRunner : MonoBehaviour
         else
         {
             // Make no adjustments to new nodes - update their heuristic, or how far they are from the goal, and their base cost, or how far they are from the origin
-            aNodeToCheck.BaseCost = adjacentCost;
+            aNodeToCheck.BaseCost = aConnectingNode.BaseCost + adjacentCost;
             aNodeToCheck.Heuristic = Vector2.SqrMagnitude(aGoalNode.Location - aNodeToCheck.Location);
 
             // Update its parent
