@@ -105,10 +105,10 @@ public class Phys2dKnockback : State
 
         NetTools.Translate(transform, velocity * NetTime.deltaTime32);
         
-        // Gravity is applied from the stored velocity, not the local copy. A ceiling hit that
-        // zeroed velocity.y above is overwritten here. For example, with gravity 20 at 0.05 s per
+        // Gravity is applied from the local copy, so a ceiling hit that zeroed velocity.y above
+        // is kept. For example, with gravity 20 at 0.05 s per
         // tick, y drops by 1 per tick, clamped to ±terminalVelocity.y.
-        velocity.y = FixedMath.Clamp(physData.KnockbackVelocity.y - gravity * NetTime.deltaTime32, -terminalVelocity.y, terminalVelocity.y);
+        velocity.y = FixedMath.Clamp(velocity.y - gravity * NetTime.deltaTime32, -terminalVelocity.y, terminalVelocity.y);
 
         physData.KnockbackVelocity = velocity;
     }
