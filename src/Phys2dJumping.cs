@@ -46,6 +46,9 @@ public class Phys2dJumping : State {
         // A pending knockback replaces the normal jump speed and is used up here.
         data.verticalSpeed = (data.KnockbackVelocity == FixedVector2.zero) ? initialVerticalSpeed : data.KnockbackVelocity.y;
         data.KnockbackVelocity = FixedVector2.zero;
+        isRising = false;
+        risingTime = 0;
+        airTime = 0;
 
         AudioController.PlayOneShot(jumpSoundName, data.playerTransform.position);
     }
@@ -105,8 +108,8 @@ public class Phys2dJumping : State {
             }
         }
 
-        // Any speed at or below zero ends the jump. isRising is not reset in DoEnable, so a later
-        // jump starts in the easing phase if the last one reached it.
+        // Any speed at or below zero ends the jump. isRising is reset in DoEnable, so each
+        // jump starts in the linear phase.
         if (data.verticalSpeed <= 0) {
             parentStateMachine.ReceiveMessage("TellToFall");
         } else if (data.verticalSpeed <= risingThreshold && !isRising) {
