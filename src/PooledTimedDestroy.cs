@@ -46,7 +46,8 @@ public class PooledTimedDestroy : PoolableObject {
     protected virtual void Update()
     {
         HandleTime();
-        objectRigidbody.Translate(); 
+        if(objectRigidbody != null)
+            objectRigidbody.Translate(); 
     }
 
     /// <summary>
