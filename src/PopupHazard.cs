@@ -92,7 +92,7 @@ public class PopupHazard : MonoBehaviour
 
     public void ActivateAnimator()
     {
-        if (checksVicinity == true)
+        if (checksVicinity == false || inActiveVicinity == true)
         {
             hazardAnimator.SetBool("Active", true);
         }
@@ -160,6 +160,7 @@ public class PopupHazard : MonoBehaviour
         {
             ResetAnimatorValues();
             StopAllCoroutines();
+            onCollision.isListening = false;
         }
     }
 
