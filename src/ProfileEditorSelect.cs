@@ -418,7 +418,7 @@ public class ProfileEditorSelect : State
 		bool canScrollProfiles = CanScrollProfiles(aDirection);
 
 		// The cursor stays within the visible listings, 0 to visibleListingsCount - 1.
-		currentListingIndex = Mathf.Clamp(currentListingIndex + aDirection, 0, visibleListingsCount-1);
+		currentListingIndex = Mathf.Clamp(currentListingIndex + aDirection, 0, Mathf.Max(visibleListingsCount-1, 0));
 
 		AudioController.PlayOneShot("event:/UI/BTN_Highlight", transform.position);
 
@@ -459,6 +459,11 @@ public class ProfileEditorSelect : State
 		bool showUpArrow = !(profileOffset == 0);
 		arrowUp.gameObject.SetActive(showUpArrow);
 		arrowDown.gameObject.SetActive(showDownArrow);
+
+		if (visibleListingsCount == 0)
+		{
+			return;
+		}
 
 		UpdateMainMenu();
 		UpdateLoadout(aDirection, aBypass);
