@@ -75,9 +75,9 @@ public abstract class Projectile : PooledTimedDestroy
 
     private void PerformExplosion(GameObject aExplosionPrefab)
     {
-		// The null check is on the default explosionPrefab, not the argument, so an ExplodeByType
-		// call does nothing when explosionPrefab is unset.
-		if (explosionPrefab != null)
+		// The null check is on the prefab passed in, so an ExplodeByType
+		// call works even when explosionPrefab is unset.
+		if (aExplosionPrefab != null)
         {
             ObjectPool explosionPool = HiveManager.Instance.GetPool(aExplosionPrefab);
 
