@@ -167,10 +167,9 @@ public class QueenBodyEggVolley : State
 						projectile.gameObject.SetActive(true);
 
 						Vector2 position = pouch.Container.position;
-						// UnityEngine.Random is not the synced NetRandom, so spawn jitter can
-						// differ between peers.
-						position.x += Random.Range(-pouch.PositionVariance.x, pouch.PositionVariance.x);
-						position.y += Random.Range(-pouch.PositionVariance.y, pouch.PositionVariance.y);
+						// Spawn jitter uses the synced NetRandom so it matches between peers.
+						position.x += (float)NetRandom.Range((Fixed32)(-pouch.PositionVariance.x), (Fixed32)pouch.PositionVariance.x);
+						position.y += (float)NetRandom.Range((Fixed32)(-pouch.PositionVariance.y), (Fixed32)pouch.PositionVariance.y);
 						projectile.transform.position = position;
 
                         // The visual rotation is random within a full turn and does not depend on
