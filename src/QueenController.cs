@@ -317,6 +317,7 @@ public class QueenController : MonoBehaviour
     {
         // Called from both OnDisable and OnDestroy, so the stop can run twice.
         UnloadFMODEvent();
+        CleanupSnapshot();
     }
 
     void OnDisable()
@@ -329,6 +330,7 @@ public class QueenController : MonoBehaviour
         if (queenSnapshotEvent != null)
         {
             queenSnapshotEvent.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+            queenSnapshotEvent.release();
         }
     }
 
