@@ -29,11 +29,10 @@ public class QueenHeadGaze : State
     {
         base.DoEnable ();
 
+        // One random side is shared by every animator.
+        facingRight = System.Convert.ToBoolean (NetRandom.Range (0, 2));
         foreach (var animator in extension.SharedData.Animators)
         {
-            // Each animator gets its own random side, so facingRight ends up as the last
-            // animator's choice.
-            facingRight = System.Convert.ToBoolean (NetRandom.Range (0, 2));
             animator.SetBool (extension.AnimationPrefix + "Facing-Right", facingRight);
             animator.SetTrigger (extension.AnimationPrefix + "Gaze");
         }
@@ -74,9 +73,8 @@ public class QueenHeadGaze : State
                 var testAngle = Mathf.Atan2 (testPosition.y - origin.y, testPosition.x - origin.x) - angle;
                 testAngle = MathUtilities.Cycle (testAngle, -Mathf.PI, Mathf.PI);
 
-                // Only the upper bound is tested, so any negative angle offset also counts as
-                // damaged.
-                var isDamaged = testAngle < deadZone;
+                // The angle offset must lie within deadZone on either side.
+                var isDamaged = Mathf.Abs (testAngle) < deadZone;
 
                 if (isDamaged)
                 {
