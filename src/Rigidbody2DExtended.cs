@@ -439,10 +439,10 @@ public class Rigidbody2DExtended : MonoBehaviour
         RaycastHit2D collision = new RaycastHit2D();
 
         // Velocity X
-        Fixed32 yDistance = FixedMath.Abs(aNewPosition.y - aCurrentPosition.y);
-        // Small vertical steps still look ahead a minimum of 5 units per second of frame time, so
+        Fixed32 xDistance = FixedMath.Abs(aNewPosition.x - aCurrentPosition.x);
+        // Small horizontal steps still look ahead a minimum of 5 units per second of frame time, so
         // contacts are caught when barely moving.
-        float lookDistance = yDistance < 1.0f ? 5.0f * NetTime.deltaTime32 : (float)yDistance;
+        float lookDistance = xDistance < 1.0f ? 5.0f * NetTime.deltaTime32 : (float)xDistance;
 
         if(velocity.x > 0)
         {
@@ -486,7 +486,7 @@ public class Rigidbody2DExtended : MonoBehaviour
         }
 
         // Velocity Y
-        yDistance = FixedMath.Abs(aNewPosition.y - aCurrentPosition.y);
+        Fixed32 yDistance = FixedMath.Abs(aNewPosition.y - aCurrentPosition.y);
         lookDistance = yDistance < 1.0f ? 5.0f * NetTime.deltaTime32 : (float)yDistance;
 
         if(velocity.y > 0)
