@@ -234,8 +234,8 @@ public class RushToNode : State
 
 	private void AdjustCurrentSpeed(int aRange)
 	{
-		// Column changes use verticalSpeed and same-column moves use horizontalSpeed.
-		currentSpeed = sharedData.PreviousNode.Column != sharedData.CurrentNode.Column ? verticalSpeed : horizontalSpeed;
+		// Column changes use horizontalSpeed and same-column moves use verticalSpeed.
+		currentSpeed = sharedData.PreviousNode.Column != sharedData.CurrentNode.Column ? horizontalSpeed : verticalSpeed;
 		// Speed halves when either axis changes by more than one, e.g. left to right.
 		if (Mathf.Abs((int)sharedData.CurrentNode.Column - (int)sharedData.PreviousNode.Column) > 1
 				|| Mathf.Abs((int)sharedData.CurrentNode.Row - (int)sharedData.PreviousNode.Row) > 1)
