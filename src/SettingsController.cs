@@ -431,6 +431,11 @@ public class SettingsController : MonoBehaviour
     {
         // Set back to previous settings
         Singleton<GameInfoManager>.Instance.GameSettings.CopySettings(originalGameSettings);
+
+        // Clear pending changes and show the stored values again
+        settingsFlags = SETTING_FLAG.None;
+        restartFlags = SETTING_FLAG.None;
+        SetupSettings();
     }
 
     public void UpdateAvailableResolutions()
