@@ -336,5 +336,7 @@ public class StaticPathing : State
     private void OnDestroy()
     {
         UnloadFMODEvent();
+        walkSound.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        walkSound.release();
     }
 }
