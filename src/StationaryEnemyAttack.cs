@@ -109,7 +109,7 @@ public abstract class StationaryEnemyAttack : State {
 		// of our facing direction should be determined by the placement of the
 		// target on the right side 
 		bool direction = (targetPosition.x - transform.position.x) > 0;
-		bool currentFacing = stationarySharedData.IsFacingLeft;
+		bool currentFacing = !stationarySharedData.IsFacingLeft;
 
 		// Only flip if the target is behind the character
 		if (direction != currentFacing)
