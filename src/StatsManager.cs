@@ -222,7 +222,7 @@ public class StatsManager : MonoBehaviour {
 		);
 
 		// Award the perfect hard hive achievement on HARD (or NIGHTMARE) when no jumper was lost
-		if (this.jumpersLost.Count == 0 && HiveManager.Instance.Difficulty != DIFFICULTY.easy && HiveManager.Instance.Difficulty != DIFFICULTY.medium)
+		if (won && this.jumpersLost.Count == 0 && HiveManager.Instance.Difficulty != DIFFICULTY.easy && HiveManager.Instance.Difficulty != DIFFICULTY.medium)
 		{
             SteamAchievements.Instance.TriggerAndUnlock(SteamAchievements.Achievement.ACH_COMPLETE_HARD_HIVE_PERFECT);
         }
