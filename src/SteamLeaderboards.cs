@@ -65,6 +65,7 @@ public class SteamLeaderboards : Singleton<SteamLeaderboards>
 
         private DownloadRequest cachedDownloadRequest;
         private UploadRequest cachedUploadRequest;
+        private System.Action cachedUsersDownload;
 
         public Leaderboard(Challenge aAssociatedChallenge)
         {
@@ -144,6 +145,13 @@ public class SteamLeaderboards : Singleton<SteamLeaderboards>
             {
                 // An empty ID list falls back to the local Steam user.
                 aSteamIDs = new CSteamID[] { SteamUser.GetSteamID() };
+            }
+            if (steamLeaderboard == default(SteamLeaderboard_t))
+            {
+                CSteamID[] ids = aSteamIDs;
+                cachedUsersDownload = () => DownloadedEntriesForUsers(aCallback, ids);
+                FindLeaderboard();
+                return;
             }
             downloadCompleteCallback = aCallback;
             leaderboardScoresDownloaded = new CallResult<LeaderboardScoresDownloaded_t>(OnDownloadComplete);
@@ -231,6 +239,11 @@ public class SteamLeaderboards : Singleton<SteamLeaderboards>
             {
                 UploadScore(cachedUploadRequest);
                 cachedUploadRequest = null;
+            }
+            if (cachedUsersDownload != null)
+            {
+                cachedUsersDownload();
+                cachedUsersDownload = null;
             }
         }
 
