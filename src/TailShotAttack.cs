@@ -170,7 +170,7 @@ public class TailShotAttack : State
                 Projectile projectile = aShotType.Pool.GetObjectComponent<Projectile>();
                 projectile.transform.position = tailOpening.position;
                 //                                                                   \/ supports even and odd amount
-                if(burstAmount != 0) offset = burstAmount % 2 != 0 ? -offset : (-offset + aShotType.BurstOffset);
+                if(burstAmount != 0) offset = burstAmount % 2 != 0 ? (-offset + aShotType.BurstOffset) : -offset;
 
                 // Shots leave along the opening's negative right axis, tilted along its up axis by
                 // the offset before normalizing.
