@@ -149,6 +149,11 @@ public class TrackTarget : State
         if (sharedData.Target == null)
         {
             sharedData.SetTarget(sharedData.Manager.RequestNewTarget(this.gameObject, sharedData.TargetingMode, sharedData.TargetingType), true);
+            if (sharedData.Target == null)
+            {
+                sharedData.DisableAttack();
+                return;
+            }
         }
 
         if (sharedData.InActiveVicinity)
