@@ -162,6 +162,11 @@ public class TrackTargetPlatformer : State {
   private void Attacking() {
     if (this.sharedData.Target == null || this.sharedData.TargetHealth.isDead) {
       this.sharedData.SetTarget(this.sharedData.Manager.RequestNewTarget(gameObject, this.sharedData.TargetingMode, this.sharedData.TargetingType));
+      
+      if (this.sharedData.Target == null) {
+        this.sharedData.Despawn();
+        return;
+      }
     }
     
     // Keeps the squad facing the target while it attacks.
