@@ -52,14 +52,14 @@ public class TrackingProjectile : Projectile
         base.Update();
         currentEffectTime += NetTime.deltaTime;
 
-        // If effectLength is shorter than hitAfterSeconds, as with the defaults 0.4 and 3.0, the
-        // projectile repools before a forced hit can happen.
+        // The lifetime repool below waits for at least hitAfterSeconds, so a forced hit can
+        // happen first even when effectLength is shorter, as with the defaults 0.4 and 3.0.
         if (currentEffectTime >= hitAfterSeconds && !hitSomething)
         {
             ForcedHit();
         }
 
-        if (currentEffectTime >= effectLength)
+        if (currentEffectTime >= Mathf.Max(effectLength, hitAfterSeconds) && !hitSomething)
         {
             RePool();
         }
