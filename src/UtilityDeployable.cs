@@ -60,6 +60,10 @@ public abstract class UtilityDeployable : PoolableObject
             InitializeFMODsound();
             initialized = true;
         }
+        else
+        {
+            AudioController.Start(utilityEventSound, "state", 0f, new ATTRIBUTES_3D());
+        }
     }
 
     private void InitializeFMODsound()
@@ -166,9 +170,9 @@ public abstract class UtilityDeployable : PoolableObject
         // called.
         currentCheckTime += NetTime.deltaTime;
 
-        // While the accumulated time is at or below groundedCheckRate the ray is cast and the
-        // timer resets; once past it, the method returns true without casting.
-        if (currentCheckTime <= groundedCheckRate)
+        // Once the accumulated time reaches groundedCheckRate the ray is cast and the
+        // timer resets; before that, the method returns true without casting.
+        if (currentCheckTime >= groundedCheckRate)
         {
             currentCheckTime = 0f;
             return phys2dCollision.CheckDirection(groundCheckLength, (int)groundedLayers, phys2dCollision.BottomPacket).collider != null;
