@@ -445,9 +445,12 @@ namespace draterex
 			
 			if (recepientUID == MP.uid)
 			{
+				int position = buffer.position;
+				buffer.position = 0;
 				Action<Buffer, int, int, int> handleBuffer = onBuffer;
 				if (!Runtime.eq(handleBuffer, null))
 					handleBuffer(buffer, segment, origin, MP.uid);
+				buffer.position = position;
 			}
 
 			return true;
