@@ -383,7 +383,7 @@ namespace draterex {
 						}
 						
 						++i;
-						if ((((is_async == false) && (((k & 7) == 0))) || (i >= j))) {
+						if ((((is_async == false) && (((k & 7) == 0))) || ((i >= j) && ((k & 7) != 0)))) {
 							b.writeByteUnsigned(meta);
 							meta = 0;
 						}
