@@ -112,6 +112,7 @@ namespace draterex.input{
             }
             
             global::draterex.input.Replay.path = path;
+            global::draterex.input.Replay.frames = 0;
             // The header ends here, so prevPos starts at the first frame block.
             global::draterex.input.Replay.prevPos = a.position;
             global::draterex.input.Replay.isRecording = true;
@@ -292,6 +293,12 @@ namespace draterex.input{
             }
             
             global::draterex.input.Replay.takeoverState = -1;
+            global::draterex.input.Replay.isReading = false;
+            global::System.Action r = global::draterex.input.Replay.onTakeover;
+            if (( r != default(global::System.Action) )) {
+                r();
+            }
+            
         }
         
         
