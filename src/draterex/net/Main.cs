@@ -170,6 +170,9 @@ namespace draterex.net {
 						link.isConnecting = false;
 					}
 					otherLink = NetCore.serverLink;
+					if (otherLink == null) {
+						break;
+					}
 					if (otherLink != null) {
 						Link.list.remove(otherLink);
 						Link.map.Remove(otherLink.uid);
