@@ -679,6 +679,13 @@ public class CombatTests : EngineTest
         Assert.InRange(leader.transform.position.x, 11.5f, 14f);
         Assert.IsType<GroundAttack>(leader.Bugs[0].StateMachine.CurrentState);
         Assert.True(EngineHost.RunUntil(() => pd.PlayerSharedData.Health.health < 100, 120));
+
+        // Once the leader is gone (as the Despawn state removes it), the spawner, which has no
+        // Animator, sends the next one.
+        ai.RemovePathLeader(leader);
+        Assert.False(leader.Active);
+        Assert.True(EngineHost.RunUntil(() => leader.Active, 120));
+        Assert.Single(leader.Bugs);
         Assert.Empty(errors);
     }
 
