@@ -586,6 +586,32 @@ namespace Story.Tests
             Assert.Empty(errors);
         }
 
+        [Fact]
+        public void QueenGazeHurtsOnlyThePlayerInItsNarrowCone()
+        {
+            QueenFloor(2);
+            QueenExtension head = queen.GetExtension("Head");
+            Assert.True(EngineHost.RunUntil(() => nuke.CanBeActivated, 300));
+            nuke.FinishDroppingIn();
+            queen.FinishActivation();
+            while (true)
+            {
+                Assert.True(EngineHost.RunUntil(() => head.ActionInProgress, 240));
+                if (head.CurrentAction.Action == "Gaze") break;
+                EndActions(head);
+            }
+            // The gaze looks straight up from the head: the first player stands in its line, the second beside it, well
+            // outside the narrow cone but inside the gaze's box.
+            head.transform.Find("Gaze").eulerAngles = new Vector3(0, 0, 180);
+            players[0].transform.position = new Vector3(10, 1, 0);
+            players[1].transform.position = new Vector3(10.8f, 1, 0);
+            int[] before = { players[0].Health.health, players[1].Health.health };
+            queen.AnimationEvent("Head-GazeStart");
+            EngineHost.RunFrames(30);
+            Assert.True(players[0].Health.health < before[0]);
+            Assert.Equal(before[1], players[1].Health.health);
+        }
+
         static CampaignTerritoryNode Territory(string key, CampaignTerritoryNode.FACTION faction, int level)
         {
             GameObject go = new GameObject(key);
