@@ -100,6 +100,19 @@ using HiveJump.Campaign.States;
         }
 
         [Fact]
+        public void ProfileFromBeforeCampaignResultsPlaysTheIntroAndReachesTheTurn()
+        {
+            Build(1, 1000);
+            host.Profile.campaignResults = null; // a profile carried over from before the campaign existed
+            StateMachine machine = Map(out CampaignStart start, out CampaignPlayerTurn turn);
+            EngineHost.RunFrame();
+
+            Assert.True(host.Profile.campaignResults.campaignDialogueViewed[0]);
+            Dialoguer.ContinueDialogue();
+            Assert.True(EngineHost.RunUntil(() => machine.CurrentState == turn, 600));
+        }
+
+        [Fact]
         public void SavedCampaignIsRestoredNodeByNode()
         {
             Build(2, 0);
