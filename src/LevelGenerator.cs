@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -1123,18 +1124,18 @@ public class LevelGenerator
 
             // The template offset is shifted by the border and the module's world origin; Y is
             // subtracted because rows go down.
-            float coordinateX = float.Parse(identifiers[1]) + (palette.tileSizeX * borderDepth) + aCoordinateX;
-            float coordinateY = float.Parse(identifiers[2]) - palette.tileSizeY * borderDepth + aCoordinateY;
+            float coordinateX = float.Parse(identifiers[1], CultureInfo.InvariantCulture) + (palette.tileSizeX * borderDepth) + aCoordinateX;
+            float coordinateY = float.Parse(identifiers[2], CultureInfo.InvariantCulture) - palette.tileSizeY * borderDepth + aCoordinateY;
 
             GameObject mesh = (GameObject)palette.GetMeshAtElement(identifiers[0]);
             // An unknown id leaves a null in the returned array, and ClearCurrentLevel's destroy
             // loop receives that null.
             if (mesh != null)
             {
-                GameObject currentMesh = Object.Instantiate(mesh, new Vector3(coordinateX, coordinateY, float.Parse(identifiers[3])), Quaternion.identity) as GameObject;
+                GameObject currentMesh = Object.Instantiate(mesh, new Vector3(coordinateX, coordinateY, float.Parse(identifiers[3], CultureInfo.InvariantCulture)), Quaternion.identity) as GameObject;
 
-                currentMesh.transform.eulerAngles = new Vector3(float.Parse(identifiers[4]), float.Parse(identifiers[5]), float.Parse(identifiers[6]));
-                currentMesh.transform.localScale = new Vector3(float.Parse(identifiers[7]), float.Parse(identifiers[8]), float.Parse(identifiers[9]));
+                currentMesh.transform.eulerAngles = new Vector3(float.Parse(identifiers[4], CultureInfo.InvariantCulture), float.Parse(identifiers[5], CultureInfo.InvariantCulture), float.Parse(identifiers[6], CultureInfo.InvariantCulture));
+                currentMesh.transform.localScale = new Vector3(float.Parse(identifiers[7], CultureInfo.InvariantCulture), float.Parse(identifiers[8], CultureInfo.InvariantCulture), float.Parse(identifiers[9], CultureInfo.InvariantCulture));
 
                 currentMesh.transform.parent = thisLevelTransform;
                 toReturn[i] = currentMesh;
