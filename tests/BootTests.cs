@@ -70,6 +70,24 @@ public class BootTests : EngineTest
     }
 
     // The profile editor's object: its state machine, data and the Idle/Select/Create screens.
+    /// <summary>A release build's main menu with the host at the third input player and a second player on "AB", and the profile editor in it.</summary>
+    static ProfileEditorData EditorInReleaseMainMenu(out PlayerDescription aHost)
+    {
+        Boot.Build(1);
+        EngineHost.RunFrames(2);
+        Set(Info, "buildType", BUILD_TYPE.Release);
+        SceneManager.SetActiveScene(SceneManager.CreateScene(GameInfoManager.SceneMainMenu));
+        aHost = new PlayerDescription(0, NetPlayer.Players[2]);
+        Info.SetPlayerDescription(aHost);
+        Info.SetPlayerDescription(new PlayerDescription(1, NetPlayer.Players[3]) { Profile = SaveLoadUtilities.LoadProfile("AB") });
+        GameObject root = new GameObject("UI");
+        root.SetActive(false);
+        ProfileEditorData editor = Editor(root);
+        root.SetActive(true);
+        EngineHost.RunFrame();
+        return editor;
+    }
+
     static ProfileEditorData Editor(GameObject aRoot)
     {
         GameObject go = Obj("ProfileEditor", aRoot);
@@ -234,18 +252,7 @@ public class BootTests : EngineTest
     {
         SaveLoadUtilities.SaveProfile(new ProfileData("AB"));
         SaveLoadUtilities.SaveProfile(new ProfileData("ANN"));
-        Boot.Build(1);
-        EngineHost.RunFrames(2);
-        Set(Info, "buildType", BUILD_TYPE.Release);
-        SceneManager.SetActiveScene(SceneManager.CreateScene(GameInfoManager.SceneMainMenu));
-        PlayerDescription host = new PlayerDescription(0, NetPlayer.Players[2]);
-        Info.SetPlayerDescription(host);
-        Info.SetPlayerDescription(new PlayerDescription(1, NetPlayer.Players[3]) { Profile = SaveLoadUtilities.LoadProfile("AB") });
-        GameObject root = new GameObject("UI");
-        root.SetActive(false);
-        ProfileEditorData editor = Editor(root);
-        root.SetActive(true);
-        EngineHost.RunFrame();
+        ProfileEditorData editor = EditorInReleaseMainMenu(out PlayerDescription host);
 
         bool finished = false;
         editor.Initialize(host, null, null);
@@ -280,6 +287,24 @@ public class BootTests : EngineTest
         Assert.True(SaveLoadUtilities.DoesFileExist("ABA", DATA_TYPE.profile));
         Assert.True(finished && editor.IsNewProfile);
         Assert.Equal("ProfileEditorIdle", machine.CurrentStateName);
+    }
+
+    [Fact]
+    public void ProfileEditorInANetworkedReleaseMainMenuWithNoFreeProfileListsNothing()
+    {
+        SaveLoadUtilities.SaveProfile(new ProfileData("AB"));
+        ProfileEditorData editor = EditorInReleaseMainMenu(out PlayerDescription host);
+        List<string> errors = new List<string>();
+        Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + " " + stack); };
+
+        editor.Initialize(host, null, null);
+        NetPlayer.UseNet = true; // as a running net session has it when the editor opens
+        editor.StartEditting(() => { }, null, null, null);
+        Run(() => host.CanInput);
+        Press(2, "mDown");
+        // "AB" is in use; online there is no New Profile, and no Guest in a release build's main menu.
+        Assert.All(editor.GetComponentsInChildren<Text>(true), t => Assert.False(t.gameObject.activeInHierarchy));
+        Assert.Empty(errors);
     }
 
     static GameSetting Row(GameObject aParent, string aKey, params string[] aValues)
