@@ -215,6 +215,26 @@ public class EditorTests : EngineTest
     }
 
     [Fact]
+    public void SaveOnACommaDecimalSystemWritesWhatTheGeneratorReadsBack()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        LoadTinyAndEdit("Start");
+        Click("Meshes", 2);
+        Click("Low Precision");
+        Click("Sign");
+        Mouse(1f, 0f);
+        Mouse(1f, 0f, 0);
+        Click("Save");
+        Click("Go");
+
+        LevelGenerator generator = new LevelGenerator { borderDepth = 0 };
+        generator.LoadLevelPalette(palette);
+        Assert.True(generator.ParseModuleList(new TextAsset(ListText("ModuleLists/EditorTest/Tiny"))));
+        GameObject[] meshes = generator.LoadMeshesFromString(generator.moduleStrings[2], 0, 0);
+        Assert.Equal(new[] { new Vector3(1f, -1f, 0f), new Vector3(0.5f, 0.5f, 0f) }, meshes.Select(m => m.transform.position));
+    }
+
+    [Fact]
     public void RemoveDeletesOneRecordAndKeepsTheHeaderCounts()
     {
         LoadTinyAndEdit("Cross");
