@@ -182,6 +182,7 @@ public class EditorLoadStaticRoom : EditorLoadFile
 		{
 			// Setup file system.
 			filePath = "StaticLevels/" + filePath;
+			Directory.CreateDirectory(Application.dataPath + "/Resources/" + filePath);
 			// Create it on the hard drive.
 			StreamWriter _newFile = new StreamWriter(Application.dataPath + "/Resources/"
 				+ filePath + fileName + ".txt");
