@@ -518,6 +518,22 @@ public class CombatTests : EngineTest
         Assert.True(EngineHost.RunUntil(() => near.health < 100, 120));
         Assert.Equal(60, near.health);
         Assert.Equal(100, far.health);
+
+        // A missile with the default effect length and launch delay lives on to its thrust, which takes it to the target.
+        GameObject rocket = EngineHost.NewPrefab("Missile");
+        rocket.AddComponent<Rigidbody2DExtended>().CollisionLayers = LayerMask.GetMask("Default", "Ground");
+        MissileLauncherProjectile missile = rocket.AddComponent<MissileLauncherProjectile>();
+        missile.defaultDamage = 30;
+        Set(missile, "damageLayers", (LayerMask)LayerMask.GetMask("Default"));
+        Set(missile, "timeToDestroy", 5f);
+        Set(missile, "force", 600);
+        ObjectPool missiles = new GameObject("Missiles").AddComponent<ObjectPool>();
+        missiles.Initialize(rocket, 1);
+        missile = missiles.GetObjectComponent<MissileLauncherProjectile>();
+        missile.transform.position = new Vector3(1, 1, 0);
+        missile.SetDirection(FixedVector2.right);
+        missile.Launch(30f, Vector3.right, pd.Player, pd.Player.transform.position);
+        Assert.True(EngineHost.RunUntil(() => near.health < 60, 45));
     }
 
     class Alive : State
