@@ -63,6 +63,7 @@ public class PlatformerPathRunner : PathRunner {
             }
         }
 
+        startNode.BaseCost = 0;
         pathEnvironment.AddOpenNode(startNode);
         // aScanAttempts bounds the number of nodes expanded, not the route length; running out
         // returns Failure even if a route exists.
@@ -137,15 +138,15 @@ public class PlatformerPathRunner : PathRunner {
         // A HeapIndex of -1 means the node is not in the open heap yet; otherwise its cost is
         // lowered in place and the heap reordered.
         if (currentNode.HeapIndex != -1) {
-            if (adjacentCost < currentNode.BaseCost) {
-                currentNode.BaseCost = adjacentCost;
+            if (aConnectingNode.BaseCost + adjacentCost < currentNode.BaseCost) {
+                currentNode.BaseCost = aConnectingNode.BaseCost + adjacentCost;
                 currentNode.Heuristic = Vector2.SqrMagnitude(aGoalNode.Location - currentNode.Location);
                 currentNode.ConnectingNode = aConnectingNode;
                 pathEnvironment.OpenNodes.UpdateItem(currentNode);
             }
         }
         else {
-            currentNode.BaseCost = adjacentCost;
+            currentNode.BaseCost = aConnectingNode.BaseCost + adjacentCost;
             currentNode.Heuristic = Vector2.SqrMagnitude(aGoalNode.Location - currentNode.Location);
             currentNode.ConnectingNode = aConnectingNode;
             pathEnvironment.AddOpenNode(currentNode);
@@ -173,7 +174,7 @@ public class PlatformerPathRunner : PathRunner {
             }
             // Lower GridY is higher up, so this picks jumpDownCost for upward jumps by name; the
             // costs follow the grid direction, not the names.
-            int cost = node.GridY < aConnectingNode.GridY ? jumpDownCost : jumpUpCost;
+            float cost = aConnectingNode.BaseCost + (node.GridY < aConnectingNode.GridY ? jumpDownCost : jumpUpCost);
             if (node.HeapIndex != -1) {
                 if (cost < node.BaseCost) {
                     node.BaseCost = cost;
@@ -230,15 +231,15 @@ public class PlatformerPathRunner : PathRunner {
                 return;
             }
             if (dropNode.HeapIndex != -1) {
-                if (aCost < dropNode.BaseCost) {
-                    dropNode.BaseCost = aCost;
+                if (aConnectingNode.BaseCost + aCost < dropNode.BaseCost) {
+                    dropNode.BaseCost = aConnectingNode.BaseCost + aCost;
                     dropNode.Heuristic = Vector2.SqrMagnitude(aGoalNode.Location - dropNode.Location);
                     dropNode.ConnectingNode = aConnectingNode;
                     pathEnvironment.OpenNodes.UpdateItem(dropNode);
                 }
             }
             else {
-                dropNode.BaseCost = aCost;
+                dropNode.BaseCost = aConnectingNode.BaseCost + aCost;
                 dropNode.Heuristic = Vector2.SqrMagnitude(aGoalNode.Location - dropNode.Location);
                 dropNode.ConnectingNode = aConnectingNode;
                 pathEnvironment.AddOpenNode(dropNode);
