@@ -669,6 +669,14 @@ public class CombatTests : EngineTest
         Assert.Single(UnityEngine.Object.FindObjectsOfType<DeployableTurret>());
         Assert.True(EngineHost.RunUntil(() => !turret.OnCooldown, 150));
         Assert.True(EngineHost.RunUntil(() => pool.GetPooledObjects().Count == 1, 120));
+
+        // Deployed again from its pool, the turret plays its sound again.
+        Pad.SetButton("Activate Utility", true);
+        EngineHost.RunFrame();
+        Pad.SetButton("Activate Utility", false);
+        EngineHost.RunFrame();
+        Assert.Empty(pool.GetPooledObjects());
+        Assert.True(((FMOD.Studio.EventInstance)Get(deployed, "utilityEventSound")).playing);
         Assert.Empty(errors);
     }
 
