@@ -677,6 +677,15 @@ public class CombatTests : EngineTest
         EngineHost.RunFrame();
         Assert.Empty(pool.GetPooledObjects());
         Assert.True(((FMOD.Studio.EventInstance)Get(deployed, "utilityEventSound")).playing);
+
+        // Armor Hardening switched on as the level start does raises max health once.
+        Health health = pd.PlayerSharedData.Health;
+        int maxHealth = health.maxHealth;
+        ArmorHardening armor = new GameObject("ArmorHardening").AddComponent<ArmorHardening>();
+        armor.healthModifier = 50;
+        manager.SwitchUtility(armor);
+        manager.EnableUtility(true);
+        Assert.Equal(maxHealth + 50, health.maxHealth);
         Assert.Empty(errors);
     }
 
