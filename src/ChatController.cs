@@ -277,7 +277,7 @@ public class ChatController : FiniteSingleton<ChatController> {
 		chatInputField.ActivateInputField();
 		isOpen = true;
 		if (!draterex.Flow.isActive) {
-			Singleton<GameInfoManager>.Instance.AllPlayerDescriptions[draterex.Slot.findLocal()].CanInput = false;
+			Singleton<GameInfoManager>.Instance.GetPlayerDescriptionByPlayerNumber(draterex.Slot.findLocal()).CanInput = false;
 		}
 		Activated();
 	}
@@ -290,7 +290,7 @@ public class ChatController : FiniteSingleton<ChatController> {
 		chatInputField.text = string.Empty;
 		chatInputField.DeactivateInputField();
 		if (!draterex.Flow.isActive) {
-			Singleton<GameInfoManager>.Instance.AllPlayerDescriptions[draterex.Slot.findLocal()].CanInput = true;
+			Singleton<GameInfoManager>.Instance.GetPlayerDescriptionByPlayerNumber(draterex.Slot.findLocal()).CanInput = true;
 		}
 		EventSystem.current.SetSelectedGameObject(null);
 		isOpen = false;
