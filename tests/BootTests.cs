@@ -357,6 +357,12 @@ public class BootTests : EngineTest
                 Press(0, "mDown");
         }
 
+        // Back reverts an edit: the row shows the stored value again, so a save keeps it.
+        Press(0, "mRight");
+        Press(0, "mBack");
+        scene.AttemptToSave();
+        Assert.True(JsonUtility.FromJson<GameSettingsData>(File.ReadAllText(settingsPath)).isFullscreen);
+
         Press(0, "mRight");
         scene.AttemptToSave();
         Assert.False(JsonUtility.FromJson<GameSettingsData>(File.ReadAllText(settingsPath)).isFullscreen);
