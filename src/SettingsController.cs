@@ -318,16 +318,16 @@ public class SettingsController : MonoBehaviour
                 // The step is the signed distance from the current row, so a jump of more than one
                 // row also skips by that distance.
                 int direction = aIndex - currentSettingIndex;
+                int steps = 0;
                 while (!currentSettings[aIndex].Button.interactable)
                 {
                     // Move in the correct direction by 1
                     aIndex = (int)Mathf.Repeat(aIndex + direction, currentSettings.Length);
-                    // Bail-out so the search cannot keep cycling; it falls back to one step past
-                    // the current row.
-                    if (direction + aIndex > currentSettings.Length)
+                    // Bail-out so the search cannot keep cycling; once every row has been tried
+                    // the highlight stays where it was.
+                    if (++steps >= currentSettings.Length)
                     {
-                        aIndex = currentSettingIndex + direction;
-                        break;
+                        return;
                     }
                 }
             }
