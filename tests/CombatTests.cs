@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 9: the player, weapons, utilities, damage, enemies, bosses and loot as the level runs them.</summary>
+/// <summary>The player, weapons, utilities, damage, enemies, bosses and loot as the level runs them.</summary>
 public class CombatTests : EngineTest
 {
     GameInfoManager game;

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 8: the AI director — spawners, the waves machine, hive threat and rushes.</summary>
+/// <summary>The AI director — spawners, the waves machine, hive threat and rushes.</summary>
 public class DirectorTests : EngineTest
 {
     GameInfoManager game;

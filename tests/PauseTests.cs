@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issues 7 and 15: the pause menu of a hive run with two players.</summary>
+/// <summary>The pause menu of a hive run with two players.</summary>
 public class PauseTests : EngineTest
 {
     readonly List<string> errors = new List<string>();

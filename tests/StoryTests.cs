@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Story.Tests
 {
-    /// <summary>Issue 11: the older campaign prototype, in-level dialogue, the tutorial and the queen cinematic.</summary>
+    /// <summary>The older campaign prototype, in-level dialogue, the tutorial and the queen cinematic.</summary>
     public class StoryTests : EngineTest
     {
         GameInfoManager game;
