@@ -34,7 +34,7 @@ public class ShooterHazard : MonoBehaviour
 
     private EditorSharedData editorSharedData;
 
-    // #666 do first shot manually
+    // Do the first shot manually
     private bool firstShot = true;
 
     /// <summary>
@@ -218,7 +218,7 @@ public class ShooterHazard : MonoBehaviour
     /// </summary>
     public void IncrementInterval()
     {
-        // #666 do first shot manually
+        // Do the first shot manually
         if (firstShot)
         {
             // Seeding the idle count to its limit makes the very first call skip the idle wait.
@@ -281,7 +281,7 @@ public class ShooterHazard : MonoBehaviour
 
             // The root object is recorded so hits can be traced back to the whole hazard and not
             // to a child sprite.
-            projectile.shooter = transform.root.gameObject; // Jam #126 Root
+            projectile.shooter = transform.root.gameObject;
             projectileObj.transform.position = transform.position + offsetVector;
             AudioController.PlayOneShot(hazardSoundPath, transform.position);
             if (randomizeTrajectory)
