@@ -118,7 +118,7 @@ public class LevelDialogue : State
 		Dialoguer.events.onInstantlyEnded -= new DialoguerEvents.SuddenlyEndedHandler(CancelDialogue);
 
 		// Reset camera zoom
-		Singleton<GameInfoManager>.Instance.MainCamera.orthographicSize = 4.5f;
+		Singleton<GameInfoManager>.Instance.MainCamera.orthographicSize = CameraSharedData.DefaultCameraSize;
 
 		// Reset camera lock on NPC
 		if(Singleton<GameInfoManager>.Instance.MainCameraStateMachine.CurrentState.GetType() == typeof(FollowTargetBoundless))
@@ -149,7 +149,7 @@ public class LevelDialogue : State
 		}
 
 		// Reset camera zoom
-		Singleton<GameInfoManager>.Instance.MainCamera.orthographicSize = 4.5f;
+		Singleton<GameInfoManager>.Instance.MainCamera.orthographicSize = CameraSharedData.DefaultCameraSize;
 
 		// Reset camera lock on NPC
 		if (Singleton<GameInfoManager>.Instance.MainCameraStateMachine.CurrentState.GetType() == typeof(FollowTargetBoundless))
