@@ -99,8 +99,8 @@ public class NetControllerImpl : NetController {
 				switch((string) o) {
 					// Scaled by 100 to match the precision of the position input, with the current
 					// value c subtracted; for example a raw x of 1.5 with c = 100 yields 50.
-					case "Mouse X": return np.GetMousePositionRaw().x * 100 - c;
-					case "Mouse Y": return np.GetMousePositionRaw().y * 100 - c;
+					case "Mouse X": return np.GetMousePositionRaw().x * NetPlayer.MousePrecision - c;
+					case "Mouse Y": return np.GetMousePositionRaw().y * NetPlayer.MousePrecision - c;
 				}
 			}
 		}
