@@ -72,7 +72,7 @@ public class EnterDoor : MonoBehaviour
 		{
 			playerDescription.Player.transform.parent = playerMarkers[playerDescription.playerNumber].transform;
 			playerDescription.Player.transform.localPosition = Vector3.zero;
-			(playerDescription.PlayerSharedData.ReturnToBackpack as ReturnToBackpack).enabled = false;
+			playerDescription.PlayerSharedData.ReturnToBackpack.enabled = false;
 		}
 		playersLocked = true;
 	}
@@ -90,7 +90,7 @@ public class EnterDoor : MonoBehaviour
 			foreach(PlayerDescription playerDescription in Singleton<GameInfoManager>.Instance.AllPlayerDescriptions)
 			{
 				playerDescription.Player.transform.parent = null;
-				(playerDescription.PlayerSharedData.ReturnToBackpack as ReturnToBackpack).enabled = true;
+				playerDescription.PlayerSharedData.ReturnToBackpack.enabled = true;
 			}
 			HiveManager.Instance.LevelSharedData.PausePlayers(false, "TellToFall", true);
 		}
