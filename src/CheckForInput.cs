@@ -483,7 +483,7 @@ public class CheckForInput : MonoBehaviour
 			{
 				AudioController.PlayOneShot(groupAtDoorHintSound, transform.position);
 			}
-			ContextSensitiveUI contextSensitiveUI = currentContextUI.GetComponent<ContextSensitiveUI>() as ContextSensitiveUI;
+			ContextSensitiveUI contextSensitiveUI = currentContextUI.GetComponent<ContextSensitiveUI>();
 			contextSensitiveUI.DisplayPopup(aText, aColor);
 		}
 	}
