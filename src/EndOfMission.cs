@@ -371,7 +371,7 @@ public class EndOfMission : RebuildLevel
       // friends. Exactly 3 means every teammate is a friend.
       for( int i = 0; i < Steamworks.SteamFriends.GetFriendCount ( Steamworks.EFriendFlags.k_EFriendFlagImmediate ); i++ )
       {
-        var friendPersonaName = Steamworks.SteamFriends.GetFriendPersonaName( ( Steamworks.CSteamID )Steamworks.SteamFriends.GetFriendByIndex( i, Steamworks.EFriendFlags.k_EFriendFlagImmediate ) );
+        var friendPersonaName = Steamworks.SteamFriends.GetFriendPersonaName( Steamworks.SteamFriends.GetFriendByIndex( i, Steamworks.EFriendFlags.k_EFriendFlagImmediate ) );
 
         for( int playerNum = 1; playerNum <= 3; playerNum++ )
         {
