@@ -177,7 +177,7 @@ public class ObjectPool : MonoBehaviour {
 	public virtual T GetObjectComponent<T>() where T : Component
 	{
 		// Spawns a fresh object each call, so every call takes one object out of the pool.
-		return (T)GetObjectComponent<T>(SpawnObject<T>());
+		return GetObjectComponent<T>(SpawnObject<T>());
 	}
 
 	public virtual T GetObjectComponent<T>(GameObject aObject) where T : Component
