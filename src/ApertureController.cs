@@ -9,7 +9,7 @@ public class ApertureController : MonoBehaviour {
         if (SceneManager.GetActiveScene().name != "EditorScene" && !Singleton<GameInfoManager>.Instance.GameSettings.lightingEnabled) {
             MeshRenderer mr = GetComponent<MeshRenderer>();
             if (mr != null) {
-                ((Renderer)mr).enabled = true;
+                mr.enabled = true;
             }
         }
     }
