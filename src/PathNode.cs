@@ -154,7 +154,7 @@ public class PathNode : IHeapItem<PathNode>, IComparable<PathNode>
 	public override string ToString()
 	{
 		// Lists every flag set on the node, joined with commas.
-		IEnumerable<NODE_TYPE> states = type.GetIndividualFlags<NODE_TYPE>() as IEnumerable<NODE_TYPE>;
+		IEnumerable<NODE_TYPE> states = type.GetIndividualFlags<NODE_TYPE>();
 		StringBuilder stateString = new StringBuilder();
 		foreach(var state in states)
 		{
