@@ -539,7 +539,7 @@ public class Rigidbody2DExtended : MonoBehaviour
         {
             velocity.y = FixedMath.Clamp
             (
-                (Fixed32)velocity.y - (Fixed32)attributes.Mass * ((Fixed32)attributes.GravityScale / 2) * NetTime.deltaTime32 * 30.0f,
+                velocity.y - (Fixed32)attributes.Mass * ((Fixed32)attributes.GravityScale / 2) * NetTime.deltaTime32 * 30.0f,
                 -settings.TerminalVelocity.y,
                 settings.TerminalVelocity.y
             );
