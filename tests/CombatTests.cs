@@ -167,9 +167,9 @@ public class CombatTests : EngineTest
     {
         InputWeaponManager weapons = pd.PlayerSharedData.WeaponManager;
         weapons.Initialize();
-        GameObject pattern = (GameObject)UnityEngine.Object.Instantiate(supplier.GetPatternPrefab(WeaponSupplier.eWeaponTypes.PulseRifleLevel1));
+        GameObject pattern = UnityEngine.Object.Instantiate(supplier.GetPatternPrefab(WeaponSupplier.eWeaponTypes.PulseRifleLevel1));
         pattern.GetComponent<Weapon>().SetBulletType(supplier.GetBulletPool(WeaponSupplier.eWeaponTypes.PulseRifleLevel1));
-        GameObject thrown = (GameObject)UnityEngine.Object.Instantiate(supplier.GetPatternPrefab(WeaponSupplier.eWeaponTypes.Thrown));
+        GameObject thrown = UnityEngine.Object.Instantiate(supplier.GetPatternPrefab(WeaponSupplier.eWeaponTypes.Thrown));
         thrown.GetComponent<LaunchThrownWeapon>().Initialize(weapons.PlayerUI, 0, 0);
         weapons.SwapWeapons(pattern);
         weapons.SwapThrownWeapons(thrown);
@@ -312,7 +312,7 @@ public class CombatTests : EngineTest
         manager.Initialize(pd);
         Utility item = supplier.GetUtilityItem(UtilitySupplier.eUtilityTypes.Turret);
         manager.deployablePool = supplier.GetDeployablePool(item.name);
-        manager.SwitchUtility((Utility)UnityEngine.Object.Instantiate(item));
+        manager.SwitchUtility(UnityEngine.Object.Instantiate(item));
         manager.EnableUtility(true);
         return manager;
     }
