@@ -78,19 +78,19 @@ public class NetMsg
 
     private static void ReadInputType(int src, dp.Buffer buf, int size)
     {
-        int num = readPlayerId(buf);
-        if (num >= 4)
+        int playerId = readPlayerId(buf);
+        if (playerId >= 4)
         {
             return;
         }
-        if (num != src && dp.Slot.getUID(num) != dp.Slot.getUID(src))
+        if (playerId != src && dp.Slot.getUID(playerId) != dp.Slot.getUID(src))
         {
             return;
         }
-        NetPlayer netPlayer = NetPlayer.Players[num];
-        bool flag = buf.readBool();
-        Debug.Log("Setting P" + num + ".hasMouse = " + flag);
-        if (flag)
+        NetPlayer netPlayer = NetPlayer.Players[playerId];
+        bool hasMouse = buf.readBool();
+        Debug.Log("Setting P" + playerId + ".hasMouse = " + hasMouse);
+        if (hasMouse)
         {
             netPlayer.hasMouse = true;
             netPlayer.joystick = null;
@@ -122,8 +122,8 @@ public class NetMsg
         {
             return;
         }
-        int num = readPlayerId(buf);
-        if (num != src && dp.Slot.getUID(num) != dp.Slot.getUID(src))
+        int playerId = readPlayerId(buf);
+        if (playerId != src && dp.Slot.getUID(playerId) != dp.Slot.getUID(src))
         {
             return;
         }
@@ -159,10 +159,10 @@ public class NetMsg
 
     private static void ReadPauseExit(int src, dp.Buffer buf, int size)
     {
-        int num = readPlayerId(buf);
-        if (num == src || dp.Slot.getUID(num) == dp.Slot.getUID(src))
+        int playerId = readPlayerId(buf);
+        if (playerId == src || dp.Slot.getUID(playerId) == dp.Slot.getUID(src))
         {
-            PlayerDescription playerDescriptionByPlayerNumber = Singleton<GameInfoManager>.Instance.GetPlayerDescriptionByPlayerNumber(num);
+            PlayerDescription playerDescriptionByPlayerNumber = Singleton<GameInfoManager>.Instance.GetPlayerDescriptionByPlayerNumber(playerId);
             HiveManager.Instance.GameUI.TogglePauseMenu(playerDescriptionByPlayerNumber, false);
         }
     }
@@ -176,8 +176,8 @@ public class NetMsg
 
     private static void SyncKick(int src, dp.Buffer buf, int size)
     {
-        int num = readPlayerId(buf);
-        if (num == src || dp.Slot.getUID(num) == dp.Slot.getUID(src))
+        int playerId = readPlayerId(buf);
+        if (playerId == src || dp.Slot.getUID(playerId) == dp.Slot.getUID(src))
         {
             PauseUIController.Instance.ProcessKickPlayer(buf.readInt());
         }
@@ -194,8 +194,8 @@ public class NetMsg
 
     private static void ReadStuck(int src, dp.Buffer buf, int size)
     {
-        int num = readPlayerId(buf);
-        if (num != src && dp.Slot.getUID(num) != dp.Slot.getUID(src))
+        int playerId = readPlayerId(buf);
+        if (playerId != src && dp.Slot.getUID(playerId) != dp.Slot.getUID(src))
         {
             return;
         }
@@ -214,8 +214,8 @@ public class NetMsg
 
     private static void ReadSuicide(int src, dp.Buffer buf, int size)
     {
-        int num = readPlayerId(buf);
-        if (num != src && dp.Slot.getUID(num) != dp.Slot.getUID(src))
+        int playerId = readPlayerId(buf);
+        if (playerId != src && dp.Slot.getUID(playerId) != dp.Slot.getUID(src))
         {
             return;
         }
@@ -240,10 +240,10 @@ public class NetMsg
 
     private static void SyncLevelInitialized(int src, dp.Buffer buf, int size)
     {
-        int num = readPlayerId(buf);
-        if (num == src || dp.Slot.getUID(num) == dp.Slot.getUID(src))
+        int playerId = readPlayerId(buf);
+        if (playerId == src || dp.Slot.getUID(playerId) == dp.Slot.getUID(src))
         {
-            HiveManager.Instance.HiveInitialized(num);
+            HiveManager.Instance.HiveInitialized(playerId);
         }
     }
 
@@ -293,14 +293,14 @@ public class NetMsg
         {
             return;
         }
-        int num = readPlayerId(buf);
-        if (num != src && dp.Slot.getUID(src) != dp.Slot.getUID(num))
+        int playerId = readPlayerId(buf);
+        if (playerId != src && dp.Slot.getUID(src) != dp.Slot.getUID(playerId))
         {
-            Debug.LogFormat("Discarding LoadoutInfo from P{0} - player does not own slot P{1}.", src + 1, num + 1);
+            Debug.LogFormat("Discarding LoadoutInfo from P{0} - player does not own slot P{1}.", src + 1, playerId + 1);
         }
-        else if (!dp.Slot.isLocal(num))
+        else if (!dp.Slot.isLocal(playerId))
         {
-            PlayerDescription playerDescriptionByPlayerNumber = Singleton<GameInfoManager>.Instance.GetPlayerDescriptionByPlayerNumber(num);
+            PlayerDescription playerDescriptionByPlayerNumber = Singleton<GameInfoManager>.Instance.GetPlayerDescriptionByPlayerNumber(playerId);
             HandleLoadoutInfo(buf, playerDescriptionByPlayerNumber, true);
         }
     }
@@ -340,11 +340,11 @@ public class NetMsg
 
     private static void ReadLoadoutStatus(int src, dp.Buffer buf, int size)
     {
-        int num = readPlayerId(buf);
-        if (num == src || dp.Slot.getUID(src) == dp.Slot.getUID(num))
+        int playerId = readPlayerId(buf);
+        if (playerId == src || dp.Slot.getUID(src) == dp.Slot.getUID(playerId))
         {
             bool ready = buf.readBool();
-            PlayerVotingManager.Instance.Vote(num, ready, false);
+            PlayerVotingManager.Instance.Vote(playerId, ready, false);
         }
     }
 
@@ -371,18 +371,18 @@ public class NetMsg
         {
             return;
         }
-        int num = readPlayerId(buf);
-        if (dp.Slot.isLocal(num))
+        int playerId = readPlayerId(buf);
+        if (dp.Slot.isLocal(playerId))
         {
             dp.Buffer buffer = new dp.Buffer(128);
-            bool flag = WriteLoadoutInfo(buffer, num);
-            if (flag && dp.Lobby.sendBufferTo(dp.Slot.getUID(src), buffer))
+            bool written = WriteLoadoutInfo(buffer, playerId);
+            if (written && dp.Lobby.sendBufferTo(dp.Slot.getUID(src), buffer))
             {
-                Debug.LogFormat("Sent loadout info on P{0} to P{1}.", num + 1, src + 1);
+                Debug.LogFormat("Sent loadout info on P{0} to P{1}.", playerId + 1, src + 1);
             }
             else
             {
-                Debug.LogWarningFormat("Failed to send loadout info on P{0} to P{1}.", num + 1, src + 1);
+                Debug.LogWarningFormat("Failed to send loadout info on P{0} to P{1}.", playerId + 1, src + 1);
             }
         }
     }
@@ -469,36 +469,36 @@ public class NetMsg
         component.health = Mathf.Max(component.health, buf.readInt());
         BackpackController backpack = HiveManager.Instance.Backpack;
         Health health = backpack.health;
-        int health2 = health.health;
-        health.health = Mathf.Max(health2, buf.readInt());
-        if (health.health > 0 && health2 <= 0)
+        int previousHealth = health.health;
+        health.health = Mathf.Max(previousHealth, buf.readInt());
+        if (health.health > 0 && previousHealth <= 0)
         {
             health.isDead = false;
             health.isDying = false;
             backpack.StateMachine.ReceiveMessage("Idle");
         }
-        int num = -1;
-        int num2 = 5;
+        int carrier = -1;
+        int lowestPlayerNumber = 5;
         foreach (PlayerDescription allPlayerDescription in instance.AllPlayerDescriptions)
         {
             int playerNumber = allPlayerDescription.playerNumber;
             if (allPlayerDescription.PlayerSharedData.PlayerBackpack.HasBackpack)
             {
-                num = playerNumber;
+                carrier = playerNumber;
             }
-            if (playerNumber < num2)
+            if (playerNumber < lowestPlayerNumber)
             {
-                num2 = playerNumber;
+                lowestPlayerNumber = playerNumber;
             }
         }
-        int num3 = buf.readByteSigned();
-        if (num3 >= 0 && (num3 < num || num < 0))
+        int newCarrier = buf.readByteSigned();
+        if (newCarrier >= 0 && (newCarrier < carrier || carrier < 0))
         {
-            if (num >= 0)
+            if (carrier >= 0)
             {
-                instance.GetPlayerDescriptionByPlayerNumber(num).PlayerSharedData.PlayerBackpack.DetachBackpack();
+                instance.GetPlayerDescriptionByPlayerNumber(carrier).PlayerSharedData.PlayerBackpack.DetachBackpack();
             }
-            instance.GetPlayerDescriptionByPlayerNumber(num3).PlayerSharedData.PlayerBackpack.PickupBackpack(true);
+            instance.GetPlayerDescriptionByPlayerNumber(newCarrier).PlayerSharedData.PlayerBackpack.PickupBackpack(true);
         }
         if (buf.readBool())
         {
@@ -622,7 +622,7 @@ public class NetMsg
                     NetRandom.Log("NetMsg: Asynchronous relic entry");
                     int x = buf.readInt();
                     int y = buf.readInt();
-                    bool flag = false;
+                    bool found = false;
                     RelicRoomDoor[] relicRooms = Object.FindObjectsOfType<RelicRoomDoor>();
                     foreach (RelicRoomDoor relicRoomDoor in relicRooms)
                     {
@@ -631,11 +631,11 @@ public class NetMsg
                         {
                             SendSyncData();
                             HiveManager.Instance.LevelSharedData.OpenRelicRoom(relicRoomDoor);
-                            flag = true;
+                            found = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!found)
                     {
                         Debug.LogFormat("Couldn't find a relic door at ({0}, {1})", x, y);
                     }
@@ -654,13 +654,13 @@ public class NetMsg
                 }
             case AsyncAction.TreasureChest:
                 {
-                    int x3 = buf.readInt();
-                    int y3 = buf.readInt();
-                    TreasureChest[] array = Object.FindObjectsOfType<TreasureChest>();
-                    foreach (TreasureChest treasureChest in array)
+                    int x = buf.readInt();
+                    int y = buf.readInt();
+                    TreasureChest[] chests = Object.FindObjectsOfType<TreasureChest>();
+                    foreach (TreasureChest treasureChest in chests)
                     {
-                        Vector3 position3 = treasureChest.transform.position;
-                        if ((int)position3.x == x3 && (int)position3.y == y3)
+                        Vector3 position = treasureChest.transform.position;
+                        if ((int)position.x == x && (int)position.y == y)
                         {
                             if (!treasureChest.Opened)
                             {
@@ -673,13 +673,13 @@ public class NetMsg
                 }
             case AsyncAction.NukeActivation:
                 {
-                    int x2 = buf.readInt();
-                    int y2 = buf.readInt();
-                    NukeController[] array2 = Object.FindObjectsOfType<NukeController>();
-                    foreach (NukeController nukeController in array2)
+                    int x = buf.readInt();
+                    int y = buf.readInt();
+                    NukeController[] nukes = Object.FindObjectsOfType<NukeController>();
+                    foreach (NukeController nukeController in nukes)
                     {
-                        Vector3 position2 = nukeController.transform.position;
-                        if ((int)position2.x == x2 && (int)position2.y == y2)
+                        Vector3 position = nukeController.transform.position;
+                        if ((int)position.x == x && (int)position.y == y)
                         {
                             if (!nukeController.Activated && nukeController.CanBeActivated)
                             {
@@ -788,12 +788,12 @@ public class NetMsg
 
     public static void ReadHiveSceneLoaded(int src, dp.Buffer buf, int size)
     {
-        int num = buf.readPlayerId();
-        if (num != src && dp.Slot.getUID(src) != dp.Slot.getUID(num))
+        int playerId = buf.readPlayerId();
+        if (playerId != src && dp.Slot.getUID(src) != dp.Slot.getUID(playerId))
         {
             return;
         }
-        MarkHiveSceneLoaded(num);
+        MarkHiveSceneLoaded(playerId);
     }
 
     public static void MarkHiveSceneLoaded(int p)
@@ -844,8 +844,8 @@ public class NetMsg
     public static void read(int src, dp.Buffer buf, int size)
     {
         buf.rewind();
-        int num = buf.readByteUnsigned();
-        NetMsgType netMsgType = (NetMsgType)num;
+        int typeId = buf.readByteUnsigned();
+        NetMsgType netMsgType = (NetMsgType)typeId;
         if (netMsgType != NetMsgType.AsyncAction)
         {
             string msg = "Got " + netMsgType + " from P" + (src + 1) + ": " + dp.core.MpTools.printBuffer(buf, size);
@@ -900,7 +900,7 @@ public class NetMsg
                 ReadHiveData(src, buf, size);
                 break;
             default:
-                Debug.LogWarning("Unknown packet type " + num);
+                Debug.LogWarning("Unknown packet type " + typeId);
                 break;
         }
     }
