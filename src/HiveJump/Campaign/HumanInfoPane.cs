@@ -113,16 +113,16 @@ namespace HiveJump.Campaign
 			this.gooText.text = instance.Goo.ToString();
 			// Counts adjacent alien nodes; morale worsens with each one, and Min caps the index at
 			// the last of the five entries.
-			int num = 0;
+			int alienNeighbours = 0;
 			foreach (CampaignNode current in this.selectedNode.connectedNodes)
 			{
 				if (current.nodeData.faction == Faction.Alien)
 				{
-					num++;
+					alienNeighbours++;
 				}
 			}
 			this.fortNameText.text = this.selectedNode.nodeData.baseName;
-			this.moraleText.text = "Morale: " + this.moraleDescriptions[Mathf.Min(num, 4)];
+			this.moraleText.text = "Morale: " + this.moraleDescriptions[Mathf.Min(alienNeighbours, 4)];
 			this.troopCountText.text = string.Format("Troops: {0}", this.selectedNode.nodeData.troopCount);
 			this.mechStatusText.text = ((!this.selectedNode.nodeData.isMechOnline) ? "Mech: Offline" : "Mech: Online");
 			this.trapStatusText.text = ((!this.selectedNode.nodeData.isTrapped) ? "Trap: Not Set" : "Trap: Set");
@@ -171,8 +171,8 @@ namespace HiveJump.Campaign
 			instance.gooSpent += 500;
 			this.selectedNode.PlaySmallBlipPing();
 			base.StartCoroutine(this.selectedNode.PlayNodeAnimation(NodeAnimationType.FortReinforce, false));
-			int num = this.selectedNode.nodeData.troopCount - troopCount;
-			instance.reinforcementsOrdered += num;
+			int reinforcements = this.selectedNode.nodeData.troopCount - troopCount;
+			instance.reinforcementsOrdered += reinforcements;
 			// Trap and mech clicks do not call UpdateNodeImage; only troop count changes the node
 			// image here.
 			this.selectedNode.UpdateNodeImage();
