@@ -16,13 +16,13 @@ public class ProximityHazard : MonoBehaviour
 	}
 	private void Update()
 	{
-		int num = this.triggerHelper.UpdateFor(this.objectCollider);
+		int count = this.triggerHelper.UpdateFor(this.objectCollider);
 
 		// Only look for newly entering colliders when something overlaps at all.
-		if(num > 0)
+		if(count > 0)
 		{
-			num = this.triggerHelper.FindEntering();
-			for(int i = 0; i < num; i++)
+			count = this.triggerHelper.FindEntering();
+			for(int i = 0; i < count; i++)
 			{
 				Collider2D collider2D = this.triggerHelper.entering[i];
 
