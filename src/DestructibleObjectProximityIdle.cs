@@ -28,13 +28,13 @@ public class DestructibleObjectProximityIdle : MonoBehaviour
     {
         // A positive count means something overlaps. Only colliders that newly entered are passed
         // on, so a player standing inside does not trigger again every frame.
-        int num = triggerHelper.UpdateFor(objectCollider);
+        int count = triggerHelper.UpdateFor(objectCollider);
 
-        if (num > 0)
+        if (count > 0)
         {
-            num = triggerHelper.FindEntering();
+            count = triggerHelper.FindEntering();
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
                 SyncTriggerEnter2D(triggerHelper.entering[i]);
             }
