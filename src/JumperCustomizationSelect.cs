@@ -310,7 +310,7 @@ public class JumperCustomizationSelect : State {
             }
         }
 
-        PlayerPalette playerPalette2 = omniUI.SkinSupplier.GetPalette(sections[2].selectedIndex, sections[0].selectedIndex);
+        PlayerPalette selectedPalette = omniUI.SkinSupplier.GetPalette(sections[2].selectedIndex, sections[0].selectedIndex);
 
         if (sections[currentSectionIndex].type == SECTION.skin) {
             if (doorCoroutine != null) {
@@ -326,9 +326,9 @@ public class JumperCustomizationSelect : State {
             }
             // The skin swap waits 0.5 s for the door to shut; a new step cancels the old swap, so
             // only the last skin applies.
-            updateSkinCoroutine = StartCoroutine(ChangeSkin(playerPalette2, sections[1].selectedIndex));
+            updateSkinCoroutine = StartCoroutine(ChangeSkin(selectedPalette, sections[1].selectedIndex));
         } else {
-            SetJumperCustomization(playerPalette2);
+            SetJumperCustomization(selectedPalette);
         }
     }
 
