@@ -87,8 +87,8 @@ namespace UnityEngine
         }
 
         IEnumerable<ParticleSystem> Sys(bool children) => children ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
-        public void Play(bool withChildren = true) { foreach (var p in Sys(withChildren)) p.Play1(); }
-        void Play1()
+        public void Play(bool withChildren = true) { foreach (var p in Sys(withChildren)) p.PlaySelf(); }
+        void PlaySelf()
         {
             if (paused) { shift = Now - pauseT; paused = false; if (!playing) { playing = true; playStart = T; } Open(); return; }
             if (Running) return;
@@ -101,11 +101,11 @@ namespace UnityEngine
             {
                 p.Close(p.T); p.playing = false;
                 if (p.paused) { p.shift = p.Now - p.pauseT; p.paused = false; }
-                if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) p.Clear1();
+                if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) p.ClearSelf();
             }
         }
-        public void Clear(bool withChildren = true) { foreach (var p in Sys(withChildren)) p.Clear1(); }
-        void Clear1() { bursts.Clear(); segs.Clear(); if (segStart >= 0f) segStart = T; }
+        public void Clear(bool withChildren = true) { foreach (var p in Sys(withChildren)) p.ClearSelf(); }
+        void ClearSelf() { bursts.Clear(); segs.Clear(); if (segStart >= 0f) segStart = T; }
         public void Emit(int count) { if (count > 0) bursts.Add((T + lifetime, count)); }
         public void Simulate(float t, bool withChildren = true, bool restart = true)
         {
