@@ -103,9 +103,11 @@ public class NPC : MonoBehaviour {
             Dialoguer.events.onInstantlyEnded += ConversationCancelled;
 
             // The stats and achievements are counted when the talk starts, not when it finishes,
-            // so a cancelled talk still counts.
-            if (!rescueCounted)
+            // so a cancelled talk still counts; a rescue is counted once.
+            if (rescueCounted)
             {
+                return;
+            }
             rescueCounted = true;
             HiveManager.Instance.StatsManager.IncrementNPCsSaved();
             foreach (PlayerDescription players in Singleton<GameInfoManager>.Instance.AllPlayerDescriptions)
@@ -122,7 +124,6 @@ public class NPC : MonoBehaviour {
             string statName = SteamStats.GetStatName(SteamStats.STAT_TYPE.npc, character.ToString());
             SteamAchievements.Instance.globalStats.ListCheck(statName, SteamAchievements.Instance.globalStats.collectibleNpcsAll);
             SteamAchievements.Instance.globalStats.ListCheck(statName, SteamAchievements.Instance.globalStats.collectibleNpcsDev);
-            }
         }
     }
 
