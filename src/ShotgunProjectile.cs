@@ -50,8 +50,7 @@ public class ShotgunProjectile : Projectile
     public override void RePool()
     {
         mySprite.enabled = true;
-        // hitSomething stays true after repooling; unlike the other projectiles, this class never
-        // clears it.
+        // hitSomething stays true in the pool; the Launch overloads clear it again.
         hitSomething = true;
         currentEffectTime = 0;
         collisionParticleTime = 0;
