@@ -54,7 +54,7 @@ public class CampaignEnd : State
 
 	private IEnumerator DisplayAlert()
 	{
-		// Any state other than VICTORY shows the lose text.
+		// Any state other than playerWon shows the lose text.
 		string alertText = CampaignManager.currentVictoryState == CampaignManager.VICTORY_STATE.playerWon
 			? alertWinText
 			: alertLoseText;
