@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Graphite.Serialization;
 using UnityEngine;
 using Xunit;
 
@@ -321,5 +322,11 @@ public class EditorTests : EngineTest
         serializer.Save("");
         Assert.Contains("File name is null or empty!", log);
         Assert.Single(Directory.GetFiles(Path.Combine(SaveDir, "Saves")));
+        SaveGame shared = new SaveGame("shared");
+        shared.sceneObjects.Add(new SceneObject(crate.GetComponent<ObjectIdentifier>()));
+        shared.sceneObjects[0].Components.Add(new ObjectComponent("TestCustomValues"));
+        shared.sceneObjects[0].Components[0].Fields.Add(new ObjectComponentField("TestValueF", new System.Text.StringBuilder()));
+        LevelSerializerHelper.Serialize(shared);
+        Assert.Null(LevelSerializerHelper.Deserialize("shared"));
     }
 }

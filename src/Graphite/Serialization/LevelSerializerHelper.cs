@@ -60,6 +60,7 @@ namespace Graphite.Serialization
                     AddSurrogates(ref surrogateSelector);
 
                     binaryFormatter.SurrogateSelector = surrogateSelector;
+                    binaryFormatter.Binder = new SaveGameBinder();
                     file = File.Open(Application.persistentDataPath + DIRECTORY + gameToLoad + EXTENSION, FileMode.Open);
                     save = (SaveGame)binaryFormatter.Deserialize(file);
                 }
@@ -105,6 +106,37 @@ namespace Graphite.Serialization
                 {
                     aSurrogateSelector.AddSurrogate(type, new StreamingContext(StreamingContextStates.All), new StateSurrogate());
                 }
+            }
+        }
+
+        /// <summary>
+        /// Binds only the types a save holds: the game's and the engine's own types, primitives, strings,
+        /// enums, and arrays and System.Collections.Generic collections of them. Any other type stops the load
+        /// </summary>
+        private class SaveGameBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || IsSaveType(type) == false)
+                {
+                    throw new SerializationException("Type not allowed in a save: " + typeName);
+                }
+                return type;
+            }
+
+            private static bool IsSaveType(Type aType)
+            {
+                if (aType.IsArray)
+                {
+                    return IsSaveType(aType.GetElementType());
+                }
+                if (aType.IsGenericType && aType.Namespace == "System.Collections.Generic")
+                {
+                    return Array.TrueForAll(aType.GetGenericArguments(), IsSaveType);
+                }
+                return aType.IsPrimitive || aType.IsEnum || aType == typeof(string)
+                    || aType.Assembly == typeof(SaveGame).Assembly || aType.Assembly == typeof(Vector3).Assembly;
             }
         }
 
