@@ -182,10 +182,12 @@ public class EditorRemoveModule : State
 			for (int i = 0; i < 14; i++) {
 				newLevelList += moduleCount [i] + "\n";
 			}
-			for (int i = 0; i < moduleLines.Count - 1; i++) {
-				newLevelList += moduleLines [i] + "\n";
+			if (moduleLines.Count > 0) {
+				for (int i = 0; i < moduleLines.Count - 1; i++) {
+					newLevelList += moduleLines [i] + "\n";
+				}
+				newLevelList += moduleLines [moduleLines.Count - 1];
 			}
-			newLevelList += moduleLines [moduleLines.Count - 1];
 			StreamWriter levelWriter = null;
 			levelWriter = new StreamWriter (Application.dataPath + "/Resources/" + data.filePath + data.fileName + ".txt");
 			levelWriter.Write (newLevelList);

@@ -248,6 +248,14 @@ public class EditorTests : EngineTest
         EngineHost.RunFrame();
         Assert.Contains("Cross", GUI.LastLabels);
         Assert.DoesNotContain("Start", GUI.LastLabels);
+        Click("Back");
+        Click("Back");
+        Click("New Module File");
+        GUI.Type("FileName", "Fresh");
+        Click("Go");
+        Click("Remove Module");
+        Click("Remove");
+        Assert.Equal("1\n1\n" + string.Concat(Enumerable.Repeat("0\n", 14)), ListText("ModuleLists/Fresh"));
     }
 
     [Fact]
