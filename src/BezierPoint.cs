@@ -54,9 +54,10 @@ public class BezierPoint : MonoBehaviour
   private void Start()
   {
     mainPointTransform = transform;
+    AddTangents();
 
-    // Tangent offsets are captured in world space at Start, so upTangent and downTangent must be
-    // assigned before then; AddTangents runs only afterwards.
+    // Tangent offsets are captured in world space at Start, after AddTangents has made any
+    // missing tangent as a zero-length handle.
     permanentUpTangentLocal = upTangent.transform.position - mainPointTransform.position;
     permanentDownTangentLocal = downTangent.transform.position - mainPointTransform.position;
 
@@ -65,8 +66,6 @@ public class BezierPoint : MonoBehaviour
 
     initialUpTangentLocal = permanentUpTangentLocal;
     initialDownTangentLocal = permanentDownTangentLocal;
-
-    AddTangents();
   }
 
   /// <summary>

@@ -117,6 +117,16 @@ public class HelpersJobsTests : EngineTest
     }
 
     [Fact]
+    public void BezierPointWithoutTangentsGetsZeroLengthOnes()
+    {
+        BezierPoint point = new GameObject("Point").AddComponent<BezierPoint>();
+        point.transform.position = new Vector3(2f, 3f, 0f);
+        EngineHost.RunFrame();
+        Assert.Equal(point.transform.position, point.UpTangent.position);
+        Assert.Equal(point.transform.position, point.DownTangent.position);
+    }
+
+    [Fact]
     public void CustomValuesParseEveryType()
     {
         TestCustomValues values = new GameObject("Values").AddComponent<TestCustomValues>();
