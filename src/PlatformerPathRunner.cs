@@ -172,9 +172,8 @@ public class PlatformerPathRunner : PathRunner {
                     continue;
                 }
             }
-            // Lower GridY is higher up, so this picks jumpDownCost for upward jumps by name; the
-            // costs follow the grid direction, not the names.
-            float cost = aConnectingNode.BaseCost + (node.GridY < aConnectingNode.GridY ? jumpDownCost : jumpUpCost);
+            // Lower GridY is higher up, so a target with a lower GridY is an upward jump.
+            float cost = aConnectingNode.BaseCost + (node.GridY < aConnectingNode.GridY ? jumpUpCost : jumpDownCost);
             if (node.HeapIndex != -1) {
                 if (cost < node.BaseCost) {
                     node.BaseCost = cost;

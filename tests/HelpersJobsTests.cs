@@ -52,6 +52,9 @@ public class HelpersJobsTests : EngineTest
         path = walker.DuplicatedCurrentPath;
         Assert.Equal(new Vector2(5, -3), path[path.Count - 1].Location);
         Assert.Contains(path, n => n.GridX == 3 && n.GridY == 1);
+        Set(Set(walker, "jumpUpCost", 50), "jumpDownCost", 1);
+        walker.FindPath(new Vector2(1, -3), new Vector2(5, -3));
+        Assert.True(walker.DuplicatedCurrentPath.Find(n => n.GridX == 3).BaseCost >= 50, "climbing the wall costs an upward jump");
         Assert.Equal(PATH_RESULT.Failure, walker.FindPath(new Vector2(1, -3), new Vector2(7, -3)));
     }
 
