@@ -278,6 +278,7 @@ public class PlatformerPathRunner : PathRunner {
             if (groundRaycasts[0].collider.CompareTag("Bypass")) {
                 return false;
             }
+            navPosition = groundRaycasts[0].point;
             if (Physics2D.RaycastNonAlloc((aGameObject.transform.position + Vector3.left), Vector2.down, groundRaycasts, 125f, (int)checkAgainst) > 0 &&
                 groundRaycasts[0].collider.CompareTag("Bypass")) {
                 return false;
@@ -286,9 +287,6 @@ public class PlatformerPathRunner : PathRunner {
                 groundRaycasts[0].collider.CompareTag("Bypass")) {
                 return false;
             }
-            // Uses the right-hand cast's hit, since it was the last one written into the shared
-            // buffer.
-            navPosition = groundRaycasts[0].point;
             navPosition += Vector3.up * 0.4f;
         }
 

@@ -56,6 +56,7 @@ public class HelpersJobsTests : EngineTest
         walker.FindPath(new Vector2(1, -3), new Vector2(5, -3));
         Assert.True(walker.DuplicatedCurrentPath.Find(n => n.GridX == 3).BaseCost >= 50, "climbing the wall costs an upward jump");
         Assert.Equal(PATH_RESULT.Failure, walker.FindPath(new Vector2(1, -3), new Vector2(7, -3)));
+        Assert.True(walker.IsInNavigablePosition(new GameObject { transform = { position = new Vector3(2, -3, 0) } }), "on the floor beside the wall");
     }
 
     static GameObject Prefab<T>(string name, float gravity) where T : PooledTimedDestroy
