@@ -152,6 +152,7 @@ public class CheckForInput : MonoBehaviour
 							HiveManager.Instance.LevelSharedData.MarkPlayersForTeleportation(playerDescription, false, 0.0f);
 							buttonIsHeld = false;
 							buttonHeldTime = 0;
+							recallActive = false;
 							// The release after a completed recall must not trigger a door or
 							// chest action.
 							ignoreOnUp = true;

@@ -446,6 +446,30 @@ public class LevelTests : EngineTest
     }
 
     [Fact]
+    public void HoldingAcceptAtADoorOnlineRecallsEachTime()
+    {
+        StartHive(2);
+        PlayerDescription me = game.AllPlayerDescriptions[0];
+        ReturnToBackpack mark = me.PlayerSharedData.ReturnToBackpack; // a player not local to this session marks itself
+        me.PlayerSharedData.PlayerBackpack.HasBackpack = true;
+        Block("Door", me.Player.transform.position.x, me.Player.transform.position.y, 4, 4, "RelicDoor");
+        draterex.net.NetCore.isOnline = true;
+        try
+        {
+            for (int recall = 0; recall < 2; recall++)
+            {
+                Rewired.ReInput.players.GetPlayer(0).SetButton("Accept", true);
+                EngineHost.RunFrames(30);
+                Assert.True(mark.MarkedToTeleport, "recall " + recall);
+                Assert.True(EngineHost.RunUntil(() => !mark.MarkedToTeleport, 600)); // held the full time: the recall completes
+                Rewired.ReInput.players.GetPlayer(0).SetButton("Accept", false);
+                EngineHost.RunFrames(2);
+            }
+        }
+        finally { draterex.net.NetCore.isOnline = false; }
+    }
+
+    [Fact]
     public void RelicDoorBuildsTheRelicRoomWithItsModifierAndLeavingRestoresTheHive()
     {
         StartHive(2, 3);
