@@ -160,9 +160,8 @@ public class TreasureChest : MonoBehaviour {
 			this.specialVolume.SetActive(true);
 		}
 
-		// With gooToSpawn at zero the relic is never beamed out and stays on the chest.
+		StartCoroutine(BeamOutRelic());
 		if (gooToSpawn > 0) {
-			StartCoroutine(BeamOutRelic());
 			StartCoroutine(this.SpawnLoot());
 		}
 	}

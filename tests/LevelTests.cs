@@ -482,6 +482,14 @@ public class LevelTests : EngineTest
         Assert.Equal(-150, data.thisLevel.transform.position.y);
         Assert.Equal(LightingPalette.LightType.Dark, data.currentLightType);
         Assert.True(door.isLocked);
+        // A chest that spawns no loot still beams its relic out.
+        GameObject relic = Blank("Relic");
+        Fill(Set(relic.AddComponent<RelicData>(), "description", "CountdownDescription"));
+        Set(data.GameUI.PauseUI, "relicIconPrefab", Fill(Blank("Icon").AddComponent<RelicIcon>()).gameObject);
+        TreasureChest chest = Set(Set(new GameObject("Chest").AddComponent<TreasureChest>(), "treasure", relic), "beamOut", Fill(Blank("Beam").AddComponent<BeamOut>()).gameObject);
+        Set(Get(Fill(chest), "uiIndicator"), "target", null);
+        chest.Activate();
+        Assert.True(EngineHost.RunUntil(() => (GameObject)Get(chest, "currentTreasure") == null, 600), string.Join("\n", errors));
 
         level.ReceiveMessage("ExitRelicRoom");
         Assert.True(EngineHost.RunUntil(() => level.CurrentStateName == "IdleLevel", 600), string.Join("\n", errors));
