@@ -23,15 +23,15 @@ public class NPCNode : MonoBehaviour {
     /// <summary>
     /// We need to spawn the NPC in by either taking a random one or using the one we chose (passed in parameter)
     /// </summary>
-    /// <param name="aNPC">If null, the system autopicks</param>
+    /// <param name="aNPC">If null, the node's specificNPC is used, or with randomizeNPC the system autopicks</param>
     public void Initialize(GameObject aNPC = null) {
-        // A given prefab is always used. Otherwise the supplier may return null, and then no crew
-        // member is spawned.
+        // A given prefab is always used. Otherwise, with randomizeNPC, the supplier may return null,
+        // and then no crew member is spawned.
         if (aNPC != null) {
             spawnedNPC = (GameObject)Instantiate(aNPC, this.transform.position, Quaternion.identity);
         }
         else {
-            GameObject npc = NPCSupplier.GetNPC();
+            GameObject npc = this.randomizeNPC ? NPCSupplier.GetNPC() : NPCSupplier.GetNPC(this.specificNPC);
             if (npc != null){
                 spawnedNPC = (GameObject)Instantiate(npc, this.transform.position, Quaternion.identity);
             }

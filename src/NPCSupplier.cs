@@ -12,6 +12,7 @@ public class NPCSupplier : MonoBehaviour {
 
     // Generation related
     private static List<NPC> allNPCs;
+    private static NPCHashTable npcTable;
 
     public enum eNPC
     {
@@ -139,6 +140,7 @@ public class NPCSupplier : MonoBehaviour {
     void Awake()
     {
         allNPCTypes.InitializeHashtable();
+        npcTable = allNPCTypes;
 
         allNPCs = new List<NPC>();
 
@@ -175,6 +177,14 @@ public class NPCSupplier : MonoBehaviour {
             }
         }
         return null;
+    }
+
+    /// <summary>
+    /// Returns the given NPC.
+    /// </summary>
+    public static GameObject GetNPC(eNPC aNPC)
+    {
+        return npcTable.hashtable[aNPC];
     }
 
     void OnApplicationQuit()

@@ -365,6 +365,15 @@ public class LevelTests : EngineTest
         Assert.Equal(6, data.numOfModulesWide * data.numOfModulesHigh);
         Assert.True(data.TransitionRoom.Container.transform.position.x == -500 && data.TransitionRoom.PlayerMarkers.Count == 4);
         Assert.Same(data, HiveManager.Instance.LevelSharedData);
+        // A node with randomizeNPC off spawns its specificNPC (the first, which is not random).
+        GameObject npcs = new GameObject("NPCs"), crew = Blank("Crew");
+        npcs.SetActive(false);
+        Set(crew.AddComponent<NPC>(), "canBeRandom", false);
+        Set(npcs.AddComponent<NPCSupplier>(), "allNPCTypes", Table<NPCHashTable, NPCSupplier.eNPC, GameObject>(NPCSupplier.eNPC.GenSurMal5, crew));
+        npcs.SetActive(true);
+        NPCNode node = Set(new GameObject("NPCNode", typeof(SpriteRenderer)).AddComponent<NPCNode>(), "randomizeNPC", false);
+        node.Initialize();
+        Assert.NotNull(node.GetComponentInChildren<NPC>());
         Assert.Empty(errors);
     }
 
