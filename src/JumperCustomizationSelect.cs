@@ -111,8 +111,8 @@ public class JumperCustomizationSelect : State {
 					sections[i].icons = colorIcons;
 					sections[i].selectAnimation = customizationDialog.transform.FindChild("ColorSelect").GetComponent<Animator>();
 					// Palette count depends on the selected skin, read from sections[2] before its
-					// own setup runs, so at this point it is skin index 0 and the count is not
-					// refreshed when the skin changes later.
+					// own setup runs, so at this point it is skin index 0; DoEnable sets it again
+					// for the profile's skin.
 					sections[i].optionCount = omniUI.SkinSupplier.skins[sections[2].selectedIndex].palettes.Length;
 					break;
 				case SECTION.icon:
@@ -157,6 +157,7 @@ public class JumperCustomizationSelect : State {
             // Skin must be resolved before colour, because palettes are looked up per skin.
             sections[2].selectedIndex = omniUI.SkinSupplier.GetSkinIndex(omniUI.PlayerDescription.Profile.skin);
         }
+        sections[0].optionCount = omniUI.SkinSupplier.skins[sections[2].selectedIndex].palettes.Length;
 
         string[] splitData;
         if(!String.IsNullOrEmpty(omniUI.PlayerDescription.Profile.color)) {

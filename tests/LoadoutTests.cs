@@ -358,7 +358,8 @@ public class LoadoutTests : EngineTest
         GameObject palettes = Go("Palettes", lobby);
         skins.skins = new[] {
             NewSkin("Classic", 0, Palette(palettes, "Classic_Red", new Color(1, 0, 0, 1)), Palette(palettes, "Classic_Blue", new Color(0, 0, 1, 1))),
-            NewSkin("Robot", 999, Palette(palettes, "Robot_Grey", new Color(0.5f, 0.5f, 0.5f, 1)), Palette(palettes, "Robot_Gold", new Color(1, 0.8f, 0, 1))) };
+            NewSkin("Robot", 999, Palette(palettes, "Robot_Grey", new Color(0.5f, 0.5f, 0.5f, 1)), Palette(palettes, "Robot_Gold", new Color(1, 0.8f, 0, 1))),
+            NewSkin("Tall", 0, Palette(palettes, "Tall_Red", new Color(1, 0, 0, 1)), Palette(palettes, "Tall_Green", new Color(0, 1, 0, 1)), Palette(palettes, "Tall_White", Color.white)) };
         skins.defaultPalette = skins.skins[0].palettes[0];
         Set(skins, "insignias", new[] { NewInsignia("Star"), NewInsignia("Skull") });
         skins.defaultIcon = skins.Insignias[0].PlayerIcon;
@@ -580,6 +581,18 @@ public class LoadoutTests : EngineTest
         Assert.Equal("Classic", player.Profile.skin);
         Assert.Same(classic[0], player.palette);
         Assert.Equal("Star", player.icon.name);
+
+        // A skin with three palettes pages through all three.
+        PlayerPalette[] tall = lobby.SkinSupplier.skins[2].palettes;
+        Choose(0, 1);
+        Press("mLeft", 1);
+        Press("mAccept", 1);
+        EngineHost.RunFrames(20);
+        Press("mUp", 1); Press("mUp", 1);
+        Choose(0, 1);
+        Press("mLeft", 1);
+        Press("mAccept", 1);
+        Assert.Same(tall[2], player.palette);
     }
 
     // ---- online lobby ----
