@@ -111,8 +111,8 @@ public class JumperCustomizationSelect : State {
 					sections[i].icons = colorIcons;
 					sections[i].selectAnimation = customizationDialog.transform.FindChild("ColorSelect").GetComponent<Animator>();
 					// Palette count depends on the selected skin, read from sections[2] before its
-					// own setup runs, so at this point it is skin index 0; DoEnable sets it again
-					// for the profile's skin.
+					// own setup runs, so at this point it is skin index 0; DoEnable and
+					// UpdateSelection set it again for the selected skin.
 					sections[i].optionCount = omniUI.SkinSupplier.skins[sections[2].selectedIndex].palettes.Length;
 					break;
 				case SECTION.icon:
@@ -270,6 +270,7 @@ public class JumperCustomizationSelect : State {
 
         // Wraps both ways. Example: with 5 options, index 4 + 1 gives 0, and 0 - 1 gives 4.
         sections[currentSectionIndex].selectedIndex = (int)Mathf.Repeat(sections[currentSectionIndex].selectedIndex + aDirection, sections[currentSectionIndex].optionCount);
+        sections[0].optionCount = omniUI.SkinSupplier.skins[sections[2].selectedIndex].palettes.Length;
 
         // The middle icon shows the selected option and the others its neighbours. Example: 5
         // icons give halfCount 2, so slots 0 to 4 show selected -2 to +2.
@@ -311,7 +312,7 @@ public class JumperCustomizationSelect : State {
             }
         }
 
-        PlayerPalette selectedPalette = omniUI.SkinSupplier.GetPalette(sections[2].selectedIndex, sections[0].selectedIndex);
+        PlayerPalette selectedPalette = omniUI.SkinSupplier.GetPalette(sections[2].selectedIndex, GetSectionIndex(SECTION.color));
 
         if (sections[currentSectionIndex].type == SECTION.skin) {
             if (doorCoroutine != null) {
@@ -446,7 +447,7 @@ public class JumperCustomizationSelect : State {
 
 		// Re-reads the current indices when the wait ends, so the stored palette matches the
 		// latest selection.
-		PlayerPalette setPalette = omniUI.SkinSupplier.GetPalette(sections[2].selectedIndex, sections[0].selectedIndex);
+		PlayerPalette setPalette = omniUI.SkinSupplier.GetPalette(sections[2].selectedIndex, GetSectionIndex(SECTION.color));
 		loadoutUI.PlayerDescription.palette = setPalette;
 
 		omniUI.PlayerDescription.PlayerSharedData.IdleInDirection(2, true, true, false);

@@ -593,6 +593,12 @@ public class LoadoutTests : EngineTest
         Press("mLeft", 1);
         Press("mAccept", 1);
         Assert.Same(tall[2], player.palette);
+        // Stepping on to a skin with fewer palettes.
+        EngineHost.RunFrames(20);
+        Choose(2, 1);
+        Press("mRight", 1);
+        Press("mAccept", 1);
+        Assert.Same(classic[0], player.palette);
     }
 
     // ---- online lobby ----
