@@ -165,9 +165,9 @@ public class JumperCustomizationSelect : State {
             // Stored colour is "r/g/b/a" with four floats parsed in the current culture; fewer
             // than four parts throws. Example: "1/0.5/0/1" gives Color(1, 0.5, 0, 1).
             Color storedColor = new Color(float.Parse(splitData[0]), float.Parse(splitData[1]), float.Parse(splitData[2]), float.Parse(splitData[3]));
-            // Exact Color equality; if no palette matches, FindIndex gives -1, which Mathf.Repeat
-            // later wraps to the last option.
-            sections[0].selectedIndex = Array.FindIndex(omniUI.SkinSupplier.skins[sections[2].selectedIndex].palettes,p => storedColor == p.primaryColor);
+            // Exact Color equality; if no palette matches, the first is taken, as the profile's
+            // look falls back to it.
+            sections[0].selectedIndex = Mathf.Max(0, Array.FindIndex(omniUI.SkinSupplier.skins[sections[2].selectedIndex].palettes,p => storedColor == p.primaryColor));
         }
 
         if(!String.IsNullOrEmpty(omniUI.PlayerDescription.Profile.icon)) {

@@ -599,6 +599,12 @@ public class LoadoutTests : EngineTest
         Press("mRight", 1);
         Press("mAccept", 1);
         Assert.Same(classic[0], player.palette);
+        // The kept colour is not one of Classic's palettes: back leaves the colour picker.
+        EngineHost.RunFrames(20);
+        Press("mUp", 1); Press("mUp", 1);
+        Choose(0, 1);
+        Press("mBack", 1);
+        Assert.IsType<JumperModeSelect>(dialog.CurrentState);
     }
 
     // ---- online lobby ----
