@@ -171,9 +171,9 @@ public class JumperCustomizationSelect : State {
         }
 
         if(!String.IsNullOrEmpty(omniUI.PlayerDescription.Profile.icon)) {
-            sections[1].selectedIndex = Array.FindIndex(omniUI.SkinSupplier.Insignias, icon => {
+            sections[1].selectedIndex = Mathf.Max(0, Array.FindIndex(omniUI.SkinSupplier.Insignias, icon => {
                 return omniUI.PlayerDescription.Profile.icon == icon.PlayerIcon.name;
-            });
+            }));
         }
 
         // Originals are kept so mBack can restore the look seen on entry.

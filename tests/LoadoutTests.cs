@@ -605,6 +605,12 @@ public class LoadoutTests : EngineTest
         Choose(0, 1);
         Press("mBack", 1);
         Assert.IsType<JumperModeSelect>(dialog.CurrentState);
+        // A profile icon that names no insignia.
+        player.Profile.icon = "Gone";
+        EngineHost.RunFrames(20);
+        Choose(1, 1);
+        Press("mBack", 1);
+        Assert.IsType<JumperModeSelect>(dialog.CurrentState);
     }
 
     // ---- online lobby ----
