@@ -160,6 +160,7 @@ public class JumperCustomizationSelect : State {
         sections[0].optionCount = omniUI.SkinSupplier.skins[sections[2].selectedIndex].palettes.Length;
 
         string[] splitData;
+        sections[0].selectedIndex = 0;
         if(!String.IsNullOrEmpty(omniUI.PlayerDescription.Profile.color)) {
             splitData = omniUI.PlayerDescription.Profile.color.Split('/');
             // Stored colour is "r/g/b/a" with four floats parsed in the current culture; fewer

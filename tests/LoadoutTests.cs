@@ -611,6 +611,17 @@ public class LoadoutTests : EngineTest
         Choose(1, 1);
         Press("mBack", 1);
         Assert.IsType<JumperModeSelect>(dialog.CurrentState);
+        // A profile with no colour opens on the first palette, not on the last one stepped to.
+        EngineHost.RunFrames(20);
+        Press("mUp", 1);
+        Choose(0, 1);
+        Press("mRight", 1);
+        Press("mBack", 1);
+        player.Profile.color = null;
+        EngineHost.RunFrames(20);
+        Choose(0, 1);
+        Press("mAccept", 1);
+        Assert.Same(classic[0], player.palette);
     }
 
     // ---- online lobby ----
