@@ -547,10 +547,11 @@ public class LeaderboardsUIController : BaseUIController {
     }
     /// <summary>
     /// Stops the countdown and delayed coroutines when the panel is hidden so they never update
-    /// inactive UI.
+    /// inactive UI; a stopped cached page turn never reaches UpdateRows, so loading is cleared here.
     /// </summary>
     private void OnDisable() {
         StopAllCoroutines();
+        loading = false;
     }
 
     [Serializable]

@@ -241,5 +241,15 @@ public class PlatformTests : EngineTest
         ui.CycleRow(-1);
         EngineHost.RunFrames(3);
         Assert.Equal("1,2,3,4 down", page());
+
+        // Closed during a friends page turn, the board loads again when reopened.
+        for (ulong i = 4; i <= 5; i++) SteamFriends.AddUser(new CSteamID(76561197960265800ul + i), "Rank" + i, true);
+        ui.CycleCategory(-1);
+        EngineHost.RunFrames(3);
+        ui.CycleRow(1);
+        ui.Close();
+        ui.Open(speedrun);
+        EngineHost.RunFrames(3);
+        Assert.Equal("1,2,3,4 down", page());
     }
 }
