@@ -476,9 +476,9 @@ public class LeaderboardsUIController : BaseUIController {
         Steamworks.LeaderboardEntry_t steamLeaderboardEntry = new Steamworks.LeaderboardEntry_t();
         if (aLeaderboardEntries.m_cEntryCount > 0) {
             if (Steamworks.SteamUserStats.GetDownloadedLeaderboardEntry(aLeaderboardEntries.m_hSteamLeaderboardEntries, 0, out steamLeaderboardEntry, null, 0)) {
-                // Snaps the player's rank to a page boundary, so with 10 rows a rank of 37 is
-                // loaded from a multiple of 10 near it.
-                leaderboardEntryOffset = Mathf.Clamp(MathUtilities.RoundToNearestMultiple(steamLeaderboardEntry.m_nGlobalRank, rows.Length), 0, int.MaxValue);
+                // Snaps the player's rank to the start of its page, so with 10 rows a rank of 37
+                // loads ranks 31 to 40.
+                leaderboardEntryOffset = Mathf.Clamp((steamLeaderboardEntry.m_nGlobalRank - 1) / rows.Length * rows.Length, 0, int.MaxValue);
                 LoadScores(leaderboardEntryOffset + 1, leaderboardEntryOffset + rows.Length);
             }
         }

@@ -251,5 +251,9 @@ public class PlatformTests : EngineTest
         ui.Open(speedrun);
         EngineHost.RunFrames(3);
         Assert.Equal("1,2,3,4 down", page());
+        // The own-rank category opens on the page holding the player's rank 2.
+        ui.CycleCategory(-1);
+        EngineHost.RunFrames(3);
+        Assert.Equal("1,2,3,4 down", page());
     }
 }
