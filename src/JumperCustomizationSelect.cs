@@ -485,8 +485,9 @@ public class JumperCustomizationSelect : State {
     }
 
 	private void RevertSelection() {
-		// A skin swap still waiting would put the previewed look back after the revert.
-		if (updateSkinCoroutine != null) { StopCoroutine(updateSkinCoroutine); }
+		// A skin swap still waiting would put the previewed look back after the revert; with
+		// nothing to revert it is left to run, since it then puts the original skin back.
+		if (updateSkinCoroutine != null && sections[currentSectionIndex].originalIndex != sections[currentSectionIndex].selectedIndex) { StopCoroutine(updateSkinCoroutine); }
 		// Only the current section is compared, but all three originals are restored together.
 		if (sections[currentSectionIndex].originalIndex != sections[currentSectionIndex].selectedIndex) {
 			PlayerPalette newPlayerPalette = omniUI.SkinSupplier.GetPalette(sections[2].originalIndex, sections[0].originalIndex);

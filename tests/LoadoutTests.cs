@@ -622,6 +622,15 @@ public class LoadoutTests : EngineTest
         Choose(0, 1);
         Press("mAccept", 1);
         Assert.Same(classic[0], player.palette);
+        // Back to the first skin after the next one showed, then back out at once.
+        EngineHost.RunFrames(20);
+        Choose(2, 1);
+        Press("mRight", 1);
+        EngineHost.RunFrames(40);
+        Press("mLeft", 1);
+        Press("mBack", 1);
+        EngineHost.RunFrames(40);
+        Assert.Same(classic[0], player.palette);
     }
 
     // ---- online lobby ----
