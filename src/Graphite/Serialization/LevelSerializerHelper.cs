@@ -111,7 +111,7 @@ namespace Graphite.Serialization
 
         /// <summary>
         /// Binds only the types a save holds: the game's and the engine's own types, primitives, strings,
-        /// enums, and arrays and System.Collections.Generic collections of them. Any other type stops the load
+        /// enums, and arrays and System.Collections.Generic collections of them. Any other type stops the load.
         /// </summary>
         private class SaveGameBinder : SerializationBinder
         {
